@@ -1,0 +1,9 @@
+namespace MelmeRix.Integration.ViewInterfaces
+{
+    interface IMainView
+    {
+        void ShowPopup(string title,
+                       string message,
+                       bool   isError);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelmeRix.Collections
+{
+    public class SynchronizationContextObservableCollectionSynchronizationProvider : IObservableCollectionSynchronizationProvider
+    {
+        public IObservableCollectionSynchronizer Create(IObservableCollection col)
+        {
+            return new SynchronizationContextObservableCollectionSynchronizer();
+        }
+    }
+}

@@ -1,0 +1,246 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using MelmeRix.Localization;
+using MelmeRix.Localization.NaturalLanguage.Arabic;
+
+namespace MelmeRix.Data.BuiltIn
+{
+    /// <summary>
+    /// A <see cref="KwArea"/> is an official Kuwaiti area.
+    /// </summary>
+    public sealed class KwArea : ReadOnlyTranslation<string>
+    {
+        private readonly string _ArabicNameFuzzyForm;
+
+        public KwArea(string nameEn, string nameAr, KwGovernorate governorate)
+            : this((new Translation<string>().WithValue(Language.BuiltIn.English, nameEn).WithValue(Language.BuiltIn.Arabic, nameAr)), governorate)
+        {
+        }
+
+        public KwArea(ITranslation<string> name, KwGovernorate governorate)
+            : base(name)
+        {
+            _ArabicNameFuzzyForm = FuzzyLookupForm.Fuzzify(name[Language.BuiltIn.Arabic]);
+            this.Governorate = governorate;
+        }
+
+        /// <summary>
+        /// Gets the governorate that this area lies in.
+        /// </summary>
+        public KwGovernorate Governorate { get; private set; }
+
+        public static KwArea FuzzyLookupByArabicName(string arabicName)
+        {
+            var f = FuzzyLookupForm.Fuzzify(arabicName);
+            var r = All.FirstOrDefault(x => x._ArabicNameFuzzyForm == f);
+
+            if (r == null)
+            {
+                r = All
+                    .Select(x => new {Distance = x[Language.BuiltIn.Arabic].DistanceFrom(arabicName, false), Item = x})
+                    .OrderBy(x => x.Distance)
+                    .Select(x => x.Item)
+                    .FirstOrDefault();
+            }
+
+            return r;
+        }
+
+        /// <summary>
+        /// A collection of all the known <see cref="KwArea"/>s.
+        /// </summary>
+        public static IList<KwArea> All { get; } = new ReadOnlyCollection<KwArea>(new KwArea[]
+        {
+              new KwArea("Dasman", "دسمان", KwGovernorate.All[0])
+            , new KwArea("Sharq", "الشرق", KwGovernorate.All[0])
+            , new KwArea("Mirqab", "المرقاب", KwGovernorate.All[0])
+            , new KwArea("The Green Belt", "حدائق السور - الحزام الاخضر", KwGovernorate.All[0])
+            , new KwArea("Qibla", "القبله", KwGovernorate.All[0])
+            , new KwArea("Mansouriya", "المنصوريه", KwGovernorate.All[0])
+            , new KwArea("Dasma", "الدسمه", KwGovernorate.All[0])
+            , new KwArea("Bnaid Al-Qar", "بنيد القار", KwGovernorate.All[0])
+            , new KwArea("Shamiya", "الشاميه", KwGovernorate.All[0])
+            , new KwArea("Abdulla Al-Salem", "ضاحيه عبد الله السالم", KwGovernorate.All[0])
+            , new KwArea("Qadsiya", "القادسيه", KwGovernorate.All[0])
+            , new KwArea("Daiya", "الدعيه", KwGovernorate.All[0])
+            , new KwArea("Faiha", "الفيحاء", KwGovernorate.All[0])
+            , new KwArea("Nuzha", "النزهه", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh", "الشويخ", KwGovernorate.All[0])
+            , new KwArea("Kifan", "كيفان", KwGovernorate.All[0])
+            , new KwArea("Mubarakiya Camps - G1", "معسكرات المباركيه - جيوان", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Industrial - 1", "الشويخ الصناعية 1", KwGovernorate.All[0])
+            , new KwArea("Ghornata", "غرناطه", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Port", "ميناء الشويخ", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Administration", "الشويخ الادارية", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Industrial - 2", "الشويخ الصناعيه 2", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Industrial - 3", "الشويخ الصناعية 3", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Health", "الشويخ الصحيه", KwGovernorate.All[0])
+            , new KwArea("The Sea Front", "الواجهة البحرية", KwGovernorate.All[0])
+            , new KwArea("Shuwaikh Educational", "الشويخ التعليميه", KwGovernorate.All[0])
+            , new KwArea("Khaldiya", "الخالديه", KwGovernorate.All[0])
+            , new KwArea("Adailiya", "العديليه", KwGovernorate.All[0])
+            , new KwArea("Rawda", "الروضه", KwGovernorate.All[0])
+            , new KwArea("Hawalli", "حولي", KwGovernorate.All[1])
+            , new KwArea("Shaab", "الشعب", KwGovernorate.All[1])
+            , new KwArea("Salmiya", "السالميه", KwGovernorate.All[1])
+            , new KwArea("Rumaithiya", "الرميثيه", KwGovernorate.All[1])
+            , new KwArea("Mishrif", "مشرف", KwGovernorate.All[1])
+            , new KwArea("Salwa", "سلوى", KwGovernorate.All[1])
+            , new KwArea("Al Masayel", "المسايل", KwGovernorate.All[5])
+            , new KwArea("Sabah Al-Salem", "صباح السالم", KwGovernorate.All[5])
+            , new KwArea("Bayan", "بيان", KwGovernorate.All[1])
+            , new KwArea("Yarmouk", "اليرموك", KwGovernorate.All[0])
+            , new KwArea("Qortuba", "قرطبه", KwGovernorate.All[0])
+            , new KwArea("Surra", "السره", KwGovernorate.All[0])
+            , new KwArea("Jabriya", "الجابريه", KwGovernorate.All[1])
+            , new KwArea("Farwaniya", "الفروانيه", KwGovernorate.All[4])
+            , new KwArea("Rai", "الري", KwGovernorate.All[4])
+            , new KwArea("Omariya", "العمريه", KwGovernorate.All[4])
+            , new KwArea("Rabia", "الرابيه", KwGovernorate.All[4])
+            , new KwArea("Riggae", "الرقعى", KwGovernorate.All[4])
+            , new KwArea("Andalous", "الاندلس", KwGovernorate.All[4])
+            , new KwArea("Ardhiya", "العارضيه", KwGovernorate.All[4])
+            , new KwArea("Ferdous", "الفردوس", KwGovernorate.All[4])
+            , new KwArea("Jleeb Al-Shiyoukh", "جليب الشيوخ", KwGovernorate.All[4])
+            , new KwArea("Shuhadaa", "الشهداء", KwGovernorate.All[1])
+            , new KwArea("Coast Strip A", "الشريط الساحلى أ", KwGovernorate.All[1])
+            , new KwArea("Subhan", "صبحان", KwGovernorate.All[5])
+            , new KwArea("Airport", "المطار", KwGovernorate.All[4])
+            , new KwArea("Zahra", "الزهراء", KwGovernorate.All[1])
+            , new KwArea("Hitteen", "حطين", KwGovernorate.All[1])
+            , new KwArea("Sadiq", "الصديق", KwGovernorate.All[1])
+            , new KwArea("Salam", "السلام", KwGovernorate.All[1])
+            , new KwArea("Sabah Al-Nasser", "صباح الناصر", KwGovernorate.All[4])
+            , new KwArea("Eshbilya", "اشبيليه", KwGovernorate.All[4])
+            , new KwArea("Wista", "الوسطى", KwGovernorate.All[5])
+            , new KwArea("Dhajeej - South Farwaniya", "الضجيج - جنوب الفروانية", KwGovernorate.All[4])
+            , new KwArea("Rihab - South Rabia", "الرحاب - جنوب الرابية", KwGovernorate.All[4])
+            , new KwArea("Al-Adan", "العدان", KwGovernorate.All[5])
+            , new KwArea("Al-Qusour", "القصور", KwGovernorate.All[5])
+            , new KwArea("Al-Qurain", "القرين", KwGovernorate.All[5])
+            , new KwArea("Mubarak Al Kabeer", "مبارك الكبير", KwGovernorate.All[5])
+            , new KwArea("Khaitan", "خيطان", KwGovernorate.All[4])
+            , new KwArea("South Wista", "جنوب الوسطى", KwGovernorate.All[5])
+            , new KwArea("Egaila", "العقيله", KwGovernorate.All[2])
+            , new KwArea("Riqqa", "الرقه", KwGovernorate.All[2])
+            , new KwArea("Hadiya", "هديه", KwGovernorate.All[2])
+            , new KwArea("Al Messila - Coast Strip B", "المسيلة - الشريط الساحلى ب", KwGovernorate.All[5])
+            , new KwArea("Fintas", "الفنطاس", KwGovernorate.All[2])
+            , new KwArea("Mahboula", "المهبوله", KwGovernorate.All[2])
+            , new KwArea("Abu Halifa", "ابو حليفه", KwGovernorate.All[2])
+            , new KwArea("Mangaf", "المنقف", KwGovernorate.All[2])
+            , new KwArea("Sabahiya", "الصباحيه", KwGovernorate.All[2])
+            , new KwArea("Fahaheel", "الفحيحيل", KwGovernorate.All[2])
+            , new KwArea("North Shuaiba", "شمال الشعيبه", KwGovernorate.All[2])
+            , new KwArea("South Shuaiba", "جنوب الشعيبه", KwGovernorate.All[2])
+            , new KwArea("Umm Al Hayman", "ام الهيمان-علي صباح السالم", KwGovernorate.All[2])
+            , new KwArea("Wafra Residintial", "الوفرة السكنية", KwGovernorate.All[2])
+            , new KwArea("Dhaher", "الظهر", KwGovernorate.All[2])
+            , new KwArea("Al Nuwaiseeb Chalets", "شاليهات النويصيب", KwGovernorate.All[2])
+            , new KwArea("Khiran Chalets", "شاليهات الخيران", KwGovernorate.All[2])
+            , new KwArea("Mina Abdulla", "ميناء عبدالله", KwGovernorate.All[2])
+            , new KwArea("Magwa", "المقوع", KwGovernorate.All[2])
+            , new KwArea("Abu Ftaira", "ضاحية ابو فطيره", KwGovernorate.All[5])
+            , new KwArea("Wafra Farms", "مزارع الوفرة", KwGovernorate.All[2])
+            , new KwArea("South Sabahiya", "جنوب الصباحيه", KwGovernorate.All[2])
+            , new KwArea("Jaber Al-Ali", "جابر العلى", KwGovernorate.All[2])
+            , new KwArea("Coast Strip C", "الشريط الساحلى ج", KwGovernorate.All[2])
+            , new KwArea("Az Zour Chalets", "شاليهات الزور", KwGovernorate.All[2])
+            , new KwArea("Al Julayah Chalets", "شاليهات الجليعة", KwGovernorate.All[2])
+            , new KwArea("Bneider Chalets", "شاليهات بنيدر", KwGovernorate.All[2])
+            , new KwArea("Doha Chalets", "شاليهات الدوحه", KwGovernorate.All[0])
+            , new KwArea("Al Dubaiyah Chalets", "شاليهات الضباعية", KwGovernorate.All[2])
+            , new KwArea("Mina Abdulla Chalets", "شاليهات ميناء عبد الله", KwGovernorate.All[2])
+            , new KwArea("Al Ahmadi", "مدينة الاحمدي", KwGovernorate.All[2])
+            , new KwArea("Doha Residential", "الدوحه السكنية", KwGovernorate.All[0])
+            , new KwArea("Sulaibikhat", "الصليبيخات", KwGovernorate.All[0])
+            , new KwArea("Jahra", "الجهراء", KwGovernorate.All[3])
+            , new KwArea("Qasr", "القصر", KwGovernorate.All[3])
+            , new KwArea("Naeem", "النعيم", KwGovernorate.All[3])
+            , new KwArea("Sikrab", "السكراب", KwGovernorate.All[3])
+            , new KwArea("Sulaibiya Res.", "الصليبية السكنية", KwGovernorate.All[3])
+            , new KwArea("Sulaibiya Industrial - 1", "الصليبيه الصناعيه 1", KwGovernorate.All[3])
+            , new KwArea("Amghara", "امغره", KwGovernorate.All[3])
+            , new KwArea("Maqbara", "مقبره", KwGovernorate.All[3])
+            , new KwArea("Taima", "تيماء", KwGovernorate.All[3])
+            , new KwArea("Waha", "الواحه", KwGovernorate.All[3])
+            , new KwArea("Al Behayith", "البحيث", KwGovernorate.All[3])
+            , new KwArea("Sulaibiya Industrial - 2", "الصليبيه الصناعيه 2", KwGovernorate.All[3])
+            , new KwArea("Sulaibiya Agricultural", "الصليبية الزراعية", KwGovernorate.All[3])
+            , new KwArea("Sulaibiya Agricultural", "الصليبية الزراعيه", KwGovernorate.All[3])
+            , new KwArea("Mina Doha", "ميناء الدوحه", KwGovernorate.All[0])
+            , new KwArea("Oyoun", "العيون", KwGovernorate.All[3])
+            , new KwArea("Jahra Camps", "معسكرات الجهراء", KwGovernorate.All[3])
+            , new KwArea("Nasseem", "النسيم", KwGovernorate.All[3])
+            , new KwArea("Fnaitees", "الفنيطيس", KwGovernorate.All[5])
+            , new KwArea("Jahra Industrial", "الجهراء الصناعيه", KwGovernorate.All[3])
+            , new KwArea("West Jahra", "غرب الجهراء", KwGovernorate.All[3])
+            , new KwArea("West Taima", "شرق تيماء", KwGovernorate.All[3])
+            , new KwArea("Nahda - South Sulibikhat", "النهضة - شرق الصليبخات", KwGovernorate.All[3])
+            , new KwArea("Mubarak Al-Abdullah Al-Jaber", "ضاحية مبارك العبدالله الجابر", KwGovernorate.All[1])
+            , new KwArea("Saad Al Abdullaha", "سعد العبد الله", KwGovernorate.All[3])
+            , new KwArea("Abdullah Al Mubarak - West Jle", "عبدالله المبارك- غرب جليب الشيوخ", KwGovernorate.All[4])
+            , new KwArea("Fahad Al Ahmad", "فهد الاحمد", KwGovernorate.All[2])
+            , new KwArea("Qairawan -South Doha", "القيروان - جنوب الدوحه", KwGovernorate.All[3])
+            , new KwArea("Jaber Al Ahmad Area", "مدينة جابر الأحمد", KwGovernorate.All[0])
+            , new KwArea("Naayem Industrial", "النعايم الصناعية", KwGovernorate.All[3])
+            , new KwArea("Rural Areas - Al-Jahra", "مناطق نائية - الجهراء", KwGovernorate.All[3])
+            , new KwArea("Suhayed Al Awazim - Airport", "صهيد العوازم - المطار", KwGovernorate.All[4])
+            , new KwArea("Rajm Khashman - Muslan", "رجم خشمان و مصلان", KwGovernorate.All[2])
+            , new KwArea("Shadadiya", "الشدادية", KwGovernorate.All[4])
+            , new KwArea("Failaka Island", "جزيرة فيلكا", KwGovernorate.All[0])
+            , new KwArea("Miskan Island", "جزيرة مسكان", KwGovernorate.All[0])
+            , new KwArea("Ar Ruhayya - Um Tawaynij", "الرحية وأم توينج", KwGovernorate.All[3])
+            , new KwArea("Dulay Az Zunif", "ضليع الزنيف", KwGovernorate.All[2])
+            , new KwArea("Awha Island", "جزيرة عوهة", KwGovernorate.All[0])
+            , new KwArea("Kabd - Shiqq - Dabah", "كبد والشق و الضبعة", KwGovernorate.All[3])
+            , new KwArea("Burqan", "برقان", KwGovernorate.All[2])
+            , new KwArea("Um Qudeer", "أم قدير", KwGovernorate.All[2])
+            , new KwArea("Qulmat Shayea - Al Manaqeesh", "قلمة شايع والمناقيش", KwGovernorate.All[3])
+            , new KwArea("Umm an Namil Island", "جزيرة ام النمل", KwGovernorate.All[0])
+            , new KwArea("Abu Khurjeen - Al Subayhiyah", "ابو خرجين و الصبيحية", KwGovernorate.All[2])
+            , new KwArea("Al Salmy", "السالمي", KwGovernorate.All[3])
+            , new KwArea("Kubbar Island", "جزيرة كبر", KwGovernorate.All[0])
+            , new KwArea("Al Shejaya - Al Dubdiba - Al M", "الشقايا - الدبدبة - المتياهه", KwGovernorate.All[3])
+            , new KwArea("Qaruh Island", "جزيرة قارووه", KwGovernorate.All[0])
+            , new KwArea("Al Abaireq - Al Anaem - Al Lai", "الابيرق والنعايم واللياح", KwGovernorate.All[3])
+            , new KwArea("Al Nuwaiseeb", "النويصيب", KwGovernorate.All[2])
+            , new KwArea("Umm Al Maradim Island", "جزيرة ام المرادم", KwGovernorate.All[0])
+            , new KwArea("Al Metlaa - Jal Al Atraf", "المطلاع وجال الاطراف", KwGovernorate.All[3])
+            , new KwArea("Qaradan - Al Hafirah - Al Faww", "قرادان والحفيرة و الفوار", KwGovernorate.All[2])
+            , new KwArea("Rawdatien", "الروضتين", KwGovernorate.All[3])
+            , new KwArea("Jal Az Zour", "جال الزور", KwGovernorate.All[3])
+            , new KwArea("Um Hegoul", "أم حجول", KwGovernorate.All[2])
+            , new KwArea("As Subiya", "الصبية", KwGovernorate.All[3])
+            , new KwArea("Sabriyah - Arfijiyah", "الصابرية , العرفجية", KwGovernorate.All[3])
+            , new KwArea("Um Al Ayesh - Rawdat Khriem", "أم العيش وروضة خريم", KwGovernorate.All[3])
+            , new KwArea("As Syer - Um Al Medfaa", "الصير وام المدفاع", KwGovernorate.All[3])
+            , new KwArea("Al Retqah - Al Heraigah", "الرتقة والحريجة", KwGovernorate.All[3])
+            , new KwArea("Abdily - Sekherbriyat", "العبدلي و صخيبريات", KwGovernorate.All[3])
+            , new KwArea("Abdily", "العبدلي", KwGovernorate.All[3])
+            , new KwArea("Bubiyan Island", "جزيرة بوبيان", KwGovernorate.All[3])
+            , new KwArea("Warbah Island", "جزيرة وربة", KwGovernorate.All[3])
+            , new KwArea("Az Zour - Sulah", "الزور وصولة", KwGovernorate.All[2])
+            , new KwArea("Kazmah", "كاظمة", KwGovernorate.All[3])
+            , new KwArea("Ardiya Small Industrial", "العارضية الحرفية", KwGovernorate.All[4])
+            , new KwArea("Ardiya Storage Zone", "العارضية مخازن", KwGovernorate.All[4])
+            , new KwArea("Ardiya Gov. Uses", "العارضية استعمالات حكومية", KwGovernorate.All[4])
+            , new KwArea("Sabah Al Salem University Area", "مدينة صباح السالم الجامعية", KwGovernorate.All[4])
+            , new KwArea("West AbuFatera Small Indust", "غرب ابو فطيرة الحرفية", KwGovernorate.All[5])
+            , new KwArea("Sabah Al Ahmad Marine Area - L", "مدينة صباح الأحمد البحرية - لؤلؤة الخيران ساب", KwGovernorate.All[2])
+            , new KwArea("Exhibits - South Khitan", "منطقة المعارض جنوب خيطان", KwGovernorate.All[4])
+            , new KwArea("Khiran Residential", "الخيران السكنية", KwGovernorate.All[2])
+            , new KwArea("Aeraifjan", "عريفجان", KwGovernorate.All[2])
+            , new KwArea("Al Mubarakiya (Block 15) Bayan", "المباركية (قطعة 15 ) بيان", KwGovernorate.All[1])
+            , new KwArea("South ElJelleb - Ash Shadadiay", "غرب الجليب - الشدادية", KwGovernorate.All[4])
+            , new KwArea("Sabah Al Ahmad Residential", "صباح الأحمد السكنية", KwGovernorate.All[2])
+            , new KwArea("South West Sulibikhat", "شمال غرب الصليبخات", KwGovernorate.All[0])
+            , new KwArea("Abu Fatera - Coast Strip B", "ضاحية أبو فطيرة - الشريط الساحلي ب", KwGovernorate.All[5])
+            , new KwArea("Fnaitees - Coast Strip B", "الفنيطيس - الشريط الساحلى ب", KwGovernorate.All[5])
+            , new KwArea("South Amgara", "جنوب أمغرة", KwGovernorate.All[3])
+            , new KwArea("Kabd", "كبد", KwGovernorate.All[3])
+            , new KwArea("Free Zone - Phaze 2", "المنطقة الحرة - مرحلة 2", KwGovernorate.All[0])
+        });
+    }
+}

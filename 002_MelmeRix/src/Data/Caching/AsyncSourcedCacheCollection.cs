@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MelmeRix.Collections;
+using MelmeRix.Validation;
+
+namespace MelmeRix.Data.Caching {
+    public class AsyncSourcedCacheCollection<TKey, TItem> : ICacheCollection<TKey, TItem> where TItem : class {
+        #region Fields
+        private readonly Func<TKey, CancellationToken, Task<TItem>> _Source;
+        private readonly ConcurrentDictionary<TKey, Task<TItem>> _Cache;
+        private readonly ThreadAwareObservableCollection<TItem> _All;
+        #endregion
+
+        #region Constructors
+        public AsyncSourcedCacheCollection(Func<TKey, CancellationToken, Task<TItem>> source) {
+            source.VerifyNotNull(nameof(source));
+
+            _Source = source;
+
+            _Cache = new ConcurrentDictionary<TKey, Task<TItem>>();
+            _All = new ThreadAwareObservableCollection<TItem>();
+        }
+
+        public AsyncSourcedCacheCollection(Func<TKey, CancellationToken, Task<TItem>> source, IEnumerable<TItem> initialItems, Func<TItem, TKey> keyExtractor) {
+            source.VerifyNotNull(nameof(source));
+
+            _Source = source;
+
+            if(initialItems != null) {
+                keyExtractor.VerifyNotNull(nameof(keyExtractor));
+
+                var theItems = initialItems.Select(
+                    x => new {
+                        Key = keyExtractor(x),
+                        Item = x
+                    }).ToArray();
+
+                _Cache = new ConcurrentDictionary<TKey, Task<TItem>>(theItems.Select(x => new KeyValuePair<TKey, Task<TItem>>(x.Key, Task.FromResult(x.Item))));
+                _All = new ThreadAwareObservableCollection<TItem>(theItems.Select(x => x.Item));
+            } else {
+                _Cache = new ConcurrentDictionary<TKey, Task<TItem>>();
+                _All = new ThreadAwareObservableCollection<TItem>();
+            }
+        }
+        #endregion
+
+        public IObservableCollection<TItem> All => _All.DefaultReadOnlyInstance;
+
+        public Task<TItem> Get(TKey key, CancellationToken cancellationToken = default(CancellationToken)) {
+            return _Cache.GetOrAdd(key, k => _Source(k, cancellationToken));
+        }
+
+        public bool Invalidate(TKey key) {
+            Task<TItem> item;
+
+            return _Cache.TryRemove(key, out item);
+        }
+
+        public void Reset() {
+            _Cache.Clear();
+            _All.Clear();
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using MelmeRix.Collections;
+using MelmeRix.Validation;
+
+namespace MelmeRix.Data.Caching {
+    public class BulkLoadableAsyncSourcedCacheCollection<TKey, TItem> : IBulkLoadableCacheCollection<TKey, TItem> where TItem : class {
+        #region Fields
+        private readonly Func<CancellationToken, Task<IEnumerable<KeyValuePair<TKey, TItem>>>> _BulkSource;
+        private readonly Func<TKey, CancellationToken, Task<TItem>> _SingleSource;
+        private readonly ConcurrentDictionary<TKey, Task<TItem>> _Cache;
+        private readonly ThreadAwareObservableCollection<TItem> _All;
+        private bool _IsBulkLoaded;
+        #endregion
+
+        #region Constructors
+        public BulkLoadableAsyncSourcedCacheCollection(Func<CancellationToken, Task<IEnumerable<KeyValuePair<TKey, TItem>>>> bulkSource, Func<TKey, CancellationToken, Task<TItem>> singleSource) {
+            bulkSource.VerifyNotNull(nameof(bulkSource));
+            singleSource.VerifyNotNull(nameof(singleSource));
+
+            _BulkSource = bulkSource;
+            _SingleSource = singleSource;
+
+            _Cache = new ConcurrentDictionary<TKey,Task<TItem>>();
+            _All = new ThreadAwareObservableCollection<TItem>();
+        }
+        #endregion
+
+        public IObservableCollection<TItem> All => _All.DefaultReadOnlyInstance;
+
+        public async Task Require(CancellationToken cancellationToken = default(CancellationToken)) {
+            if(_IsBulkLoaded) {
+                return;
+            }
+
+            cancellationToken.ThrowIfCancellationRequested();
+
+            var items = await _BulkSource(cancellationToken);
+
+            using(_All.DeferNotifications()) {
+                _All.Clear();
+
+                foreach(var x in items) {
+                    _Cache[x.Key] = Task.FromResult(x.Value);
+                    _All.Add(x.Value);
+                }
+            }
+
+            _IsBulkLoaded = true;
+        }
+
+        public Task<TItem> Get(TKey key, CancellationToken cancellationToken = default(CancellationToken)) {
+            return _Cache.GetOrAdd(key, k => _SingleSource(k, cancellationToken));
+        }
+
+        public bool Invalidate(TKey key) {
+            Task<TItem> item;
+
+            return _Cache.TryRemove(key, out item);
+        }
+
+        public void Reset() {
+            _Cache.Clear();
+            _All.Clear();
+            _IsBulkLoaded = false;
+        }
+    }
+}

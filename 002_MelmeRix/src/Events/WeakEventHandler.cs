@@ -1,0 +1,395 @@
+using System;
+using System.Reflection;
+using MelmeRix.Validation;
+
+namespace MelmeRix.Events
+{
+	/// <summary>
+	/// A wrapper class for an event handler to ensure that it is subscribed to a weak instance event.
+	/// </summary>
+	public class WeakEventHandler : IWeakEventHandler, IEquatable<WeakEventHandler>
+	{
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="handler">The strong event handler to convert to a weak event handler.</param>
+		public WeakEventHandler(EventHandler handler)
+		{
+			ArgumentValidation.VerifyNotNull(handler, nameof(handler));
+			_Target = new WeakReference(handler.Target);
+			_Method = handler.Method;
+		}
+
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="handler">The strong event handler to convert to a weak event handler.</param>
+		/// <param name="unregisterAction">The action to remove the subscription</param>
+		public WeakEventHandler(EventHandler handler, Action<WeakEventHandler> unregisterAction)
+		{
+			ArgumentValidation.VerifyNotNull(handler, nameof(handler));
+			_Target = new WeakReference(handler.Target);
+			_Method = handler.Method;
+			_ClosedUnregisterAction = unregisterAction;
+		}
+
+		private void ReceiveEvent(object sender, EventArgs args)
+		{
+			object target = _Target.Target;
+			if (target != null)
+			{
+				_Method.Invoke(target, new[] { sender, args });
+			}
+			else
+			{
+				_ClosedUnregisterAction?.Invoke(this);
+			}
+		}
+
+		/// <summary>
+		/// Converts to a normal event handler.
+		/// </summary>
+		/// <param name="me">The identity itself.</param>
+		/// <returns>The event handler necessary for the event "+=" syntax.</returns>
+		public static implicit operator EventHandler(WeakEventHandler me)
+		{
+			return me.ReceiveEvent;
+		}
+
+		/// <summary>
+		/// Converts from a normal event handler.
+		/// </summary>
+		/// <param name="handler">The normal event handler.</param>
+		public static explicit operator WeakEventHandler(EventHandler handler)
+		{
+			return new WeakEventHandler(handler);
+		}
+
+		#region IEquatable Members
+
+		/// <summary>
+		/// Tests whether this weak event handler represents the same method target pair as the other one.
+		/// </summary>
+		/// <param name="other">The weak event handler to test for equality.</param>
+		public bool Equals(WeakEventHandler other)
+		{
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, other))
+			{
+				return true;
+			}
+
+			return Equals(_Target, other._Target) && Equals(_Method, other._Method);
+		}
+		#endregion
+
+		#region Object Overrides
+		/// <inheritdoc/>
+		public override bool Equals(object obj)
+		{
+			if (ReferenceEquals(obj, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, obj))
+			{
+				return true;
+			}
+			var events = obj as WeakEventHandler;
+			return events != null && Equals(events);
+		}
+
+		/// <inheritdoc/>
+		public override int GetHashCode()
+		{
+			unchecked
+			{
+				return ((_Target != null ? _Target.GetHashCode() : 0) * 397) ^ (_Method != null ? _Method.GetHashCode() : 0);
+			}
+		}
+
+		/// <inheritdoc/>
+		public static bool operator ==(WeakEventHandler left, WeakEventHandler right)
+		{
+			return Equals(left, right);
+		}
+
+		/// <inheritdoc/>
+		public static bool operator !=(WeakEventHandler left, WeakEventHandler right)
+		{
+			return !Equals(left, right);
+		}
+		#endregion
+
+		#region Implementation
+		private readonly WeakReference _Target;
+		private readonly MethodInfo _Method;
+		private readonly Action<WeakEventHandler> _ClosedUnregisterAction;
+		#endregion
+	}
+
+	/// <summary>
+	/// A wrapper class for an event handler to ensure that it is subscribed to a weak instance event.
+	/// </summary>
+	/// <typeparam name="TArgs">The desired event arguments.</typeparam>
+	public class WeakEventHandler<TArgs> : IWeakEventHandler<TArgs>, IEquatable<WeakEventHandler<TArgs>>
+	{
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="handler">The strong event handler to convert to a weak event handler.</param>
+		public WeakEventHandler(EventHandler<TArgs> handler)
+		{
+			ArgumentValidation.VerifyNotNull(handler, nameof(handler));
+			_Target = new WeakReference(handler.Target);
+			_Method = handler.Method;
+		}
+
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="handler">The strong event handler to convert to a weak event handler.</param>
+		/// <param name="unregisterAction">The action to remove the subscription</param>
+		public WeakEventHandler(EventHandler<TArgs> handler, Action<WeakEventHandler<TArgs>> unregisterAction)
+		{
+			ArgumentValidation.VerifyNotNull(handler, nameof(handler));
+			_Target = new WeakReference(handler.Target);
+			_Method = handler.Method;
+			_ClosedUnregisterAction = unregisterAction;
+		}
+
+		/// <summary>
+		/// Receives the event and forwards it to the actual handler if it has not been garbage collected.
+		/// </summary>
+		/// <param name="sender">The sender.</param>
+		/// <param name="args">The arguments.</param>
+		private void ReceiveEvent(object sender, TArgs args)
+		{
+			object target = _Target.Target;
+			if (target != null)
+			{
+				_Method.Invoke(target, new object[] { sender, args });
+			}
+			else
+			{
+				_ClosedUnregisterAction?.Invoke(this);
+			}
+		}
+
+		/// <summary>
+		/// Converts to a normal event handler.
+		/// </summary>
+		/// <param name="me">The identity itself.</param>
+		/// <returns>The event handler necessary for the event "+=" syntax.</returns>
+		public static implicit operator EventHandler<TArgs>(WeakEventHandler<TArgs> me)
+		{
+			return me.ReceiveEvent;
+		}
+
+		/// <summary>
+		/// Converts from a normal event handler.
+		/// </summary>
+		/// <param name="handler">The normal event handler.</param>
+		public static explicit operator WeakEventHandler<TArgs>(EventHandler<TArgs> handler)
+		{
+			return new WeakEventHandler<TArgs>(handler);
+		}
+
+		#region IEquatable Members
+
+		/// <summary>
+		/// Tests whether this weak event handler represents the same method target pair as the other one.
+		/// </summary>
+		/// <param name="other">The weak event handler to test for equality.</param>
+		public bool Equals(WeakEventHandler<TArgs> other)
+		{
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, other))
+			{
+				return true;
+			}
+
+			return Equals(_Target, other._Target) && Equals(_Method, other._Method);
+		}
+		#endregion
+
+		#region Object Overrides
+		/// <inheritdoc/>
+		public override bool Equals(object obj)
+		{
+			if (ReferenceEquals(obj, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, obj))
+			{
+				return true;
+			}
+			var events = obj as WeakEventHandler<TArgs>;
+			return events != null && Equals(events);
+		}
+
+		/// <inheritdoc/>
+		public override int GetHashCode()
+		{
+			unchecked
+			{
+				return ((_Target != null ? _Target.GetHashCode() : 0) * 397) ^ (_Method != null ? _Method.GetHashCode() : 0);
+			}
+		}
+
+		/// <inheritdoc/>
+		public static bool operator ==(WeakEventHandler<TArgs> left, WeakEventHandler<TArgs> right)
+		{
+			return Equals(left, right);
+		}
+
+		/// <inheritdoc/>
+		public static bool operator !=(WeakEventHandler<TArgs> left, WeakEventHandler<TArgs> right)
+		{
+			return !Equals(left, right);
+		}
+		#endregion
+
+		#region Implementation
+		private readonly WeakReference _Target;
+		private readonly MethodInfo _Method;
+		private readonly Action<WeakEventHandler<TArgs>> _ClosedUnregisterAction;
+		#endregion
+	}
+
+	/// <summary>
+	/// A wrapper class for an event handler to ensure that it is subscribed to a weak instance event.
+	/// </summary>
+	/// <typeparam name="TInstance">The type of the event sender.</typeparam>
+	/// <typeparam name="TArgs">The type of the event arguments.</typeparam>
+	public class WeakEventHandler<TInstance, TArgs> : IWeakEventHandler<TArgs>, IEquatable<WeakEventHandler<TInstance, TArgs>>
+		where TInstance : class
+	{
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="instance">The target of the delegated event.</param>
+		/// <param name="handlerAction">The delegated event.</param>
+		public WeakEventHandler(TInstance instance, Action<TInstance, object, TArgs> handlerAction)
+		{
+			ArgumentValidation.VerifyNotNull(instance, nameof(instance));
+			ArgumentValidation.VerifyNotNull(handlerAction, nameof(handlerAction));
+			_Instance = new WeakReference<TInstance>(instance);
+			_HandlerAction = handlerAction;
+		}
+
+		/// <summary>
+		/// Creates a new instance of a weak event handler.
+		/// </summary>
+		/// <param name="instance">The target of the delegated event.</param>
+		/// <param name="handlerAction">The delegated event.</param>
+		/// <param name="unregisterAction">The action to remove the subscription</param>
+		public WeakEventHandler(TInstance instance, Action<TInstance, object, TArgs> handlerAction, Action<WeakEventHandler<TInstance, TArgs>> unregisterAction)
+		{
+			ArgumentValidation.VerifyNotNull(instance, nameof(instance));
+			ArgumentValidation.VerifyNotNull(handlerAction, nameof(handlerAction));
+			_Instance = new WeakReference<TInstance>(instance);
+			_HandlerAction = handlerAction;
+			_ClosedUnregisterAction = unregisterAction;
+		}
+
+		/// <summary>
+		/// Receives the events and delegates it to the target if it has not been garbage collected.
+		/// </summary>
+		/// <param name="sender">The event sender.</param>
+		/// <param name="args">The event arguments.</param>
+		private void ReceiveEvent(object sender, TArgs args)
+		{
+			if (_Instance.TryGetTarget(out var target))
+			{
+				_HandlerAction(target, sender, args);
+			}
+			else
+			{
+				_ClosedUnregisterAction?.Invoke(this);
+			}
+		}
+
+		/// <summary>
+		/// Converts the weak event handler to a normal event handler.
+		/// </summary>
+		/// <param name="me">The weak event handler.</param>
+		/// <returns>The equivalent normal event handler.</returns>
+		public static implicit operator EventHandler<TArgs>(WeakEventHandler<TInstance, TArgs> me)
+		{
+			return me.ReceiveEvent;
+		}
+
+		#region IEquatable Members
+
+		/// <summary>
+		/// Tests whether this weak event handler represents the same method target pair as the other one.
+		/// </summary>
+		/// <param name="other">The weak event handler to test for equality.</param>
+		public bool Equals(WeakEventHandler<TInstance, TArgs> other)
+		{
+			if (ReferenceEquals(other, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, other))
+			{
+				return true;
+			}
+
+			return Equals(_Instance, other._Instance) && Equals(_HandlerAction, other._HandlerAction);
+		}
+		#endregion
+
+		#region Object Overrides
+		/// <inheritdoc/>
+		public override bool Equals(object obj)
+		{
+			if (ReferenceEquals(obj, null))
+			{
+				return false;
+			}
+			if (ReferenceEquals(this, obj))
+			{
+				return true;
+			}
+			var events = obj as WeakEventHandler<TInstance, TArgs>;
+			return events != null && Equals(events);
+		}
+
+		/// <inheritdoc/>
+		public override int GetHashCode()
+		{
+			unchecked
+			{
+				return ((_Instance != null ? _Instance.GetHashCode() : 0) * 397) ^ (_HandlerAction != null ? _HandlerAction.GetHashCode() : 0);
+			}
+		}
+
+		/// <inheritdoc/>
+		public static bool operator ==(WeakEventHandler<TInstance, TArgs> left, WeakEventHandler<TInstance, TArgs> right)
+		{
+			return Equals(left, right);
+		}
+
+		/// <inheritdoc/>
+		public static bool operator !=(WeakEventHandler<TInstance, TArgs> left, WeakEventHandler<TInstance, TArgs> right)
+		{
+			return !Equals(left, right);
+		}
+		#endregion
+
+		#region Implementation
+		private readonly WeakReference<TInstance> _Instance;
+		private readonly Action<TInstance, object, TArgs> _HandlerAction;
+		private readonly Action<WeakEventHandler<TInstance, TArgs>> _ClosedUnregisterAction;
+		#endregion
+	}
+}

@@ -1,0 +1,71 @@
+namespace MelmeRix.Linq
+{
+    using System.Collections.Generic;
+
+    public static class Iterate
+    {
+        #region Through
+
+        public static IEnumerable<int> Through(int start, int end, int step = 1,
+                                      bool isStartInclusive = true, bool isEndInclusive = false)
+        {
+            var imaginaryStart = isStartInclusive ? start : start + step;
+            var upperBound = isEndInclusive ? end : end - step;
+
+            for (var i = imaginaryStart; i <= upperBound; i += step)
+            {
+                yield return i;
+            }
+        }
+
+        public static IEnumerable<long> Through(long start, long end, long step = 1L,
+                                       bool isStartInclusive = true, bool isEndInclusive = false)
+        {
+            var imaginaryStart = isStartInclusive ? start : start + step;
+            var upperBound = isEndInclusive ? end : end - step;
+
+            for (var i = imaginaryStart; i <= upperBound; i += step)
+            {
+                yield return i;
+            }
+        }
+
+        public static IEnumerable<decimal> Through(decimal start, decimal end, decimal step = 1,
+                                          bool isStartInclusive = true, bool isEndInclusive = false)
+        {
+            var imaginaryStart = isStartInclusive ? start : start + step;
+            var upperBound = isEndInclusive ? end : end - step;
+
+            for (var i = imaginaryStart; i <= upperBound; i += step)
+            {
+                yield return i;
+            }
+        }
+
+        public static IEnumerable<double> Through(double start, double end, double step = 1,
+                                         bool isStartInclusive = true, bool isEndInclusive = false)
+        {
+            var imaginaryStart = isStartInclusive ? start : start + step;
+            var upperBound = isEndInclusive ? end : end - step;
+
+            for (var i = imaginaryStart; i <= upperBound; i += step)
+            {
+                yield return i;
+            }
+        }
+
+        public static IEnumerable<float> Through(float start, float end, float step = 1,
+                                        bool isStartInclusive = true, bool isEndInclusive = false)
+        {
+            var imaginaryStart = isStartInclusive ? start : start + step;
+            var upperBound = isEndInclusive ? end : end - step;
+
+            for (var i = imaginaryStart; i <= upperBound; i += step)
+            {
+                yield return i;
+            }
+        }
+
+        #endregion Through
+    }
+}

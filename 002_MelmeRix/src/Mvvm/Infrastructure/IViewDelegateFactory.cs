@@ -1,0 +1,10 @@
+/*
+ * Builds an IViewDelegate around a given view object.
+ */
+namespace MelmeRix.Mvvm.Infrastructure
+{
+    public interface IViewDelegateFactory
+    {
+        IViewDelegate Create(object view);
+    }
+}
