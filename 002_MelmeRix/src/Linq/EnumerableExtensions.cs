@@ -4,6 +4,8 @@ namespace MelmeRix.Linq
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
     using JetBrains.Annotations;
     using MelmeRix.Validation;
 
@@ -37,6 +39,25 @@ namespace MelmeRix.Linq
             {
                 action(item, index);
                 ++index;
+            }
+        }
+
+        [ContractAnnotation("source:null => halt; action:null => halt")]
+        public static async Task ApplySequentialAsync<T>([NotNull, InstantHandle]
+                                                         this IEnumerable<T> source,
+                                                         [NotNull] Func<T, Task> action,
+                                                         CancellationToken cancellationToken,
+                                                         IProgress<int> progress)
+        {
+            ArgumentValidation.VerifyNotNull(source, nameof(source));
+            ArgumentValidation.VerifyNotNull(action, nameof(action));
+
+            var count = 0;
+            foreach (var item in source)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                await action(item);
+                progress?.Report(++count);
             }
         }
 

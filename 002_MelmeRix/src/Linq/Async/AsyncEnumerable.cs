@@ -34,8 +34,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<T> Aggregate<T>(this IAsyncEnumerable<T> source, Func<T, T, T> aggregator, CancellationToken cancellationToken = default(CancellationToken), IProgress<T> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(aggregator, nameof(aggregator));
+      source.VerifyNotNull(nameof(source));
+      aggregator.VerifyNotNull(nameof(aggregator));
 
       // The using block disposes the enumerator on every exit path: an empty source, an exception
       // from the aggregator or from MoveNext, or a normal finish.
@@ -64,8 +64,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<T> Aggregate<T>(this IAsyncEnumerable<T> source, Func<T, T, Task<T>> aggregator, CancellationToken cancellationToken = default(CancellationToken), IProgress<T> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(aggregator, nameof(aggregator));
+      source.VerifyNotNull(nameof(source));
+      aggregator.VerifyNotNull(nameof(aggregator));
 
       using (var enu = source.GetEnumerator())
       {
@@ -90,8 +90,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<TAccumulate> Aggregate<TSource, TAccumulate>(this IAsyncEnumerable<TSource> source, TAccumulate seed, Func<TAccumulate, TSource, TAccumulate> aggregator, CancellationToken cancellationToken = default(CancellationToken), IProgress<TAccumulate> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(aggregator, nameof(aggregator));
+      source.VerifyNotNull(nameof(source));
+      aggregator.VerifyNotNull(nameof(aggregator));
 
       using (var enu = source.GetEnumerator())
       {
@@ -112,8 +112,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<TAccumulate> Aggregate<TSource, TAccumulate>(this IAsyncEnumerable<TSource> source, TAccumulate seed, Func<TAccumulate, TSource, Task<TAccumulate>> aggregator, CancellationToken cancellationToken = default(CancellationToken), IProgress<TAccumulate> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(aggregator, nameof(aggregator));
+      source.VerifyNotNull(nameof(source));
+      aggregator.VerifyNotNull(nameof(aggregator));
 
       using (var enu = source.GetEnumerator())
       {
@@ -138,7 +138,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int> Sum(this IAsyncEnumerable<int> source, CancellationToken cancellationToken = default(CancellationToken), IProgress<int> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -166,7 +166,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int> Sum(this IAsyncEnumerable<int?> source, int defaultValue = 0, CancellationToken cancellationToken = default(CancellationToken), IProgress<int> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -190,7 +190,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long> Sum(this IAsyncEnumerable<long> source, CancellationToken cancellationToken = default(CancellationToken), IProgress<long> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -214,7 +214,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long> Sum(this IAsyncEnumerable<long?> source, long defaultValue = 0, CancellationToken cancellationToken = default(CancellationToken), IProgress<long> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -239,7 +239,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Sum(this IAsyncEnumerable<float> source, CancellationToken cancellationToken = default(CancellationToken), IProgress<float> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -263,7 +263,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Sum(this IAsyncEnumerable<float?> source, float defaultValue = 0.0F, CancellationToken cancellationToken = default(CancellationToken), IProgress<float> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -286,7 +286,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Sum(this IAsyncEnumerable<double> source, CancellationToken cancellationToken = default(CancellationToken), IProgress<double> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -309,7 +309,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Sum(this IAsyncEnumerable<double?> source, double defaultValue = 0.0, CancellationToken cancellationToken = default(CancellationToken), IProgress<double> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -333,7 +333,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Sum(this IAsyncEnumerable<decimal> source, CancellationToken cancellationToken = default(CancellationToken), IProgress<decimal> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -356,7 +356,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Sum(this IAsyncEnumerable<decimal?> source, decimal defaultValue = 0m, CancellationToken cancellationToken = default(CancellationToken), IProgress<decimal> progress = null)
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -384,7 +384,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int> Min(this IAsyncEnumerable<int> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -412,7 +412,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int?> Min(this IAsyncEnumerable<int?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -437,7 +437,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long> Min(this IAsyncEnumerable<long> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -462,7 +462,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long?> Min(this IAsyncEnumerable<long?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -489,7 +489,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Min(this IAsyncEnumerable<float> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -515,7 +515,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float?> Min(this IAsyncEnumerable<float?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -540,7 +540,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Min(this IAsyncEnumerable<double> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -565,7 +565,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double?> Min(this IAsyncEnumerable<double?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -590,7 +590,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Min(this IAsyncEnumerable<decimal> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -616,7 +616,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal?> Min(this IAsyncEnumerable<decimal?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -646,7 +646,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int> Max(this IAsyncEnumerable<int> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -672,7 +672,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<int?> Max(this IAsyncEnumerable<int?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -697,7 +697,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long> Max(this IAsyncEnumerable<long> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -722,7 +722,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<long?> Max(this IAsyncEnumerable<long?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -749,7 +749,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Max(this IAsyncEnumerable<float> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -775,7 +775,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float?> Max(this IAsyncEnumerable<float?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -800,7 +800,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Max(this IAsyncEnumerable<double> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -826,7 +826,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double?> Max(this IAsyncEnumerable<double?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -851,7 +851,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Max(this IAsyncEnumerable<decimal> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -876,7 +876,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal?> Max(this IAsyncEnumerable<decimal?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -907,7 +907,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<int> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -934,7 +934,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<int?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -965,7 +965,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<long> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -991,7 +991,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<long?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1023,7 +1023,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Average(this IAsyncEnumerable<float> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1050,7 +1050,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<float> Average(this IAsyncEnumerable<float?> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1080,7 +1080,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<double> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1107,7 +1107,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<double> Average(this IAsyncEnumerable<double?> source, double defaultValue = 0.0, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1137,7 +1137,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Average(this IAsyncEnumerable<decimal> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1163,7 +1163,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<decimal> Average(this IAsyncEnumerable<decimal?> source, decimal defaultValue = 0m, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       using (var enu = source.GetEnumerator())
       {
@@ -1195,7 +1195,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static Task<bool> MoveNext<T>(this IAsyncEnumerator<T> enumerator)
     {
-      VerifyNotNull(enumerator, nameof(enumerator));
+      enumerator.VerifyNotNull(nameof(enumerator));
       return enumerator.MoveNext(CancellationToken.None);
     }
 
@@ -1205,16 +1205,16 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static Task ForEach<T>(this IAsyncEnumerable<T> enumerable, Action<T> action)
     {
-      VerifyNotNull(enumerable, nameof(enumerable));
-      VerifyNotNull(action, nameof(action));
+      enumerable.VerifyNotNull(nameof(enumerable));
+      action.VerifyNotNull(nameof(action));
 
       return ForEachActual(enumerable, action, CancellationToken.None);
     }
 
     public static Task ForEach<T>(this IAsyncEnumerable<T> enumerable, Action<T> action, CancellationToken cancellationToken)
     {
-      VerifyNotNull(enumerable, nameof(enumerable));
-      VerifyNotNull(action, nameof(action));
+      enumerable.VerifyNotNull(nameof(enumerable));
+      action.VerifyNotNull(nameof(action));
 
       return ForEachActual(enumerable, action, cancellationToken);
     }
@@ -1249,7 +1249,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<IEnumerable<T>> ToEnumerable<T>(this IAsyncEnumerable<T> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       var list = new LinkedList<T>();
 
@@ -1267,7 +1267,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static async Task<List<T>> ToList<T>(this IAsyncEnumerable<T> source, CancellationToken cancellationToken = default(CancellationToken))
     {
-      VerifyNotNull(source, nameof(source));
+      source.VerifyNotNull(nameof(source));
 
       var list = new List<T>();
 
@@ -1287,8 +1287,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     private static IAsyncEnumerator<T> Create<T>(Func<CancellationToken, Task<bool>> stepFunction, Func<T> currentFunction, params IDisposable[] disposables)
     {
-      VerifyNotNull(stepFunction, nameof(stepFunction));
-      VerifyNotNull(currentFunction, nameof(currentFunction));
+      stepFunction.VerifyNotNull(nameof(stepFunction));
+      currentFunction.VerifyNotNull(nameof(currentFunction));
 
       if ((disposables != null) && (disposables.Length > 0))
       {
@@ -1307,8 +1307,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     private static IAsyncEnumerator<T> Create<T>(Func<CancellationToken, Task<bool>> stepFunction, Func<T> currentFunction, Action onDispose)
     {
-      VerifyNotNull(stepFunction, nameof(stepFunction));
-      VerifyNotNull(currentFunction, nameof(currentFunction));
+      stepFunction.VerifyNotNull(nameof(stepFunction));
+      currentFunction.VerifyNotNull(nameof(currentFunction));
 
       return new AnonymousAsyncEnumerator<T>(stepFunction, currentFunction, onDispose);
     }
@@ -1319,8 +1319,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Concat<T>(this IAsyncEnumerable<T> first, IAsyncEnumerable<T> second)
     {
-      VerifyNotNull(first, nameof(first));
-      VerifyNotNull(second, nameof(second));
+      first.VerifyNotNull(nameof(first));
+      second.VerifyNotNull(nameof(second));
 
       return Create(() =>
       {
@@ -1357,7 +1357,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> SelectMany<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, IAsyncEnumerable<TResult>> selector)
     {
-      VerifyNotNull(selector, nameof(selector));
+      selector.VerifyNotNull(nameof(selector));
       return source.Select(selector).SelectMany<TResult>();
     }
 
@@ -1367,7 +1367,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> SelectMany<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, int, IAsyncEnumerable<TResult>> selector)
     {
-      VerifyNotNull(selector, nameof(selector));
+      selector.VerifyNotNull(nameof(selector));
       return source.Select(selector).SelectMany<TResult>();
     }
 
@@ -1386,7 +1386,7 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     private static IAsyncEnumerable<T> Create<T>(Func<IAsyncEnumerator<T>> enumeratorFactory)
     {
-      VerifyNotNull(enumeratorFactory, nameof(enumeratorFactory));
+      enumeratorFactory.VerifyNotNull(nameof(enumeratorFactory));
 
       return new AnonymousAsyncEnumerable<T>(enumeratorFactory);
     }
@@ -1397,8 +1397,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> Select<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, TResult> selector)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(selector, nameof(selector));
+      source.VerifyNotNull(nameof(source));
+      selector.VerifyNotNull(nameof(selector));
 
       return Create(() =>
       {
@@ -1422,8 +1422,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> Select<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, Task<TResult>> selector)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(selector, nameof(selector));
+      source.VerifyNotNull(nameof(source));
+      selector.VerifyNotNull(nameof(selector));
 
       return Create(() =>
       {
@@ -1448,8 +1448,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> Select<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, int, TResult> selector)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(selector, nameof(selector));
+      source.VerifyNotNull(nameof(source));
+      selector.VerifyNotNull(nameof(selector));
 
       return Create(() =>
       {
@@ -1472,8 +1472,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<TResult> Select<TSource, TResult>(this IAsyncEnumerable<TSource> source, Func<TSource, int, Task<TResult>> selector)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(selector, nameof(selector));
+      source.VerifyNotNull(nameof(source));
+      selector.VerifyNotNull(nameof(selector));
 
       return Create(() =>
       {
@@ -1501,8 +1501,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Where<T>(this IAsyncEnumerable<T> source, Func<T, bool> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1527,8 +1527,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Where<T>(this IAsyncEnumerable<T> source, Func<T, Task<bool>> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1553,8 +1553,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Where<T>(this IAsyncEnumerable<T> source, Func<T, int, bool> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1582,8 +1582,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Where<T>(this IAsyncEnumerable<T> source, Func<T, int, Task<bool>> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1613,8 +1613,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Take<T>(this IAsyncEnumerable<T> source, int count)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyGreaterThan(count, 0, nameof(count));
+      source.VerifyNotNull(nameof(source));
+      count.VerifyGreaterThan(0, nameof(count));
 
       return Create(() =>
       {
@@ -1637,8 +1637,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> TakeWhile<T>(this IAsyncEnumerable<T> source, Func<T, bool> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1657,8 +1657,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> TakeWhile<T>(this IAsyncEnumerable<T> source, Func<T, Task<bool>> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1679,8 +1679,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> Skip<T>(this IAsyncEnumerable<T> source, int count)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyGreaterThan(count, 0, nameof(count));
+      source.VerifyNotNull(nameof(source));
+      count.VerifyGreaterThan(0, nameof(count));
 
       return Create(() =>
       {
@@ -1703,8 +1703,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> SkipWhile<T>(this IAsyncEnumerable<T> source, Func<T, bool> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1735,8 +1735,8 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     public static IAsyncEnumerable<T> SkipWhile<T>(this IAsyncEnumerable<T> source, Func<T, Task<bool>> predicate)
     {
-      VerifyNotNull(source, nameof(source));
-      VerifyNotNull(predicate, nameof(predicate));
+      source.VerifyNotNull(nameof(source));
+      predicate.VerifyNotNull(nameof(predicate));
 
       return Create(() =>
       {
@@ -1841,7 +1841,7 @@ namespace MelmeRix.Linq.Async
 
       public FlattenAsyncEnumerator(IAsyncEnumerable<IAsyncEnumerable<T>> source)
       {
-        VerifyNotNull(source, nameof(source));
+        source.VerifyNotNull(nameof(source));
         _OuterEnu = source.GetEnumerator();
       }
 
