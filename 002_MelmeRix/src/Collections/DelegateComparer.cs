@@ -8,7 +8,7 @@ namespace MelmeRix.Collections
     {
         public DelegateComparer(Func<T, T, Int32> comparerDelegate)
         {
-            VerifyNotNull(comparerDelegate, nameof(comparerDelegate));
+            comparerDelegate.VerifyNotNull(nameof(comparerDelegate));
             ComparerDelegate = comparerDelegate;
         }
 

@@ -24,8 +24,8 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterProperty, nameof(detailToMasterProperty));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterProperty.VerifyNotNull(nameof(detailToMasterProperty));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterProperty.ToPropertyGetter();
             _DetailToMasterWriteFunction = detailToMasterProperty.ToPropertySetter();
@@ -37,8 +37,8 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(list, synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterProperty, nameof(detailToMasterProperty));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterProperty.VerifyNotNull(nameof(detailToMasterProperty));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterProperty.ToPropertyGetter();
             _DetailToMasterWriteFunction = detailToMasterProperty.ToPropertySetter();
@@ -50,8 +50,8 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(collection, synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterProperty, nameof(detailToMasterProperty));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterProperty.VerifyNotNull(nameof(detailToMasterProperty));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterProperty.ToPropertyGetter();
             _DetailToMasterWriteFunction = detailToMasterProperty.ToPropertySetter();
@@ -63,9 +63,9 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterReadFunction, nameof(detailToMasterReadFunction));
-            VerifyNotNull(detailToMasterWriteFunction, nameof(detailToMasterWriteFunction));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterReadFunction.VerifyNotNull(nameof(detailToMasterReadFunction));
+            detailToMasterWriteFunction.VerifyNotNull(nameof(detailToMasterWriteFunction));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterReadFunction;
             _DetailToMasterWriteFunction = detailToMasterWriteFunction;
@@ -78,9 +78,9 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(list, synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterReadFunction, nameof(detailToMasterReadFunction));
-            VerifyNotNull(detailToMasterWriteFunction, nameof(detailToMasterWriteFunction));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterReadFunction.VerifyNotNull(nameof(detailToMasterReadFunction));
+            detailToMasterWriteFunction.VerifyNotNull(nameof(detailToMasterWriteFunction));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterReadFunction;
             _DetailToMasterWriteFunction = detailToMasterWriteFunction;
@@ -93,9 +93,9 @@ namespace MelmeRix.Collections
             IObservableCollectionSynchronizationProvider synchronizationProvider = null)
             : base(collection, synchronizationProvider)
         {
-            VerifyNotNull(master, nameof(master));
-            VerifyNotNull(detailToMasterReadFunction, nameof(detailToMasterReadFunction));
-            VerifyNotNull(detailToMasterWriteFunction, nameof(detailToMasterWriteFunction));
+            master.VerifyNotNull(nameof(master));
+            detailToMasterReadFunction.VerifyNotNull(nameof(detailToMasterReadFunction));
+            detailToMasterWriteFunction.VerifyNotNull(nameof(detailToMasterWriteFunction));
             _Master = master;
             _DetailToMasterReadFunction = detailToMasterReadFunction;
             _DetailToMasterWriteFunction = detailToMasterWriteFunction;
@@ -134,7 +134,7 @@ namespace MelmeRix.Collections
         public MasterDetailFixupCollectionFactory(
             System.Linq.Expressions.Expression<Func<TDetail, TMaster>> detailToMasterProperty)
         {
-            VerifyNotNull(detailToMasterProperty, nameof(detailToMasterProperty));
+            detailToMasterProperty.VerifyNotNull(nameof(detailToMasterProperty));
             _DetailToMasterReadFunction = detailToMasterProperty.ToPropertyGetter();
             _DetailToMasterWriteFunction = detailToMasterProperty.ToPropertySetter();
         }
@@ -142,8 +142,8 @@ namespace MelmeRix.Collections
         public MasterDetailFixupCollectionFactory(Func<TDetail, TMaster> detailToMasterReadFunction,
             Action<TDetail, TMaster> detailToMasterWriteFunction)
         {
-            VerifyNotNull(detailToMasterReadFunction, nameof(detailToMasterReadFunction));
-            VerifyNotNull(detailToMasterWriteFunction, nameof(detailToMasterWriteFunction));
+            detailToMasterReadFunction.VerifyNotNull(nameof(detailToMasterReadFunction));
+            detailToMasterWriteFunction.VerifyNotNull(nameof(detailToMasterWriteFunction));
             _DetailToMasterReadFunction = detailToMasterReadFunction;
             _DetailToMasterWriteFunction = detailToMasterWriteFunction;
         }

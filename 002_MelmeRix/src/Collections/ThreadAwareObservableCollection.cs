@@ -75,7 +75,7 @@ namespace MelmeRix.Collections
             });
         }
 
-        [CollectionAccess(CollectionAccessType.Read)]
+        [CollectionAccess(CollectionAccessType.ReadAccess)]
         public ReadOnlyObservableCollectionEx<T> DefaultReadOnlyInstance => _ReadOnly.Value;
     }
 

@@ -1,0 +1,9 @@
+/*
+ * An event handler that holds its listener weakly.
+ */
+namespace MelmeRix.Events
+{
+	public interface IWeakEventHandler
+	{
+	}
+}
