@@ -6,6 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using JetBrains.Annotations;
 
@@ -108,6 +109,19 @@ namespace MelmeRix
       public static bool IsNullOrWhiteSpace(this string value)
       {
          return string.IsNullOrWhiteSpace(value);
+      }
+
+      private static readonly Regex __EmailAddress = new Regex(@"^[^@\s]+@[^@\s.]+(\.[^@\s.]+)+$", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+
+      /// <summary>
+      /// Determines whether this instance has the form of an e-mail address (local part, "@", dotted domain).
+      /// </summary>
+      /// <param name="value">The value.</param>
+      /// <returns>True if an e-mail address, otherwise false.</returns>
+      [ContractAnnotation("value:null => false")]
+      public static bool IsEmailAddress(this string value)
+      {
+         return value != null && __EmailAddress.IsMatch(value);
       }
 
       /// <summary>

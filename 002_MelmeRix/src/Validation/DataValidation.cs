@@ -355,7 +355,7 @@ namespace MelmeRix.Validation
 
 			if (minLength == 0)
 			{
-				GetOrGenerateMaxLengthMessage(maxLength);
+				return GetOrGenerateMaxLengthMessage(maxLength);
 			}
 
 			return new Translation<String>()

@@ -36,7 +36,7 @@ namespace MelmeRix.Validation
 
 		public void Add(DataValidationResult result)
 		{
-			_Host.AddValidationOnProperty(_PropertyName, result);
+			_Host.AddValidationOnProperty(_PropertyName, new[] { result });
 		}
 
 		public void Error(ITranslation<String> message)
