@@ -1351,7 +1351,7 @@ namespace MelmeRix
 
 					if (isManualMeta && prop.GetCustomAttribute<ManualDependencyAttribute>() == null)
 					{
-						var paths = prop.ExtractPropertyPathsFromGetter();
+						var paths = ILParser.ExtractPropertyPathsFromGetter(prop);
 
 						foreach (var path in paths)
 						{
