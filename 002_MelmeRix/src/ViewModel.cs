@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using Basis;
-using Basis.Meta;
 using JetBrains.Annotations;
 using MelmeRix.Mvvm.Infrastructure;
 using MelmeRix.Mvvm.Services;
@@ -12,7 +10,7 @@ using MelmeRix.Threading;
 
 namespace MelmeRix
 {
-	public abstract class ViewModel : Basis.ViewModel
+	public abstract class ViewModel : Basis
 	{
 		private const string DependencyToInjectFlag = "DependencyToInject";
 
@@ -117,7 +115,7 @@ namespace MelmeRix
 		[MeansImplicitUse]
 		protected sealed class InjectAttribute : PropertyInspectorAttribute
 		{
-			public override void Inspect(PropertyMetadata metadata)
+			public override void Inspect(Meta.PropertyMetadata metadata)
 			{
 				metadata.Flags[DependencyToInjectFlag] = true;
 			}
