@@ -56,10 +56,18 @@ namespace MelmeRix.Localization
             }
         }
 
-        public static readonly Language Default = BuiltIn.English;
+        // Read from BuiltIn on use, not in this class's static initializer: touching BuiltIn first runs that
+        // initializer (on the first "new Language") while BuiltIn's own fields are still null.
+        public static Language Default => BuiltIn.English;
 
-        private static readonly ObservableCollection<Language> _KnownLanguages = new ObservableCollection<Language>(BuiltIn.AllLanguages);
-        public static ReadOnlyObservableCollection<Language> KnownLanguages { get; } = new ReadOnlyObservableCollection<Language>(_KnownLanguages);
+        private static ObservableCollection<Language> _KnownLanguages => Known.Languages;
+        public static ReadOnlyObservableCollection<Language> KnownLanguages => Known.ReadOnlyLanguages;
+
+        private static class Known
+        {
+            public static readonly ObservableCollection<Language> Languages = new ObservableCollection<Language>(BuiltIn.AllLanguages);
+            public static readonly ReadOnlyObservableCollection<Language> ReadOnlyLanguages = new ReadOnlyObservableCollection<Language>(Languages);
+        }
 
         /// <exception cref="ArgumentException"><paramref name="code"/> or <paramref name="displayName"/> is either <see langword="null"/>, empty or just consists of whitespaces</exception>
         private Language(string code, string displayName, CultureInfo culture = null, bool isRightToLeft = false)
