@@ -16,6 +16,7 @@ using JetBrains.Annotations;
 using MelmeRix.Native;
 using MelmeRix.Native.Handles;
 using MelmeRix.Native.Constants;
+using NativeMethods = MelmeRix.Native.NativeMethods;
 using MelmeRix.Threading;
 
 namespace MelmeRix.SmartCards
