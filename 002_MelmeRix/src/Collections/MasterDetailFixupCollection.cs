@@ -108,17 +108,17 @@ namespace MelmeRix.Collections
         {
             base.OnCollectionChanged(e);
             BeforeFixup?.Invoke(this, new EventArgs<TMaster>(_Master));
-            if (e.NewItems != null && e.NewItems.Count > 0)
-            {
-                e.NewItems.OfType<TDetail>()
-                    .Where(detail => !Equals(_Master, _DetailToMasterReadFunction(detail)))
-                    .Apply(detail => _DetailToMasterWriteFunction(detail, _Master));
-            }
             if (e.OldItems != null && e.OldItems.Count > 0)
             {
                 e.OldItems.OfType<TDetail>()
                     .Where(detail => Equals(_Master, _DetailToMasterReadFunction(detail)))
                     .Apply(detail => _DetailToMasterWriteFunction(detail, default(TMaster)));
+            }
+            if (e.NewItems != null && e.NewItems.Count > 0)
+            {
+                e.NewItems.OfType<TDetail>()
+                    .Where(detail => !Equals(_Master, _DetailToMasterReadFunction(detail)))
+                    .Apply(detail => _DetailToMasterWriteFunction(detail, _Master));
             }
             AfterFixup?.Invoke(this, new EventArgs<TMaster>(_Master));
         }

@@ -71,7 +71,7 @@ namespace MelmeRix.Collections
             return new DeferredAction(() =>
             {
                 _IsDeferringNotifications = false;
-                CollectionChanged.RaiseReset(this);
+                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             });
         }
 

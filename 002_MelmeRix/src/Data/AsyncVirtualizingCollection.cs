@@ -13,6 +13,7 @@ using JetBrains.Annotations;
 
 using MelmeRix.Collections;
 using MelmeRix.Linq;
+using MelmeRix.Validation;
 
 namespace MelmeRix.Data
 {
@@ -35,6 +36,22 @@ namespace MelmeRix.Data
     private readonly List<PageDescription> _CurrentlyLoadingChunks;
 
     #endregion Fields And Properties
+
+    #region Constructors
+
+    public AsyncVirtualizingCollection( Func<PageDescription, Task<DataPage<T>>> loader, PartitioningStrategy partitioningStrategy = null )
+    {
+      ArgumentValidation.VerifyNotNull( loader, nameof( loader ) );
+
+      _Loader = loader;
+      _PartitioningStrategy = partitioningStrategy ?? PartitioningStrategy.Create();
+      _Wrappers = new DelegateKeyedCollection<int, Wrapper>( w => w.Index );
+      _CurrentlyLoadingChunks = new List<PageDescription>();
+
+      TryLoad( 0 );
+    }
+
+    #endregion Constructors
 
     #region Implementation of IEnumerable<IVirtualItem<T>>
 
@@ -111,7 +128,7 @@ namespace MelmeRix.Data
     #region Implementation of IList<IVirtualItem<T>>
 
     /// <inheritdoc />
-    int IList<IVirtualItem<T>>.IndexOf( IVirtualItem<T> item ) { return _Wrappers.IndexOf<IVirtualItem<T>>( item ); }
+    int IList<IVirtualItem<T>>.IndexOf( IVirtualItem<T> item ) { return _Wrappers.Contains<IVirtualItem<T>>( item ) ? item.Index : -1; }
 
     /// <inheritdoc />
     void IList<IVirtualItem<T>>.Insert( int index, IVirtualItem<T> item ) { throw new NotSupportedException(); }
@@ -154,7 +171,7 @@ namespace MelmeRix.Data
           for ( var i = oldValue ; i < _Count ; i++ )
           {
             OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add,
-                                                                       _Wrappers[ i ],
+                                                                       GetWrapper( i ),
                                                                        i ) );
           }
 
@@ -166,7 +183,7 @@ namespace MelmeRix.Data
           for ( var i = oldValue - 1 ; i >= _Count ; i-- )
           {
             OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Remove,
-                                                                       _Wrappers[ i ],
+                                                                       GetWrapper( i ),
                                                                        i ) );
           }
         }

@@ -12,6 +12,7 @@ using JetBrains.Annotations;
 
 using MelmeRix.Collections;
 using MelmeRix.Linq;
+using MelmeRix.Validation;
 
 namespace MelmeRix.Data
 {
@@ -35,6 +36,22 @@ namespace MelmeRix.Data
     private readonly List<PageDescription> _CurrentlyLoadingChunks;
 
     #endregion Fields And Properties
+
+    #region Constructors
+
+    public VirtualizingCollection( Func<PageDescription, DataPage<T>> loader, PartitioningStrategy partitioningStrategy = null )
+    {
+      ArgumentValidation.VerifyNotNull( loader, nameof( loader ) );
+
+      _Loader = loader;
+      _PartitioningStrategy = partitioningStrategy ?? PartitioningStrategy.Create();
+      _Wrappers = new DelegateKeyedCollection<int, Wrapper>( w => w.Index );
+      _CurrentlyLoadingChunks = new List<PageDescription>();
+
+      TryLoad( 0 );
+    }
+
+    #endregion Constructors
 
     #region Implementation of IEnumerable<IVirtualItem<T>>
 
@@ -107,7 +124,7 @@ namespace MelmeRix.Data
     ///</returns>
     ///
     ///<param name="item">The object to locate in the <see cref="T:System.Collections.Generic.IList`1"/>.</param>
-    int IList<IVirtualItem<T>>.IndexOf( IVirtualItem<T> item ) { return _Wrappers.IndexOf<IVirtualItem<T>>( item ); }
+    int IList<IVirtualItem<T>>.IndexOf( IVirtualItem<T> item ) { return _Wrappers.Contains<IVirtualItem<T>>( item ) ? item.Index : -1; }
 
     ///<summary>
     ///Inserts an item to the <see cref="T:System.Collections.Generic.IList`1"/> at the specified index.
@@ -161,7 +178,7 @@ namespace MelmeRix.Data
           for ( var i = oldValue ; i < _Count ; i++ )
           {
             OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Add,
-                                                                       _Wrappers[ i ],
+                                                                       GetWrapper( i ),
                                                                        i ) );
           }
 
@@ -173,7 +190,7 @@ namespace MelmeRix.Data
           for ( var i = oldValue - 1 ; i >= _Count ; i-- )
           {
             OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Remove,
-                                                                       _Wrappers[ i ],
+                                                                       GetWrapper( i ),
                                                                        i ) );
           }
         }

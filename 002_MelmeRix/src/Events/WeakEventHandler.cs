@@ -82,7 +82,7 @@ namespace MelmeRix.Events
 				return true;
 			}
 
-			return Equals(_Target, other._Target) && Equals(_Method, other._Method);
+			return Equals(_Target.Target, other._Target.Target) && Equals(_Method, other._Method);
 		}
 		#endregion
 
@@ -107,7 +107,7 @@ namespace MelmeRix.Events
 		{
 			unchecked
 			{
-				return ((_Target != null ? _Target.GetHashCode() : 0) * 397) ^ (_Method != null ? _Method.GetHashCode() : 0);
+				return _Method != null ? _Method.GetHashCode() : 0;
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace MelmeRix.Events
 				return true;
 			}
 
-			return Equals(_Target, other._Target) && Equals(_Method, other._Method);
+			return Equals(_Target.Target, other._Target.Target) && Equals(_Method, other._Method);
 		}
 		#endregion
 
@@ -240,7 +240,7 @@ namespace MelmeRix.Events
 		{
 			unchecked
 			{
-				return ((_Target != null ? _Target.GetHashCode() : 0) * 397) ^ (_Method != null ? _Method.GetHashCode() : 0);
+				return _Method != null ? _Method.GetHashCode() : 0;
 			}
 		}
 
@@ -344,7 +344,7 @@ namespace MelmeRix.Events
 				return true;
 			}
 
-			return Equals(_Instance, other._Instance) && Equals(_HandlerAction, other._HandlerAction);
+			return Equals(_Instance.GetTargetOrDefault(), other._Instance.GetTargetOrDefault()) && Equals(_HandlerAction, other._HandlerAction);
 		}
 		#endregion
 
@@ -369,7 +369,7 @@ namespace MelmeRix.Events
 		{
 			unchecked
 			{
-				return ((_Instance != null ? _Instance.GetHashCode() : 0) * 397) ^ (_HandlerAction != null ? _HandlerAction.GetHashCode() : 0);
+				return _HandlerAction != null ? _HandlerAction.GetHashCode() : 0;
 			}
 		}
 

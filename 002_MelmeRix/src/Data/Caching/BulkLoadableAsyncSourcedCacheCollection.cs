@@ -53,13 +53,26 @@ namespace MelmeRix.Data.Caching {
         }
 
         public Task<TItem> Get(TKey key, CancellationToken cancellationToken = default(CancellationToken)) {
-            return _Cache.GetOrAdd(key, k => _SingleSource(k, cancellationToken));
+            return _Cache.GetOrAdd(key, k => Load(k, cancellationToken));
+        }
+
+        private async Task<TItem> Load(TKey key, CancellationToken cancellationToken) {
+            var item = await _SingleSource(key, cancellationToken);
+            _All.Add(item);
+            return item;
         }
 
         public bool Invalidate(TKey key) {
             Task<TItem> item;
 
-            return _Cache.TryRemove(key, out item);
+            if(!_Cache.TryRemove(key, out item)) {
+                return false;
+            }
+
+            item.ContinueWith(x => _All.Remove(x.Result), CancellationToken.None,
+                TaskContinuationOptions.OnlyOnRanToCompletion | TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
+
+            return true;
         }
 
         public void Reset() {

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MelmeRix.Data;
+using MelmeRix.Data.Caching;
+using Xunit;
+
+namespace MelmeRix.Tests.Collections
+{
+    public class VirtualizingTests
+    {
+        private static DataPage<string> Page(PageDescription page, int total) =>
+            new DataPage<string>(total, Enumerable.Range(page.StartOffset, Math.Min(page.Length.Value, total - page.StartOffset)).Select(i => "item " + i));
+
+        private static async Task WaitFor(SingleThreadContext ui, Func<bool> condition)
+        {
+            for (var i = 0; i < 500 && !await ui.Run(condition); i++)
+            {
+                await Task.Delay(10);
+            }
+        }
+
+        [Fact]
+        public void VirtualizingCollectionLoadsThePageOfTheItemAsked()
+        {
+            var total = 25;
+            var pages = new List<int>();
+            var col = new VirtualizingCollection<string>(p => { pages.Add(p.StartOffset); return Page(p, total); });
+
+            Assert.Equal(25, col.Count);
+            Assert.False(col[17].IsLoaded);
+            Assert.Equal("item 17", col[17].Item);
+            Assert.True(col[17].IsLoaded);
+            Assert.Equal("item 3", col.First(x => x.Index == 3).Item);
+            Assert.Equal(new[] { 0, 10 }, pages);
+
+            IList<IVirtualItem<string>> list = col;
+            Assert.Equal(17, list.IndexOf(col[17]));
+            Assert.Equal(-1, list.IndexOf(null));
+            Assert.Throws<NotSupportedException>(() => list.Add(null));
+        }
+
+        [Fact]
+        public void VirtualizingCollectionReportsAGrowingCountItemByItem()
+        {
+            var total = 25;
+            var col = new VirtualizingCollection<string>(p => Page(p, total), new SizedStrategy(5));
+            var added = new List<int>();
+            col.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Add) added.Add(e.NewStartingIndex); };
+
+            total = 28;
+            Assert.Equal("item 21", col[21].Item);
+            Assert.Equal(new[] { 25, 26, 27 }, added);
+            Assert.Equal(28, col.Count);
+        }
+
+        private class SizedStrategy : PartitioningStrategy
+        {
+            private readonly int _Size;
+            public SizedStrategy(int size) { _Size = size; }
+            public override PageDescription GetPartitionInfo(int index) => new PageDescription(index / _Size * _Size, _Size);
+        }
+
+        [Fact]
+        public async Task AsyncVirtualizingCollectionHandsOutTheItemOnceItsPageArrives()
+        {
+            using (var ui = new SingleThreadContext())
+            {
+                var pages = new List<int>();
+                var col = await ui.Run(() => new AsyncVirtualizingCollection<string>(p =>
+                {
+                    pages.Add(p.StartOffset);
+                    return Task.Run(() => Page(p, 25));
+                }));
+                await WaitFor(ui, () => col.Count == 25 && !col.IsLoading);
+
+                var item = await ui.Run(() => col[17]);
+                Assert.Null(await ui.Run(() => item.Item));
+                await WaitFor(ui, () => item.IsLoaded);
+
+                Assert.Equal("item 17", await ui.Run(() => item.Item));
+                Assert.Equal(new[] { 0, 10 }, await ui.Run(() => pages.ToArray()));
+                Assert.Equal(17, await ui.Run(() => ((IList<IVirtualItem<string>>)col).IndexOf(item)));
+            }
+        }
+
+        [Fact]
+        public async Task CacheCollectionAllHoldsWhatGetReturned()
+        {
+            using (var ui = new SingleThreadContext())
+            {
+                var calls = new List<int>();
+                var cache = await ui.Run(() => new AsyncSourcedCacheCollection<int, string>((k, ct) => { calls.Add(k); return Task.FromResult("v" + k); }));
+                var all = cache.All;
+
+                Assert.Equal("v1", await cache.Get(1));
+                Assert.Equal("v1", await cache.Get(1));
+                Assert.Equal("v2", await cache.Get(2));
+                Assert.Equal(new[] { "v1", "v2" }, all);
+                Assert.Equal(new[] { 1, 2 }, calls);
+
+                Assert.True(cache.Invalidate(1));
+                Assert.False(cache.Invalidate(1));
+                Assert.Equal(new[] { "v2" }, all);
+                Assert.Equal("v1", await cache.Get(1));
+                Assert.Equal(new[] { 1, 2, 1 }, calls);
+
+                cache.Reset();
+                Assert.Empty(all);
+                await ui.Drain();
+            }
+        }
+
+        [Fact]
+        public async Task BulkCacheLoadsOnceAndFallsBackToSingleLoads()
+        {
+            using (var ui = new SingleThreadContext())
+            {
+                var bulkLoads = 0;
+                var cache = await ui.Run(() => new BulkLoadableAsyncSourcedCacheCollection<int, string>(
+                    ct => { bulkLoads++; return Task.FromResult(new[] { 1, 2 }.Select(k => new KeyValuePair<int, string>(k, "bulk" + k))); },
+                    (k, ct) => Task.FromResult("single" + k)));
+
+                await cache.Require();
+                await cache.Require();
+                Assert.Equal("bulk2", await cache.Get(2));
+                Assert.Equal("single3", await cache.Get(3));
+                Assert.Equal(new[] { "bulk1", "bulk2", "single3" }, cache.All);
+                Assert.Equal(1, bulkLoads);
+
+                cache.Invalidate(3);
+                Assert.Equal(new[] { "bulk1", "bulk2" }, cache.All);
+
+                cache.Reset();
+                await cache.Require();
+                Assert.Equal(2, bulkLoads);
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => { cache.Reset(); return cache.Require(new CancellationToken(true)); });
+                await ui.Drain();
+            }
+        }
+
+        [Fact]
+        public void PagesRejectBadBoundsAndPaginateQueries()
+        {
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PageDescription(-1, 10));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new PageDescription(0, 0));
+            Assert.Throws<ArgumentOutOfRangeException>(() => new DataPage<int>(-1, null));
+
+            var page = Enumerable.Range(0, 25).AsQueryable().Paginate(new PageDescription(20, 10), true);
+            Assert.Equal(25, page.TotalCount);
+            Assert.Equal(new[] { 20, 21, 22, 23, 24 }, page.Data);
+            Assert.Equal(5, Enumerable.Range(0, 25).AsQueryable().Paginate(new PageDescription { StartOffset = 20 }).Data.Count());
+        }
+    }
+}
