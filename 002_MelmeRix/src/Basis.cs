@@ -597,6 +597,11 @@ namespace MelmeRix
 		{
 			var dict = Metadata.GetProperties().ToDictionary(x => x, GenerateDataValidationScope);
 
+			foreach (var item in dict.Keys)
+			{
+				ClearErrors(item.Name);
+			}
+
 			foreach (var validator in Metadata.GetProperties().SelectMany(x => x.Validators).Distinct())
 			{
 				validator.InvokeWithScopes(this, dict);
@@ -1428,9 +1433,9 @@ namespace MelmeRix
 
 				internal void AddDependencyPath(string path)
 				{
-					if (this._AllDependencyPaths.Any(x => x.Contains(path))) return;
+					if (this._AllDependencyPaths.Any(x => x == path || x.StartsWith(path + ".") || x.StartsWith(path + "["))) return;
 
-					var matchingPath = this._AllDependencyPaths.FirstOrDefault(path.Contains);
+					var matchingPath = this._AllDependencyPaths.FirstOrDefault(x => path.StartsWith(x + ".") || path.StartsWith(x + "["));
 					if (matchingPath != null)
 					{
 						this._AllDependencyPaths.Remove(matchingPath);
@@ -1527,7 +1532,7 @@ namespace MelmeRix
 					{
 						var isAsyncCommand = typeof(Task).IsAssignableFrom(method.ReturnType);
 
-						var canExecuteName = commandAttr.CanExecute;
+						var canExecuteName = commandAttr.CanExecute ?? "Can" + method.Name;
 
 						CommandMetadata commandMetadata;
 
@@ -1843,6 +1848,8 @@ namespace MelmeRix
 							{
 								foreach (var item in attr.TargetProperties.Select(ownerMetadata.GetProperty).WhereNotNull())
 								{
+									this._PropertiesInActualParameterPositions.Add(item);
+									this._PropertiesInParameterOrder.Add(item);
 									item.AddValidator(this);
 								}
 							}

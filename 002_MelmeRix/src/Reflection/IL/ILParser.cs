@@ -21,7 +21,7 @@ namespace MelmeRix.Reflection.IL
 
             for (var i = 0; i < paths.Count - 1; i++)
             {
-                if (paths[i + 1].Contains(paths[i]))
+                if (paths[i + 1].StartsWith(paths[i] + ".") || paths[i + 1].StartsWith(paths[i] + "["))
                 {
                     paths.RemoveAt(i);
                     i--;
