@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using MelmeRix.Collections;
 using MelmeRix.Data;
 using MelmeRix.Data.Caching;
 using Xunit;
@@ -139,6 +140,39 @@ namespace MelmeRix.Tests.Collections
                 Assert.Equal(2, bulkLoads);
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => { cache.Reset(); return cache.Require(new CancellationToken(true)); });
                 await ui.Drain();
+            }
+        }
+
+        private static Task<Tuple<IEnumerable<int>, string>> NextPage(string token) =>
+            Task.FromResult(token == null ? Tuple.Create<IEnumerable<int>, string>(new[] { 1, 2, 3 }, "p2") : Tuple.Create<IEnumerable<int>, string>(new[] { 4, 5 }, null));
+
+        [Fact]
+        public async Task CollectionWithContinuationLoadsPageAfterPageUntilNoTokenIsLeft()
+        {
+            using (var ui = new SingleThreadContext())
+            {
+                var col = await ui.Run(() => new CollectionWithContinuation<int>(NextPage));
+                var changed = new List<string>();
+                col.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+                await ui.Run(() => { col.Loader.Load(); return 0; });
+                Assert.Equal(new[] { 1, 2, 3 }, col.Current);
+                Assert.False(col.IsCompleted);
+
+                await ui.Run(() => { col.Loader.Load(); return 0; });
+                Assert.Equal(new[] { 1, 2, 3, 4, 5 }, ((ICollectionWithContinuation)col).Current.Cast<int>());
+                Assert.True(col.IsCompleted);
+                Assert.False(col.IsEmpty);
+                Assert.Contains("IsCompleted", await ui.Run(() => changed.ToArray()));
+
+                await ui.Run(() => { col.Reset("p2"); col.Loader.Load(); return 0; });
+                Assert.Equal(new[] { 4, 5 }, col.Current);
+                Assert.True(col.IsCompleted);
+
+                var tasks = await ui.Run(() => new CollectionWithContinuation<int>(t => Task.FromResult(Tuple.Create(new[] { 7, 8 }.Select(Task.FromResult), (string)null))));
+                await ui.Run(() => { tasks.Loader.Load(); return 0; });
+                Assert.Equal(new[] { 7, 8 }, tasks.Current);
+                Assert.True(tasks.IsCompleted);
             }
         }
 
