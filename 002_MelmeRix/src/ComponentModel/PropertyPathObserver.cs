@@ -228,7 +228,7 @@ namespace MelmeRix.ComponentModel
 
             public object Instance
             {
-                get { return _Instance.GetTargetOrDefault(); }
+                get { return _Instance?.GetTargetOrDefault(); }
                 private set
                 {
                     if (_Instance == null)
@@ -247,6 +247,7 @@ namespace MelmeRix.ComponentModel
 
             public bool AttachTo(object newInstance)
             {
+                UnhookPropertyChanged();
                 Instance = newInstance;
 
                 HookPropertyChanged();
@@ -274,7 +275,7 @@ namespace MelmeRix.ComponentModel
                 if (!(instance is INotifyPropertyChanged npc))
                 {
                     DisposeSuccessor();
-                    return false;
+                    return null;
                 }
 
                 if (_Successor != null)
@@ -405,7 +406,7 @@ namespace MelmeRix.ComponentModel
 
             public object Instance
             {
-                get { return _Instance.GetTargetOrDefault(); }
+                get { return _Instance?.GetTargetOrDefault(); }
                 private set
                 {
                     if (_Instance == null)
@@ -418,6 +419,7 @@ namespace MelmeRix.ComponentModel
 
             public bool AttachTo(object newInstance)
             {
+                UnhookCollectionChanged();
                 Instance = newInstance;
 
                 HookCollectionChanged();
@@ -458,7 +460,7 @@ namespace MelmeRix.ComponentModel
                 if (!wasAttached)
                     DisposeSuccessors();
 
-                return wasAttached;
+                return true;
             }
         }
 
