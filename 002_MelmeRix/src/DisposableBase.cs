@@ -18,11 +18,12 @@ public abstract class DisposableBase : IDisposable {
         lock (this) {
             if(IsDisposed) return;
             Dispose(true);
+
+            // Set only after Dispose(true) returns, so if it throws, the flag stays false and the
+            // finalizer stays registered.
+            IsDisposed = true;
         }
 
-        // Set only after Dispose(true) returns, so if it throws, the flag stays false and the
-        // finalizer stays registered.
-        IsDisposed = true;
         GC.SuppressFinalize(this);
     }
 

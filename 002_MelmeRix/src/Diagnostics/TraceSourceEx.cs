@@ -15,12 +15,13 @@ namespace MelmeRix.Diagnostics
 
 		public TraceSourceEx([NotNull] string name)
 		{
-			UnderlyingSource = new TraceSource(name);
+			UnderlyingSource = TraceManager.Sources[name];
 		}
 
 		public TraceSourceEx([NotNull] string name, SourceLevels defaultLevel)
 		{
-			UnderlyingSource = new TraceSource(name, defaultLevel);
+			UnderlyingSource = TraceManager.Sources[name];
+			UnderlyingSource.Switch.Level = defaultLevel;
 		}
 
 		public void Verbose(string message, int eventid = 0, [CallerFilePath] string filePath = "", [CallerMemberName] string callerName = "", [CallerLineNumber] int callerLineNumber = -1)

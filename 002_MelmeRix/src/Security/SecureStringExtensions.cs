@@ -43,12 +43,7 @@ namespace MelmeRix.Security
 				int limit = secureString.Length * 2;
 				for (var i = 0; i < limit; i += 2)
 				{
-					var bytes = BitConverter.GetBytes(Marshal.ReadInt16(ptr, i));
-					var result = Encoding.Unicode.GetChars(bytes);
-					if (result.Length > 0)
-					{
-						yield return result[0];
-					}
+					yield return (char)Marshal.ReadInt16(ptr, i);
 				}
 			}
 			finally

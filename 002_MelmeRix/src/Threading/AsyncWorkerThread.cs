@@ -61,8 +61,8 @@ namespace MelmeRix.Threading
         {
             for (;;)
             {
-                // The shutdown flag is polled with a 1 ms wait at the top of each round only, so
-                // items already taken by the inner loop below still run to completion.
+                // The shutdown flag is polled with a 1 ms wait at the top of each round and before
+                // each item below, so only an item already running is left to complete.
                 if (_ShutdownSignal.Wait(1))
                 {
                     IWorkItem workItem;
@@ -81,7 +81,7 @@ namespace MelmeRix.Threading
 
                 // Items run one at a time in the order queued, all on this thread; for example,
                 // queueing A then B always runs A until it returns before B starts.
-                while (_Queue.TryDequeue(out newWorkItem))
+                while (!_ShutdownSignal.IsSet && _Queue.TryDequeue(out newWorkItem))
                 {
                     newWorkItem.Run();
                 }

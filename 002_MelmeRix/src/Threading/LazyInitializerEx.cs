@@ -42,8 +42,8 @@ namespace MelmeRix.Threading
                 // CompareExchange installs a new lock object only if the slot is still null, so
                 // threads that arrive together end up locking the same object; a losing thread's
                 // new object is simply discarded.
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     // Checked again under the lock because another thread may have set the field
                     // while this one was waiting, which keeps the value from being built twice.
@@ -85,8 +85,8 @@ namespace MelmeRix.Threading
             // Same steps as the parameterless overload, with valueFactory in place of new T().
             if (field == null)
             {
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     if (field == null)
                     {
@@ -123,8 +123,8 @@ namespace MelmeRix.Threading
             // a closure.
             if (field == null)
             {
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     if (field == null)
                     {
@@ -162,8 +162,8 @@ namespace MelmeRix.Threading
             // single-argument overload.
             if (field == null)
             {
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     if (field == null)
                     {
@@ -204,8 +204,8 @@ namespace MelmeRix.Threading
             // and in order.
             if (field == null)
             {
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     if (field == null)
                     {
@@ -248,8 +248,8 @@ namespace MelmeRix.Threading
             // match the other overloads.
             if (field == null)
             {
-                Interlocked.CompareExchange(ref lockObject, new object(), null);
-                lock (lockObject)
+                var newLockObject = new object();
+                lock (Interlocked.CompareExchange(ref lockObject, newLockObject, null) ?? newLockObject)
                 {
                     if (field == null)
                     {

@@ -2,6 +2,7 @@
 
 using System;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 #endregion
 
@@ -15,7 +16,8 @@ namespace MelmeRix.Hacks.System.IO
                 _EndOfFileMethod = __MyType.GetMethod(nameof(EndOfFile),
                     BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
 
-            _EndOfFileMethod.Invoke(null, null);
+            try { _EndOfFileMethod.Invoke(null, null); }
+            catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
 
         private static MethodInfo _EndOfFileMethod;
