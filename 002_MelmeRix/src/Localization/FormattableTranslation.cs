@@ -21,7 +21,6 @@ namespace MelmeRix.Localization
         public FormattableTranslation(object[] formatArguments = null, ITranslationProvider<string> translationProvider = null) : base(translationProvider)
         {
             _FormatArguments = formatArguments;
-            LanguageManager.SubscribeForLanguageChanges(this);
         }
         
         /// <summary>

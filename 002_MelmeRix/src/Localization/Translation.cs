@@ -98,13 +98,19 @@ namespace MelmeRix.Localization
 
 		protected virtual T GetValue(Language language)
 		{
+			return GetStoredValue(language);
+		}
+
+		// Not virtual: falling back to the default language must not run an override's transformation twice.
+		private T GetStoredValue(Language language)
+		{
 			T result;
 			if (!_Values.TryGetValue(language, out result))
 			{
 				if (_TranslationProvider != null && _TranslationProvider.TryGetValue(language, out result))
 					_Values[language] = result;
 				else if (language != Language.Default)
-					result = GetValue(Language.Default);
+					result = GetStoredValue(Language.Default);
 			}
 			return result;
 		}

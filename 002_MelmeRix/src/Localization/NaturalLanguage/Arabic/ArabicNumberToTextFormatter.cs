@@ -15,6 +15,8 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
         {
 			#region One Unit
 
+			new NumberInfo(0, "صفر", Gender.All, CaseForm.All, NumericForm.Zero, NumberTextualForm.Counting),
+
 			#region One
 			new NumberInfo(1, "واحد", Gender.Masculine, CaseForm.All                             , NumericForm.One, NumberTextualForm.Counting),
             new NumberInfo(1, "واحدة", Gender.Feminine, CaseForm.All                             , NumericForm.One, NumberTextualForm.Counting),
@@ -269,6 +271,9 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			var sb = new StringBuilder();
 			for (int index = subNumbers.Length - 1; index >= 0; index--)
 			{
+				if (subNumbers[index] == 0)
+					continue;
+
 				string str;
 				if (index == 0)
 					str = GenerateHundreds(subNumbers[index], gender, caseForm, NumericForm.Any, identify);

@@ -6,7 +6,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 	/// Brings an Arabic name into a normal form for lookups, so that common spelling variants compare equal:
 	/// alef with hamza or madda is plain alef, taa marbuta is haa, alef maqsura is yaa, hamza on waw/yaa is
 	/// waw/yaa and a lone hamza, diacritics and tatweel are dropped, Arabic-Indic digits become digits, the
-	/// article "ال" at the start of a word is dropped, and so are spaces and punctuation.
+	/// article "ال" at the start of a word of five letters or more is dropped, and so are spaces and punctuation.
 	/// </summary>
 	public static class FuzzyLookupForm
 	{
@@ -18,7 +18,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			var sb = new StringBuilder(text.Length);
 			var wordStart = 0;
 
-			foreach (var c in text)
+			foreach (var c in text + " ")
 			{
 				char n;
 				switch (c)
@@ -37,6 +37,9 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 							n = char.ToLowerInvariant(c);
 						else
 						{
+							// End of a word: drop its article if at least three letters follow it ("الله" stays).
+							if (sb.Length - wordStart >= 5 && sb[wordStart] == 'ا' && sb[wordStart + 1] == 'ل')
+								sb.Remove(wordStart, 2);
 							wordStart = sb.Length;
 							continue;
 						}
@@ -44,13 +47,6 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 				}
 
 				sb.Append(n);
-
-				if (wordStart >= 0 && sb.Length - wordStart == 2)
-				{
-					if (sb[wordStart] == 'ا' && sb[wordStart + 1] == 'ل')
-						sb.Length = wordStart;
-					wordStart = -1;
-				}
 			}
 
 			return sb.ToString();

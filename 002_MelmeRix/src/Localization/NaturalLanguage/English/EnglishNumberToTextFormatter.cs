@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace MelmeRix.Localization.NaturalLanguage.English
 {
@@ -14,23 +15,23 @@ namespace MelmeRix.Localization.NaturalLanguage.English
 			"million",
 			"billion",
 			"trillion",
-			"quadrilion",
-			"quintilion",
-			"sextilion",
-			"septilion",
-			"octilion",
-			"nonilion",
-			"decilion",
-			"undecilion",
-			"duodecilion",
-			"tredecilion",
-			"quattuordecilion",
-			"quindecilion",
-			"sexdecilion",
-			"septendecilion",
-			"octodecilion",
-			"novemdecilion",
-			"vigintilion"
+			"quadrillion",
+			"quintillion",
+			"sextillion",
+			"septillion",
+			"octillion",
+			"nonillion",
+			"decillion",
+			"undecillion",
+			"duodecillion",
+			"tredecillion",
+			"quattuordecillion",
+			"quindecillion",
+			"sexdecillion",
+			"septendecillion",
+			"octodecillion",
+			"novemdecillion",
+			"vigintillion"
 		};
 
 		public override Language Language => Language.BuiltIn.English;
@@ -187,7 +188,7 @@ namespace MelmeRix.Localization.NaturalLanguage.English
 			if (number == 0)
 				return ProcessOnes(number);
 
-			int  numberOfDigits = (int) Math.Floor(Math.Log10(number)) + 1;
+			int  numberOfDigits = number.ToString(CultureInfo.InvariantCulture).Length;
 
 			if (numberOfDigits <= 3)
 				return ProcessHundreds(number);

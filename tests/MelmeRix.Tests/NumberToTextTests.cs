@@ -1,0 +1,60 @@
+using System;
+using MelmeRix.Localization.NaturalLanguage;
+using MelmeRix.Localization.NaturalLanguage.Arabic;
+using MelmeRix.Localization.NaturalLanguage.English;
+using Xunit;
+
+namespace MelmeRix.Tests
+{
+	public class NumberToTextTests
+	{
+		[Fact]
+		public void NumbersInArabicWords()
+		{
+			Assert.Equal("ألف", ArabicNumberToTextFormatter.Format(1000));
+			Assert.Equal("ألفان", ArabicNumberToTextFormatter.Format(2000));
+			Assert.Equal("واحد وعشرون", ArabicNumberToTextFormatter.Format(21));
+		}
+
+		[Fact]
+		public void NumbersInEnglishWords()
+		{
+			Assert.Equal("one million, two hundred thirty four thousand, five hundred sixty seven", 1234567.ToString(EnglishNumberToTextFormatter.Default));
+		}
+
+		[Fact]
+		public void ArabicFollowsGenderCaseAndCountedEntity()
+		{
+			Assert.Equal("صفر", ArabicNumberToTextFormatter.Format(0));
+			Assert.Equal("مليون", ArabicNumberToTextFormatter.Format(1000000));
+			Assert.Equal("ألفان وإثنان", ArabicNumberToTextFormatter.Format(2002));
+			Assert.Equal("إحدى وعشرين", ArabicNumberToTextFormatter.Format(21, Gender.Feminine, CaseForm.Accusative));
+			Assert.Equal("إحدى عشرة ألفاً", ArabicNumberToTextFormatter.Format(11000, Gender.Feminine, CaseForm.Accusative));
+			Assert.Equal("مليون ومئتان وأربعة وثلاثون ألف وخمسمئة وسبعة وستون", ArabicNumberToTextFormatter.Format(1234567));
+
+			var books = new CountedEntity()
+				.With(Gender.All, CaseForm.All, NumericForm.One, "كتاب")
+				.With(Gender.All, CaseForm.All, NumericForm.Two, "كتابان")
+				.With(Gender.All, CaseForm.All, NumericForm.ThreeToNine | NumericForm.Ten, "كتب")
+				.With(Gender.All, CaseForm.All, NumericForm.AboveTen, "كتاباً");
+			Assert.Equal("كتاب واحد", ArabicNumberToTextFormatter.Format(1, books, false, Gender.Masculine));
+			Assert.Equal("كتابان", ArabicNumberToTextFormatter.Format(2, books, false, Gender.Masculine));
+			Assert.Equal("ثلاثة كتب", ArabicNumberToTextFormatter.Format(3, books, false, Gender.Masculine));
+			Assert.Equal("كتاباً خمسة عشر", ArabicNumberToTextFormatter.Format(15, books, true, Gender.Masculine));
+		}
+
+		[Fact]
+		public void EnglishScalesFormatProviderAndErrors()
+		{
+			var english = EnglishNumberToTextFormatter.Default;
+			Assert.Equal("zero", english.Format(0));
+			Assert.Equal("nine hundred ninety nine trillion, nine hundred ninety nine billion, nine hundred ninety nine million, nine hundred ninety nine thousand, nine hundred ninety nine",
+				english.Format(999999999999999));
+			Assert.StartsWith("nine quintillion, two hundred twenty three quadrillion,", english.Format(long.MaxValue));
+			Assert.Equal("forty two / 42", string.Format(english.ToFormatProvider(), "{0:N2T} / {0}", 42));
+			Assert.Equal("one hundred one", english.Format("101"));
+			Assert.Throws<ArgumentException>(() => english.Format(4.5));
+			Assert.Throws<ArgumentOutOfRangeException>(() => english.Format(-5));
+		}
+	}
+}
