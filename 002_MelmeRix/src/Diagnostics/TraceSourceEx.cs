@@ -21,7 +21,7 @@ namespace MelmeRix.Diagnostics
 		public TraceSourceEx([NotNull] string name, SourceLevels defaultLevel)
 		{
 			UnderlyingSource = TraceManager.Sources[name];
-			UnderlyingSource.Switch.Level = defaultLevel;
+			if (UnderlyingSource.Switch.Level == SourceLevels.Off) UnderlyingSource.Switch.Level = defaultLevel;
 		}
 
 		public void Verbose(string message, int eventid = 0, [CallerFilePath] string filePath = "", [CallerMemberName] string callerName = "", [CallerLineNumber] int callerLineNumber = -1)
