@@ -474,7 +474,7 @@ namespace MelmeRix
 				return Enumerable.Empty<DataValidationResult>();
 			}
 
-			return new ReadOnlyICollection<DataValidationResult>(results);
+			return new ReadOnlyICollection<DataValidationResult>(results.ToArray());
 		}
 
 		/// <summary>
