@@ -71,15 +71,18 @@ namespace MelmeRix.Tests.Collections
             using (var ui = new SingleThreadContext())
             {
                 var pages = new List<int>();
+                var release = new TaskCompletionSource<bool>();
                 var col = await ui.Run(() => new AsyncVirtualizingCollection<string>(p =>
                 {
                     pages.Add(p.StartOffset);
-                    return Task.Run(() => Page(p, 25));
+                    return p.StartOffset == 0 ? Task.FromResult(Page(p, 25)) : release.Task.ContinueWith(_ => Page(p, 25));
                 }));
-                await WaitFor(ui, () => col.Count == 25 && !col.IsLoading);
+                Assert.Equal(25, await ui.Run(() => col.Count));
 
                 var item = await ui.Run(() => col[17]);
                 Assert.Null(await ui.Run(() => item.Item));
+                Assert.True(await ui.Run(() => col.IsLoading));
+                release.SetResult(true);
                 await WaitFor(ui, () => item.IsLoaded);
 
                 Assert.Equal("item 17", await ui.Run(() => item.Item));
