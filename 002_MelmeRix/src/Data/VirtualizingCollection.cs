@@ -41,8 +41,6 @@ namespace MelmeRix.Data
 
     public VirtualizingCollection( Func<PageDescription, DataPage<T>> loader, PartitioningStrategy partitioningStrategy = null )
     {
-      ArgumentValidation.VerifyNotNull( loader, nameof( loader ) );
-
       _Loader = loader;
       _PartitioningStrategy = partitioningStrategy ?? PartitioningStrategy.Create();
       _Wrappers = new DelegateKeyedCollection<int, Wrapper>( w => w.Index );
