@@ -97,8 +97,8 @@ namespace MelmeRix.Linq
         return a;
       }
 
-      // try to convert current array using converter of the current element
-      converter = TypeDescriptor.GetConverter(currentType);
+      // try to convert current array using converter of the destination type
+      converter = TypeDescriptor.GetConverter(typeof(T));
       if (converter.CanConvertFrom(currentType))
       {
         for (var idx = 0; idx < array.Length; ++idx)

@@ -71,8 +71,7 @@ namespace MelmeRix.Linq
         {
             ArgumentValidation.VerifyNotNull(source, nameof(source));
 
-            var output = source.FirstOrDefault();
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.DefaultIfEmpty(defaultValue).First();
         }
 
         [ContractAnnotation("source:null => halt; predicate:null => halt")]
@@ -85,8 +84,7 @@ namespace MelmeRix.Linq
             ArgumentValidation.VerifyNotNull(source, nameof(source));
             ArgumentValidation.VerifyNotNull(predicate, nameof(predicate));
 
-            var output = source.FirstOrDefault(predicate);
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.Where(predicate).DefaultIfEmpty(defaultValue).First();
         }
 
         [ContractAnnotation("source:null => halt")]
@@ -95,8 +93,7 @@ namespace MelmeRix.Linq
         {
             ArgumentValidation.VerifyNotNull(source, nameof(source));
 
-            var output = source.LastOrDefault();
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.DefaultIfEmpty(defaultValue).Last();
         }
 
         [ContractAnnotation("source:null => halt; predicate:null => halt")]
@@ -109,8 +106,7 @@ namespace MelmeRix.Linq
             ArgumentValidation.VerifyNotNull(source, nameof(source));
             ArgumentValidation.VerifyNotNull(predicate, nameof(predicate));
 
-            var output = source.LastOrDefault(predicate);
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.Where(predicate).DefaultIfEmpty(defaultValue).Last();
         }
 
         [ContractAnnotation("source:null => halt")]
@@ -119,8 +115,7 @@ namespace MelmeRix.Linq
         {
             ArgumentValidation.VerifyNotNull(source, nameof(source));
 
-            var output = source.SingleOrDefault();
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.DefaultIfEmpty(defaultValue).Single();
         }
 
         [ContractAnnotation("source:null => halt; predicate:null => halt")]
@@ -133,8 +128,7 @@ namespace MelmeRix.Linq
             ArgumentValidation.VerifyNotNull(source, nameof(source));
             ArgumentValidation.VerifyNotNull(predicate, nameof(predicate));
 
-            var output = source.SingleOrDefault(predicate);
-            return !Equals(output, default(T)) ? output : defaultValue;
+            return source.Where(predicate).DefaultIfEmpty(defaultValue).Single();
         }
 
         #endregion
@@ -191,7 +185,7 @@ namespace MelmeRix.Linq
             ArgumentValidation.VerifyNotNull(source, nameof(source));
             ArgumentValidation.VerifyNotNull(exceptions, nameof(exceptions));
 
-            return source.Except(exceptions);
+            return Enumerable.Except(source, exceptions);
         }
 
         [ContractAnnotation("source:null => halt; exceptions:null => halt")]

@@ -10,9 +10,8 @@ namespace MelmeRix.Linq
                                       bool isStartInclusive = true, bool isEndInclusive = false)
         {
             var imaginaryStart = isStartInclusive ? start : start + step;
-            var upperBound = isEndInclusive ? end : end - step;
 
-            for (var i = imaginaryStart; i <= upperBound; i += step)
+            for (var i = imaginaryStart; isEndInclusive ? i <= end : i < end; i += step)
             {
                 yield return i;
             }
@@ -22,9 +21,8 @@ namespace MelmeRix.Linq
                                        bool isStartInclusive = true, bool isEndInclusive = false)
         {
             var imaginaryStart = isStartInclusive ? start : start + step;
-            var upperBound = isEndInclusive ? end : end - step;
 
-            for (var i = imaginaryStart; i <= upperBound; i += step)
+            for (var i = imaginaryStart; isEndInclusive ? i <= end : i < end; i += step)
             {
                 yield return i;
             }
@@ -34,9 +32,8 @@ namespace MelmeRix.Linq
                                           bool isStartInclusive = true, bool isEndInclusive = false)
         {
             var imaginaryStart = isStartInclusive ? start : start + step;
-            var upperBound = isEndInclusive ? end : end - step;
 
-            for (var i = imaginaryStart; i <= upperBound; i += step)
+            for (var i = imaginaryStart; isEndInclusive ? i <= end : i < end; i += step)
             {
                 yield return i;
             }
@@ -46,9 +43,8 @@ namespace MelmeRix.Linq
                                          bool isStartInclusive = true, bool isEndInclusive = false)
         {
             var imaginaryStart = isStartInclusive ? start : start + step;
-            var upperBound = isEndInclusive ? end : end - step;
 
-            for (var i = imaginaryStart; i <= upperBound; i += step)
+            for (var i = imaginaryStart; isEndInclusive ? i <= end : i < end; i += step)
             {
                 yield return i;
             }
@@ -58,9 +54,8 @@ namespace MelmeRix.Linq
                                         bool isStartInclusive = true, bool isEndInclusive = false)
         {
             var imaginaryStart = isStartInclusive ? start : start + step;
-            var upperBound = isEndInclusive ? end : end - step;
 
-            for (var i = imaginaryStart; i <= upperBound; i += step)
+            for (var i = imaginaryStart; isEndInclusive ? i <= end : i < end; i += step)
             {
                 yield return i;
             }

@@ -110,7 +110,7 @@ namespace MelmeRix.Linq
             long[] values = source.OrderBy(x => x).ToArray();
             return values.Length % 2 != 0
                 ? values[(values.Length / 2)]
-                : ((decimal)(values[(values.Length / 2)] + values[(values.Length / 2) - 1])) / 2;
+                : ((decimal)values[(values.Length / 2)] + values[(values.Length / 2) - 1]) / 2;
         }
 
         /// <summary>Computes the median of a collection of values.</summary>
@@ -139,7 +139,7 @@ namespace MelmeRix.Linq
             int[] values = source.OrderBy(x => x).ToArray();
             return values.Length % 2 != 0
                 ? values[(values.Length / 2)]
-                : ((decimal)(values[(values.Length / 2)] + values[(values.Length / 2) - 1])) / 2;
+                : ((decimal)values[(values.Length / 2)] + values[(values.Length / 2) - 1]) / 2;
         }
 
         /// <summary>Computes the median of a collection of values.</summary>

@@ -1333,7 +1333,8 @@ namespace MelmeRix.Linq.Async
         {
           if ((enu1 != null) && (await enu1.MoveNext(ct)))
             return true;
-          else if ((enu2 != null) && (await enu2.MoveNext(ct)))
+          enu1 = null;
+          if ((enu2 != null) && (await enu2.MoveNext(ct)))
             return true;
           else
             return false;
@@ -1565,9 +1566,8 @@ namespace MelmeRix.Linq.Async
           ct.ThrowIfCancellationRequested();
           while (await enu.MoveNext(ct))
           {
-            if (predicate(enu.Current, index))
+            if (predicate(enu.Current, index++))
               return true;
-            index++;
           }
           return false;
         },
@@ -1594,9 +1594,8 @@ namespace MelmeRix.Linq.Async
           ct.ThrowIfCancellationRequested();
           while (await enu.MoveNext(ct))
           {
-            if (await predicate(enu.Current, index))
+            if (await predicate(enu.Current, index++))
               return true;
-            index++;
           }
           return false;
         },
@@ -1871,7 +1870,7 @@ namespace MelmeRix.Linq.Async
         // is cleared, so the outer sequence is consulted next.
         if (_InnerEnu != null)
         {
-          if (await _InnerEnu.MoveNext())
+          if (await _InnerEnu.MoveNext(cancellationToken))
           {
             Current = _InnerEnu.Current;
             return true;
@@ -1883,7 +1882,7 @@ namespace MelmeRix.Linq.Async
           }
         }
 
-        if (!await _OuterEnu.MoveNext())
+        if (!await _OuterEnu.MoveNext(cancellationToken))
           return false;
 
         // After the next inner enumerator is opened, the method calls itself to take the step. An
