@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text;
 
 using MelmeRix.Validation;
@@ -42,6 +43,9 @@ namespace MelmeRix.SmartCards {
 			_Parameter1 = parameter1;
 			_Parameter2 = parameter2;
 			_Data = data;
+		}
+		public Command(byte @class, byte instruction, byte parameter1, byte parameter2, byte firstDataByte, params byte[] moreData)
+			: this(@class, instruction, parameter1, parameter2, new[] { firstDataByte }.Concat(moreData).ToArray()) {
 		}
 		public Command(byte @class, byte instruction, byte parameter1, byte parameter2, byte[] data, int expectedResponseLength) {
 			ArgumentValidation.VerifyNotNull(data, nameof(data));

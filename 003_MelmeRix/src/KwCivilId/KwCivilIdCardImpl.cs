@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using MelmeRix.ComponentModel;
 using MelmeRix.Data;
 using MelmeRix.Data.BuiltIn;
+using MelmeRix.Linq;
 using MelmeRix.SmartCards;
 
 namespace MelmeRix.KwCivilId
@@ -105,14 +106,14 @@ namespace MelmeRix.KwCivilId
                 {
                     return false;
                 }
-                CardSerialNumber = readCardSerialNumberResponse.Contents.Take(5).BytesToHexString();
+                CardSerialNumber = readCardSerialNumberResponse.Contents.Take(5).ToHexString();
 
                 var readChipSerialNumberResponse = await SmartCard.TransmitAsync(Commands.ReadTag9F7F);
                 if (!readChipSerialNumberResponse.MeansSuccess || readChipSerialNumberResponse.Contents.Length < 18)
                 {
                     return false;
                 }
-                ChipSerialNumber = readChipSerialNumberResponse.Contents.Skip(10).Take(8).BytesToHexString();
+                ChipSerialNumber = readChipSerialNumberResponse.Contents.Skip(10).Take(8).ToHexString();
 
                 return true;
             }
@@ -213,7 +214,7 @@ namespace MelmeRix.KwCivilId
                     "",
                     new Localization.Translation<string>().WithValue(Localization.Language.Default, nationalityInArabic).WithValue(Localization.Language.BuiltIn.Arabic, nationalityInArabic),
                     new Localization.Translation<string>().WithValue(Localization.Language.Default, nationalityInArabic).WithValue(Localization.Language.BuiltIn.Arabic, nationalityInArabic),
-                    true
+                    true, null, ""
                 ),
                 new BloodType(postalCodeString),
                 new KwAddress(

@@ -24,9 +24,9 @@ namespace MelmeRix.Data.BuiltIn
                     if (number.StartsWith("9") || number.StartsWith("7") || number.StartsWith("6"))
                         Type = PhoneType.Mobile;
                     else if (number.StartsWith("1"))
-                        Type = PhoneType.LandLine;
+                        Type = PhoneType.Home;
                     else
-                        Type = PhoneType.Fax;
+                        Type = PhoneType.HomeFax;
                 }
             }
         }

@@ -1,0 +1,19 @@
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Media.Animation;
+
+namespace MelmeRix.Windows.Media.Animation
+{
+	public static class AnimatableExtensions
+	{
+		/// <summary>Starts the animation on the property; the task completes when the animation ends.</summary>
+		public static Task AnimateAsync(this IAnimatable target, DependencyProperty property, AnimationTimeline animation)
+		{
+			var tcs = new TaskCompletionSource<bool>();
+			var clock = animation.CreateClock();
+			clock.Completed += (s, e) => tcs.TrySetResult(true);
+			target.ApplyAnimationClock(property, clock);
+			return tcs.Task;
+		}
+	}
+}
