@@ -106,6 +106,8 @@ namespace MelmeRix.Tests
             var tags = new List<object>();
             using (new PropertyPathObserver("Partner.Name", "PartnerName").AttachTo(root, tags.Add))
             {
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
                 root.Partner.Name = "x";
                 Assert.Equal(new object[] { "PartnerName" }, tags);
             }

@@ -72,6 +72,8 @@ namespace MelmeRix.ComponentModel
         {
             private readonly PropertyPathObserver _Prototype;
             private readonly WeakReference<IPropertyPathChangeListener> _Listener;
+            // A listener made from a delegate in AttachTo has no other owner, so it is held here.
+            private readonly DelegatePropertyPathChangeListener _DelegateListener;
 
             private WeakReference<object> _Instance;
 
@@ -79,6 +81,7 @@ namespace MelmeRix.ComponentModel
             {
                 _Prototype = prototype;
                 _Listener = new WeakReference<IPropertyPathChangeListener>(listener);
+                _DelegateListener = listener as DelegatePropertyPathChangeListener;
                 AttachTo(instance);
             }
 

@@ -44,7 +44,7 @@ namespace MelmeRix.ComponentModel
 
             var containedService = new Lazy<TMarker>(() => serviceInstance);
 
-            foreach (var interfaceType in typeof(TImpl).GetInterfaces().Where(IsServiceInterfaceType))
+            foreach (var interfaceType in typeof(TImpl).GetInterfaces().Append(typeof(TImpl)).Where(IsServiceInterfaceType))
             {
                 _Services[interfaceType] = containedService;
             }
