@@ -1,7 +1,7 @@
 /*
  * An IFormatProvider that is its own ICustomFormatter and replaces a null or blank argument with
- * the text given after ?? in the format item. In every other case it returns null, which
- * string.Format treats as a request for the argument's normal formatting.
+ * the text given after ?? in the format item. A present argument under ?? gets its plain text; without
+ * ?? it returns null, which string.Format treats as a request for the argument's normal formatting.
  */
 using System;
 
@@ -37,7 +37,7 @@ namespace MelmeRix
       // even one whose ToString is blank.
       var argIsNullOrWhitespace = (arg is string argString) ? string.IsNullOrWhiteSpace(argString) : arg == null;
       if (!argIsNullOrWhitespace)
-        return null;
+        return (arg as IFormattable)?.ToString(null, formatProvider) ?? arg!.ToString();
 
       var nullValue = format.Substring(2);
       // One pair of matching quotes around the fallback is removed: ??'N/A' yields N/A, and ??N/A

@@ -430,9 +430,10 @@ namespace MelmeRix
             string yesterdayFormat = "Yesterday at {0:HH:mm}",
             string defaultFormat = "dddd, dd MMMM, yyyy HH:mm")
         {
-            TimeSpan dtDifference = (relativeTo ?? DateTime.Now) - target;
+            var now = relativeTo ?? DateTime.Now;
+            TimeSpan dtDifference = now - target;
 
-            if ((dtDifference.TotalMinutes <= 1) && options.HasFlag(DateTimeFriendlyStringOptions.WriteSecondsIfDifferenceLessThan1Minute))
+            if ((dtDifference.TotalMinutes < 1) && options.HasFlag(DateTimeFriendlyStringOptions.WriteSecondsIfDifferenceLessThan1Minute))
             {
                 if (dtDifference.Seconds == 0)
                 {
@@ -446,7 +447,7 @@ namespace MelmeRix
                 return string.Format(secondsFormat, dtDifference.Seconds);
             }
 
-            if ((dtDifference.TotalHours <= 1) && options.HasFlag(DateTimeFriendlyStringOptions.WriteMinutesIfDifferenceLessThan1Hour))
+            if ((dtDifference.TotalHours < 1) && options.HasFlag(DateTimeFriendlyStringOptions.WriteMinutesIfDifferenceLessThan1Hour))
             {
                 if (1 == dtDifference.Minutes)
                 {
@@ -456,7 +457,7 @@ namespace MelmeRix
                 return string.Format(minutesFormat, dtDifference.Minutes);
             }
 
-            if ((dtDifference.TotalHours <= 12) && options.HasFlag(DateTimeFriendlyStringOptions.WriteHoursIfDifferenceLessThan12Hours))
+            if ((dtDifference.TotalHours < 12) && options.HasFlag(DateTimeFriendlyStringOptions.WriteHoursIfDifferenceLessThan12Hours))
             {
                 if (1 == dtDifference.Hours)
                 {
@@ -465,11 +466,11 @@ namespace MelmeRix
 
                 return string.Format(hoursFormat, dtDifference.Hours);
             }
-            if (dtDifference.TotalDays <= 1)
+            if (target.Date == now.Date)
             {
                 return string.Format(todayFormat, target);
             }
-            if (dtDifference.TotalDays <= 2)
+            if (target.Date == now.Date.AddDays(-1))
             {
                 return string.Format(yesterdayFormat, target);
             }
