@@ -227,7 +227,7 @@ namespace MelmeRix.SmartCards
             var recSize = receivedBytes.Length;
 
             // recSize goes in as the buffer length and the call updates it by reference. The
-            // Response is built from the whole receivedBytes array.
+            // Response is built from the recSize bytes received.
             var readerResponse = NativeMethods.WinSCard.Transmit(_CardHandle, _ScardIoRequest, fullCommand, fullCommand.Length, _ScardIoRequest, receivedBytes, ref recSize);
             switch (readerResponse)
             {
@@ -244,6 +244,8 @@ namespace MelmeRix.SmartCards
                     throw SmartCardException.FromCode(readerResponse);
             }
 
+            // A card answering with fewer bytes (a status word alone) leaves the rest unfilled.
+            Array.Resize(ref receivedBytes, recSize);
             return new Response(receivedBytes);
         }
 

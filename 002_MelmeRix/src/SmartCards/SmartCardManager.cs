@@ -259,8 +259,8 @@ namespace MelmeRix.SmartCards {
 				if (_Actual == null) {
 					return;
 				}
-				_Readers.Clear();
 				_Actual.Dispose();
+				_Readers.Clear();
 				_Actual = null;
 			}
 		}
