@@ -23,6 +23,8 @@ namespace MelmeRix.Tests
 			public string Name { get => _Name; set => Set(ref _Name, value); }
 			public string NameArabic { get => _NameArabic; set => Set(ref _NameArabic, value); }
 			public string Both => Name + " / " + NameArabic;
+			[DependsOn("NameArabic")]
+			public string Label => Name;
 			[DependsOn("Age")]
 			public int Stamp => _Age * 2;
 			public int Age { get => _Age; set => Set(ref _Age, value); }
@@ -78,7 +80,7 @@ namespace MelmeRix.Tests
 
 			raised.Clear();
 			person.Name = "Ali";
-			Assert.Contains("Both", raised);
+			Assert.Equal(new[] { "Both", "Label", "Name" }, raised.OrderBy(x => x));
 
 			raised.Clear();
 			person.NameArabic = "علي";
