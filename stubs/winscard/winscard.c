@@ -26,12 +26,13 @@
  *
  * The card (ISO 7816-4 short APDUs, class 00):
  *   SELECT (A4)   P1 04 with the aid selects the application (an empty name selects no
- *                 application again); generation 1: P1 03 selects the application's main file,
- *                 P1 01 a directory of the main file by its identifier; generation 3: P1 08
- *                 selects a directory by its path from the main file; both: P1 02 selects a file
- *                 of the current directory. A SELECT with data answers 61 xx (a control
- *                 information block of xx bytes waits for GET RESPONSE); one without data returns
- *                 the block at once if Le equals its length (Le 00 means 256), else 6C xx.
+ *                 application again and answers 90 00); generation 1: P1 03 selects the
+ *                 application's main file, P1 01 a directory of the main file by its identifier;
+ *                 generation 3: P1 08 selects a directory by its path from the main file; both:
+ *                 P1 02 selects a file of the current directory. A SELECT with data answers 61 xx
+ *                 (a control information block of xx bytes waits for GET RESPONSE); one without
+ *                 data returns the block at once if Le equals its length, else 6C xx. As on T=0,
+ *                 Le 00 and a missing Le both mean 256.
  *                 Generation 1 blocks are 10 bytes: 00 00, identifier, type (01 file, 38
  *                 directory), 00 00 00, size (2 bytes). Generation 3 blocks are FCP templates:
  *                 62 L 80 02 size 82 01 type 83 02 identifier (directories without 80).
@@ -44,7 +45,9 @@
  *                 6B 00 past the end, 69 86 without a selected file.
  *   Anything else: 6E 00 (class), 6D 00 (instruction), 6A 86 (P1 P2), 67 00 (length), 6A 82 (not
  *   found). Resetting the card (a reconnect or disconnect with SCARD_RESET_CARD) clears the
- *   selection; other connections then get SCARD_W_RESET_CARD until they reconnect.
+ *   selection; other connections then get SCARD_W_RESET_CARD until they reconnect. An answer
+ *   longer than the receive buffer is lost: SCardTransmit returns SCARD_E_INSUFFICIENT_BUFFER.
+ *   While one connection holds a transaction (they nest), the others' calls wait for its end.
  */
 #include <errno.h>
 #include <pthread.h>

@@ -33,8 +33,7 @@ namespace MelmeRix.Native.NativeMethods
         [Flags]
         public enum Protocol : uint
         {
-            T0 = 0x01,
-            T1 = 0x02
+            T0 = 0x01
         }
 
         /// <summary>What to do with the card on reconnect, end of transaction or disconnect (SCARD_*_CARD)</summary>
