@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Resources;
 using MelmeRix.Localization;
 using Xunit;
@@ -67,6 +68,30 @@ namespace MelmeRix.Tests
 			var missing = new Translation<string>(new ResourceTranslationProvider<string>(new ResourceManager("No.Such.Resources", typeof(LocalizationTests).Assembly), "Key"));
 			Assert.Null(missing[Language.BuiltIn.Arabic]);
 			Assert.Equal("العربية", new ArabicEnglishTextPair("العربية", "Arabic").ToTranslation().Arabic());
+		}
+
+		[Fact]
+		public void ResourceProviderGivesEachLanguageItsResource()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				foreach (var (file, text) in new[] { ("Strings.resources", "Hello"), ("Strings.ar.resources", "مرحبا") })
+					using (var writer = new ResourceWriter(Path.Combine(folder, file)))
+						writer.AddResource("Greeting", text);
+
+				var resources = ResourceManager.CreateFileBasedResourceManager("Strings", folder, null);
+				var greeting = new Translation<string>(new ResourceTranslationProvider<string>(resources, "Greeting"));
+				Assert.Equal("مرحبا", greeting[Language.BuiltIn.Arabic]);
+				Assert.Equal("Hello", greeting[Language.BuiltIn.German]);
+				Assert.Null(new Translation<string>(new ResourceTranslationProvider<string>(resources, "Other"))[Language.BuiltIn.Arabic]);
+				resources.ReleaseAllResources();
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
 		}
 
 		[Fact]
