@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using MelmeRix.ComponentModel;
@@ -182,11 +183,30 @@ namespace MelmeRix.Tests
             Assert.Same(both, asContainer.GetService<IClock>());
         }
 
+        private sealed class DesignModeProbe : MarshalByRefObject
+        {
+            public bool[] Ask() => new[] { DesignTimeEx.IsInDesignMode(), DesignTimeEx.IsInDesignMode("WPF") };
+        }
+
         [Fact]
         public void DesignModeIsOffWithoutAProvider()
         {
-            Assert.False(DesignTimeEx.IsInDesignMode());
-            Assert.False(DesignTimeEx.IsInDesignMode("WPF"));
+            // The WPF provider cannot load under Mono: ask where the application folder holds only the core.
+            var folder = Path.Combine(Path.GetTempPath(), "melmerix-no-wpf-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            foreach (var name in new[] { "MelmeRix.dll", "JetBrains.Annotations.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name), Path.Combine(folder, name));
+            var domain = AppDomain.CreateDomain("no-wpf", null, new AppDomainSetup { ApplicationBase = folder });
+            try
+            {
+                var probe = (DesignModeProbe)domain.CreateInstanceFromAndUnwrap(typeof(DesignModeProbe).Assembly.Location, typeof(DesignModeProbe).FullName);
+                Assert.Equal(new[] { false, false }, probe.Ask());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
