@@ -172,6 +172,13 @@ namespace MelmeRix.Tests
 				Started.SetResult(true);
 				await Task.Delay(Timeout.Infinite, token);
 			}
+
+			[Command]
+			public async Task FailAsync()
+			{
+				await Task.Yield();
+				throw new InvalidOperationException("boom");
+			}
 		}
 
 		[Fact]
@@ -212,6 +219,12 @@ namespace MelmeRix.Tests
 			Assert.False(load.IsExecuting);
 			Assert.Equal(0, load.Progress);
 			Assert.Null(load.LastException);
+
+			var fail = editor.Commands["Fail"];
+			fail.Execute();
+			for (var i = 0; i < 100 && (fail.LastException == null || fail.IsExecuting); i++) await Task.Delay(10);
+			Assert.Equal("boom", fail.LastException.Message);
+			Assert.False(fail.IsExecuting);
 		}
 	}
 }
