@@ -59,6 +59,7 @@ namespace MelmeRix.Tests
 				var loaded = Assembly.Load(fullName);
 				Assert.Equal("hi", loaded.GetType("Greeter").GetMethod("Hello").Invoke(null, null));
 			}
+			Directory.Delete(dir, true);
 		}
 	}
 }
