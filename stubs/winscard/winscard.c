@@ -10,8 +10,9 @@
  * There is one reader, "Virtual Card Reader 0". A card is in it while the folder named by the
  * environment variable MELMERIX_CARD_IMAGE exists (the variable is read at every call); removing
  * or renaming the folder ejects the card, and a new folder is a new card. SCardGetStatusChange
- * reports both. To insert a complete card at once, build the image elsewhere and rename it into
- * place. The card speaks T=0 and computes every answer from the image and the command.
+ * reports both; it looks every 10 ms, so a card out and back within one look goes unnoticed. To
+ * insert a complete card at once, build the image elsewhere and rename it into place. The card
+ * speaks T=0 and computes every answer from the image and the command.
  *
  * Card image (a folder):
  *   atr          the answer to reset, as hex text (spaces and line breaks allowed) or raw bytes;
@@ -143,6 +144,7 @@ static struct handle handles[MAX_HANDLES];
 static int present;
 static dev_t image_dev;
 static ino_t image_ino;
+static char image_seen[4096];
 static unsigned insertions, events, resets;
 static SCARDHANDLE transaction_owner;
 static int transaction_depth;
@@ -174,7 +176,7 @@ static void observe(void)
 	const char *path = image_path();
 	int now = path && stat(path, &st) == 0 && S_ISDIR(st.st_mode);
 
-	if (now && present && st.st_dev == image_dev && st.st_ino == image_ino)
+	if (now && present && st.st_dev == image_dev && st.st_ino == image_ino && strcmp(path, image_seen) == 0)
 		return;
 	if (!now && !present)
 		return;
@@ -186,6 +188,7 @@ static void observe(void)
 	if (now) {
 		image_dev = st.st_dev;
 		image_ino = st.st_ino;
+		snprintf(image_seen, sizeof image_seen, "%s", path);
 		insertions++;
 		events++;
 		reset_card();
@@ -633,14 +636,23 @@ API LONG SCardListReadersW(SCARDCONTEXT context, const WCHAR *groups, WCHAR *rea
 	pthread_mutex_lock(&lock);
 	if (context && !valid_context(context))
 		result = SCARD_E_INVALID_HANDLE;
-	else if (readers && *length < needed)
+	else if (readers && *length == SCARD_AUTOALLOCATE) {
+		/* readers is then where the address of a list allocated here goes (SCardFreeMemory). */
+		WCHAR *list = malloc(needed * sizeof(WCHAR));
+		if (!list)
+			result = SCARD_E_NO_MEMORY;
+		else {
+			*(WCHAR **)readers = list;
+			readers = list;
+		}
+	} else if (readers && *length < needed)
 		result = SCARD_E_INSUFFICIENT_BUFFER;
-	else if (readers) {
+	if (readers && result == SCARD_S_SUCCESS) {
 		for (DWORD i = 0; i < sizeof reader_name; i++)
 			readers[i] = (WCHAR)reader_name[i];
 		readers[needed - 1] = 0;
 	}
-	if (result != SCARD_E_INVALID_HANDLE)
+	if (result == SCARD_S_SUCCESS || result == SCARD_E_INSUFFICIENT_BUFFER)
 		*length = needed;
 	pthread_mutex_unlock(&lock);
 	return result;
