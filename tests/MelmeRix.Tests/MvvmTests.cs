@@ -54,6 +54,10 @@ namespace MelmeRix.Tests
     {
     }
 
+    public interface IMissing : IService
+    {
+    }
+
     public class MvvmTests
     {
         private class Greeter : IGreeter, IClock
@@ -92,6 +96,8 @@ namespace MelmeRix.Tests
 
         private class OtherViewModel : ViewModel
         {
+            [Inject]
+            public IMissing Missing { get; set; }
         }
 
         [Fact]
@@ -134,6 +140,7 @@ namespace MelmeRix.Tests
                 var channel = Host.Current.GetChannelOrDefault("show");
                 var other = channel.Current;
                 Assert.IsType<OtherViewModel>(other);
+                Assert.Null(((OtherViewModel)other).Missing);
 
                 Host.OpenOrShowExisting(() => new PageViewModel(), "show");
                 Host.OpenNewOrShowExisting<OtherViewModel>("show");
