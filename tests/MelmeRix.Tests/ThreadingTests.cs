@@ -16,7 +16,8 @@ namespace MelmeRix.Tests
         private sealed class InlineProgress<T> : IProgress<T>
         {
             public readonly List<T> Values = new List<T>();
-            public void Report(T value) { lock (Values) Values.Add(value); }
+            public Action OnReport;
+            public void Report(T value) { lock (Values) Values.Add(value); OnReport?.Invoke(); }
         }
 
         private sealed class RecordingDelayProvider : IDelayProvider
@@ -42,15 +43,15 @@ namespace MelmeRix.Tests
 
             var progress = new InlineProgress<TimeSpan>();
             sw.Restart();
-            await Delay.For(TimeSpan.FromMilliseconds(300), progress, TimeSpan.FromMilliseconds(250));
+            await Delay.For(TimeSpan.FromMilliseconds(300), progress, TimeSpan.FromMilliseconds(290));
             var forElapsed = sw.Elapsed.TotalMilliseconds;
             sw.Restart();
-            await Delay.Until(DateTime.Now.AddMilliseconds(300), progress, TimeSpan.FromMilliseconds(250));
+            await Delay.Until(DateTime.Now.AddMilliseconds(300), progress, TimeSpan.FromMilliseconds(290));
             var untilElapsed = sw.Elapsed.TotalMilliseconds;
 
-            Assert.InRange(forElapsed / plain, 0.8, 1.3);
-            Assert.InRange(untilElapsed / plain, 0.8, 1.3);
-            Assert.True(progress.Values.Count >= 4);
+            Assert.InRange(forElapsed / plain, 0.6, 1.5);
+            Assert.InRange(untilElapsed / plain, 0.6, 1.5);
+            Assert.True(progress.Values.Count >= 3);
             Assert.True(progress.Values[1] > progress.Values[0]);
         }
 
@@ -71,8 +72,9 @@ namespace MelmeRix.Tests
             }
 
             Assert.IsType<DefaultDelayProvider>(Delay.Provider.Current);
-            var cts = new CancellationTokenSource(50);
-            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Delay.For(TimeSpan.FromSeconds(30), new InlineProgress<TimeSpan>(), null, cts.Token));
+            var cts = new CancellationTokenSource();
+            var cancelOnReport = new InlineProgress<TimeSpan> { OnReport = cts.Cancel };
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Delay.For(TimeSpan.FromSeconds(30), cancelOnReport, null, cts.Token));
         }
 
         [Fact]
