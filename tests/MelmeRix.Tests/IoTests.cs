@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security;
+using System.Threading;
 using System.Threading.Tasks;
 using MelmeRix.Foundation;
 using MelmeRix.IO;
@@ -56,6 +57,38 @@ namespace MelmeRix.Tests
             Assert.False(File.Exists(other));
             Assert.Throws<ObjectDisposedException>(() => scope.Include(kept));
             File.Delete(kept);
+        }
+
+        private sealed class Zeros : Stream
+        {
+            private readonly long _Length;
+            private long _Position;
+            public Zeros(long length) { _Length = length; }
+            public override int Read(byte[] buffer, int offset, int count) { var n = (int)Math.Min(count, _Length - _Position); _Position += n; return n; }
+            public override bool CanRead => true;
+            public override bool CanSeek => false;
+            public override bool CanWrite => false;
+            public override long Length => _Length;
+            public override long Position { get => _Position; set => throw new NotSupportedException(); }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
+            public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+        }
+
+        private sealed class LastProgress : IProgress<float>
+        {
+            public float Min = float.MaxValue, Last;
+            public void Report(float value) { Min = Math.Min(Min, value); Last = value; }
+        }
+
+        [Fact]
+        public async Task CopyProgressStaysAFractionPastTwoGigabytes()
+        {
+            var progress = new LastProgress();
+            await new Zeros(2300L * 1024 * 1024).CopyToAsync(Stream.Null, CancellationToken.None, progress);
+            Assert.True(progress.Min > 0);
+            Assert.Equal(1f, progress.Last);
         }
 
         [Fact]

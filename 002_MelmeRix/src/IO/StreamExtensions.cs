@@ -147,7 +147,7 @@ namespace MelmeRix.IO
                 await source.CopyToAsync(destination, buffer.Length, cancellationToken);
             else
             {
-                var bytesSoFar = 0;
+                var bytesSoFar = 0L;
                 int readBytes;
                 do
                 {
@@ -187,7 +187,7 @@ namespace MelmeRix.IO
                 await source.CopyToAsync(destination);
             else
             {
-                var bytesSoFar = 0;
+                var bytesSoFar = 0L;
                 int readBytes;
                 do
                 {
@@ -229,7 +229,7 @@ namespace MelmeRix.IO
                 await source.CopyToAsync(destination, buffer.Length, cancellationToken);
             else
             {
-                var bytesSoFar = 0;
+                var bytesSoFar = 0L;
                 int readBytes;
                 do
                 {
@@ -271,7 +271,7 @@ namespace MelmeRix.IO
                 await source.CopyToAsync(destination);
             else
             {
-                var bytesSoFar = 0;
+                var bytesSoFar = 0L;
                 int readBytes;
                 do
                 {
