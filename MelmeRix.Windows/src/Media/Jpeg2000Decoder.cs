@@ -62,7 +62,10 @@ namespace MelmeRix.Windows.Media
 
 			image.MakeUniformBPC();
 			image.ApplyIndex();
-			if (image.ColorSpace == COLOR_SPACE.sYCC && !image.ESyccToRGB(info))
+			var isRgb = image.ColorSpace == COLOR_SPACE.sYCC ? image.SyccToRGB(info)
+				: image.ColorSpace == COLOR_SPACE.eYCC ? image.ESyccToRGB(info)
+				: image.ColorSpace != COLOR_SPACE.CMYK || image.CMYKtoRGB(info);
+			if (!isRgb)
 			{
 				throw new InvalidDataException("The JPEG 2000 image could not be converted to RGB.");
 			}
