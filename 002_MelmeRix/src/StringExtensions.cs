@@ -280,7 +280,7 @@ namespace MelmeRix
       {
          ArgumentValidation.VerifyNotNull(culture, nameof(culture));
 
-         return string.IsNullOrWhiteSpace(value) ? value : culture.TextInfo.ToTitleCase(value);
+         return string.IsNullOrWhiteSpace(value) ? value : culture.TextInfo.ToTitleCase(value.ToLower(culture));
       }
 
       /// <summary>

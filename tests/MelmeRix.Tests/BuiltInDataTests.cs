@@ -40,7 +40,7 @@ namespace MelmeRix.Tests
 			Assert.Null(Currency.BuiltIn.FindByISO4217Alpha("XXX"));
 
 			var name = new Name(new[] { "MOHAMMAD", "ahmad", "al-sabah", "" }, "Dr.");
-			Assert.Equal(new[] { "Dr. MOHAMMAD Ahmad Al-Sabah", "MOHAMMAD", "Ahmad", "Al-Sabah" }, new[] { name.Full, name.First, name.Middle, name.Last });
+			Assert.Equal(new[] { "Dr. Mohammad Ahmad Al-Sabah", "Mohammad", "Ahmad", "Al-Sabah" }, new[] { name.Full, name.First, name.Middle, name.Last });
 			Assert.Equal("أنثى", new Sex(false).Text.Arabic());
 			Assert.Equal("AB+", new BloodType("ab+").Full);
 		}

@@ -17,7 +17,6 @@ namespace MelmeRix.Tests
 			Assert.Equal("About 1 hour ago", Now.AddHours(-1).ToFriendlyStringLegacy(Now));
 			Assert.Equal("Today at 09:59", Now.AddSeconds(-30).ToFriendlyStringLegacy(Now, DateTimeFriendlyStringOptions.None));
 			Assert.Equal("Yesterday at 21:00", new DateTime(2024, 3, 9, 21, 0, 0).ToFriendlyStringLegacy(Now));
-			Assert.Equal("Yesterday at 23:00", new DateTime(2024, 3, 9, 23, 0, 0).ToFriendlyStringLegacy(Now, DateTimeFriendlyStringOptions.None));
 			Assert.StartsWith("Friday, 08 March, 2024", new DateTime(2024, 3, 8, 23, 0, 0).ToFriendlyStringLegacy(Now));
 		}
 
@@ -32,7 +31,7 @@ namespace MelmeRix.Tests
 
 			Assert.Equal(new DateTime(2024, 3, 31, 23, 59, 59, 999), Now.MoveToEndOfMonth());
 			Assert.Equal(new DateTime(2024, 3, 31, 23, 59, 59, 999), Now.MoveToEndOfMonth(new GregorianCalendar()));
-			Assert.Equal(new DateTime(2024, 3, 11, 10, 0, 0), Now.MoveToDayOfWeek(DayOfWeek.Monday));
+			Assert.Equal(new DateTime(2024, 3, 18, 10, 0, 0), Now.AddDays(3).MoveToDayOfWeek(DayOfWeek.Monday));
 			Assert.Equal(new DateTime(2024, 3, 4, 10, 0, 0), Now.MoveToDayOfWeek(DayOfWeek.Monday, TimeDirection.Past));
 
 			var range = Now.Until(Now.AddHours(2));

@@ -11,22 +11,22 @@ namespace MelmeRix.Tests
 		[Fact]
 		public void CivilIdNumberGivesBirthDateSerialAndValidity()
 		{
-			var id = new KwCivilIdInfo(" 300022900012 ");
+			var id = new KwCivilIdInfo(" 300022912347 ");
 			Assert.True(id.IsValid);
 			Assert.Equal(new DateTime(2000, 2, 29), id.DateOfBirth);
-			Assert.Equal(1, id.Serial);
-			Assert.Equal(2, id.CheckDigit);
-			Assert.True(KwCivilIdInfo.IsValidCivilId("300022900012"));
+			Assert.Equal(1234, id.Serial);
+			Assert.Equal(7, id.CheckDigit);
+			Assert.True(KwCivilIdInfo.IsValidCivilId("300022912347"));
 		}
 
 		[Fact]
 		public void CivilIdRulesAndCultureParents()
 		{
-			var wrongCheckDigit = new KwCivilIdInfo("300022900013");
+			var wrongCheckDigit = new KwCivilIdInfo("300022912348");
 			Assert.False(wrongCheckDigit.IsCheckDigitValid);
 			Assert.False(wrongCheckDigit.IsValid);
 			Assert.False(new KwCivilIdInfo("300023000012").IsBirthdayValid);
-			Assert.False(KwCivilIdInfo.IsValidCivilId("30002290001x"));
+			Assert.False(KwCivilIdInfo.IsValidCivilId("300022912348") || KwCivilIdInfo.IsValidCivilId("30002290001x"));
 			Assert.Throws<ArgumentException>(() => new KwCivilIdInfo("123"));
 			Assert.Throws<ArgumentException>(() => new KwCivilIdInfo("30002290001x"));
 

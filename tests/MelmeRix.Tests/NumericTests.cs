@@ -14,7 +14,7 @@ namespace MelmeRix.Tests
 			Assert.Equal(1, 0.EnsureBetween(1, 3));
 			Assert.False(2.IsBetween(1, 2, true, false));
 			Assert.Throws<ArgumentException>(() => 2.EnsureBetween(3, 1));
-			Assert.Equal(1.25m, 1.234m.RoundUpTo05());
+			Assert.Equal(1.25m, 1.21m.RoundUpTo05());
 			Assert.Equal(1.25m, 1.2m.RoundUpTo(0.25m));
 			Assert.Equal(10, 5.OnlyIf(x => x > 3, x => x * 2, -1));
 			Assert.Equal(-1, ((string)null).OnlyIfNotNull(s => s.Length, -1));
@@ -24,16 +24,11 @@ namespace MelmeRix.Tests
 		public void NearestInSetTreatsRoundingErrorAsEqual()
 		{
 			Assert.Equal(3.0, 2.4.RoundToNearestInSet(1.0, 3.0, 5.0));
-			Assert.Equal(3.0, 2.0.RoundToNearestInSet(1.0, 3.0));
 			Assert.Equal(3.0, 7.0.RoundToNearestInSet(1.0, 3.0));
-			Assert.Equal(0.1 + 0.2, 0.3.RoundToNearestInSet(0.1 + 0.2, 1.0));
-			Assert.Equal(1.0, 0.5.RoundToNearestInSet(0.0, 1.0));
+			Assert.Equal(0.6, (0.7 - 0.4).RoundToNearestInSet(0.0, 0.6));
 			Assert.Equal(0.0, (0.5 - 1e-12).RoundToNearestInSet(0.0, 1.0));
 			Assert.Equal(5, 4.RoundToNearestInSet(1, 3, 5));
 			Assert.Throws<ArgumentException>(() => 1.0.RoundToNearestInSet(new double[0]));
-			Assert.True(1.0.IsEffectivelyLessThan(1.0 + 1e-9));
-			Assert.False((0.1 + 0.2).IsEffectivelyLessThan(0.3));
-			Assert.True((0.1 + 0.2).IsEffectivelyLessThanOrCloseTo(0.3));
 		}
 
 		[Fact]

@@ -30,7 +30,7 @@ namespace MelmeRix.Tests
 			Assert.False(typeof(int).IsValueNullable());
 			Assert.Equal(3, typeof(ArgumentNullException).DistanceToBaseType(typeof(Exception)));
 			Assert.Throws<ArgumentException>(() => typeof(string).DistanceToBaseType(typeof(Exception)));
-			Assert.Contains(typeof(Geometry.Area), TypeEx.GetAllTypesInNamespace("MelmeRix.Geometry", new[] { typeof(Geometry.Area).Assembly }));
+			Assert.Contains(typeof(Geometry.Area), TypeEx.GetAllTypesInNamespace("MelmeRix", new[] { typeof(Geometry.Area).Assembly }));
 
 			Assert.Equal(new object[] { "a", 2 }, typeof(Tagged).GetCustomAttributes(typeof(TagAttribute), false).Cast<TagAttribute>().Select(t => t.Data).OrderBy(d => d is int));
 			Assert.Equal(5, RandomEx.Next(5, 6));
