@@ -12,7 +12,6 @@ using JetBrains.Annotations;
 
 using MelmeRix.Collections;
 using MelmeRix.Linq;
-using MelmeRix.Validation;
 
 namespace MelmeRix.Data
 {
