@@ -941,7 +941,7 @@ namespace MelmeRix
 					this.IsExecuting = false;
 					this.Progress = 0;
 				}
-				catch (TaskCanceledException)
+				catch (OperationCanceledException)
 				{
 					this.Progress = 0;
 				}
@@ -1597,7 +1597,7 @@ namespace MelmeRix
 
 				internal CommandMetadata(Meta ownerMetadata, MethodInfo executeMethod, MethodInfo canExecute, bool allowConcurrentExecutionIfAsync) : this(ownerMetadata, executeMethod, allowConcurrentExecutionIfAsync)
 				{
-					if (canExecute.ReturnType == typeof(bool))
+					if (canExecute.ReturnType == typeof(bool) || canExecute.ReturnType == typeof(Task<bool>))
 					{
 						this.CanExecute = new CanExecuteMetadata(canExecute);
 					}
@@ -1920,13 +1920,29 @@ namespace MelmeRix
 
 				internal void InvokeWithScopes(Basis instance, IDictionary<PropertyMetadata, IDataValidationScope> scopes)
 				{
+					//a one-parameter validator that names several properties runs once for each of them
+					if (this._PropertiesInActualParameterPositions.Count > this.Method.GetParameters().Length)
+					{
+						foreach (var prop in this._PropertiesInActualParameterPositions)
+						{
+							InvokeWithScopes(instance, scopes, new[] { prop });
+						}
+
+						return;
+					}
+
+					InvokeWithScopes(instance, scopes, this._PropertiesInActualParameterPositions);
+				}
+
+				private void InvokeWithScopes(Basis instance, IDictionary<PropertyMetadata, IDataValidationScope> scopes, IEnumerable<PropertyMetadata> positions)
+				{
 					if (this.IsAsync)
 					{
-						InvokeWithScopesAsyncActual(instance, scopes);
+						InvokeWithScopesAsyncActual(instance, scopes, positions);
 					}
 					else
 					{
-						var args = this._PropertiesInActualParameterPositions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray();
+						var args = positions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray();
 
 						foreach (var item in args.OfType<IDataValidationScope>().Select(x => x.PropertyName))
 						{
@@ -1969,9 +1985,9 @@ namespace MelmeRix
 					}
 				}
 
-				private async void InvokeWithScopesAsyncActual(Basis instance, IDictionary<PropertyMetadata, IDataValidationScope> scopes)
+				private async void InvokeWithScopesAsyncActual(Basis instance, IDictionary<PropertyMetadata, IDataValidationScope> scopes, IEnumerable<PropertyMetadata> positions)
 				{
-					var propsInPos = this._PropertiesInActualParameterPositions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray();
+					var propsInPos = positions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray();
 					try
 					{
 						foreach (var item in propsInPos.OfType<IDataValidationScope>().Select(x => x.PropertyName))
@@ -1979,7 +1995,7 @@ namespace MelmeRix
 							Conditional.OnlyIfNotNull(Conditional.OnlyIfNotNull(instance._ValidationStateManager, x => x.TryGet(item), null), x => x.IsValidating = true, false);
 						}
 
-						await (Task)Method.Invoke(instance, this._PropertiesInActualParameterPositions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray());
+						await (Task)Method.Invoke(instance, positions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray());
 
 						foreach (var item in propsInPos.OfType<IDataValidationScope>().Select(x => x.PropertyName))
 						{

@@ -173,6 +173,27 @@ namespace MelmeRix.Tests
 				await Task.Delay(Timeout.Infinite, token);
 			}
 
+			public readonly TaskCompletionSource<bool> StepGate = new TaskCompletionSource<bool>();
+
+			[Command]
+			public async Task StepAsync(CancellationToken token, IProgress<double> progress)
+			{
+				progress.Report(0.5);
+				await StepGate.Task;
+				token.ThrowIfCancellationRequested();
+			}
+
+			public bool SendAllowed;
+
+			[Command]
+			public void Send() => Saved += 100;
+
+			public async Task<bool> CanSend()
+			{
+				await Task.Yield();
+				return SendAllowed;
+			}
+
 			[Command]
 			public async Task FailAsync()
 			{
@@ -198,6 +219,92 @@ namespace MelmeRix.Tests
 			Assert.Null(editor.Commands["Missing"]);
 		}
 
+		private sealed class CanExecuteChangedProbe : MarshalByRefObject
+		{
+			public bool RaisedByRefresh()
+			{
+				var raised = new List<object>();
+				var plain = new ComponentModel.DelegateCommand(() => { });
+				var save = new Editor().Commands["Save"];
+				plain.CanExecuteChanged += (s, e) => raised.Add(s);
+				save.CanExecuteChanged += (s, e) => raised.Add(s);
+
+				plain.RefreshCanExecute();
+				save.RefreshCanExecute();
+				return raised.SequenceEqual(new object[] { plain, save });
+			}
+		}
+
+		[Fact]
+		public void CanExecuteChangedIsRaisedByRefreshCanExecuteFromAnyWorkingFolder()
+		{
+			// a new application domain subscribes first, from another working folder
+			var folder = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = System.IO.Path.GetTempPath();
+			var domain = AppDomain.CreateDomain("commands", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				var probe = (CanExecuteChangedProbe)domain.CreateInstanceAndUnwrap(typeof(CanExecuteChangedProbe).Assembly.FullName, typeof(CanExecuteChangedProbe).FullName);
+				Assert.True(probe.RaisedByRefresh());
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				Environment.CurrentDirectory = folder;
+			}
+		}
+
+		[Fact]
+		public void AsyncCanExecuteAnswersTheCommand()
+		{
+			UiThread.Run(async () =>
+			{
+				var editor = new Editor();
+				var send = editor.Commands["Send"];
+				var changed = new TaskCompletionSource<bool>();
+				send.CanExecuteChanged += (s, e) => changed.TrySetResult(true);
+
+				send.Execute();
+				await changed.Task;
+				send.Execute();
+				Assert.Equal(0, editor.Saved);
+
+				editor.SendAllowed = true;
+				changed = new TaskCompletionSource<bool>();
+				send.Execute();
+				await changed.Task;
+				send.Execute();
+				Assert.Equal(100, editor.Saved);
+			});
+		}
+
+		private sealed class Contact : Basis
+		{
+			private string _Phone = "1", _Mobile = "2";
+			public string Phone { get => _Phone; set => Set(ref _Phone, value); }
+			public string Mobile { get => _Mobile; set => Set(ref _Mobile, value); }
+
+			[Validator("Phone", "Mobile")]
+			private void Filled(DataValidationScope<string> scope)
+			{
+				if (String.IsNullOrEmpty(scope.Value)) scope.Error("Required");
+			}
+		}
+
+		[Fact]
+		public void AValidatorNamingSeveralPropertiesChecksEach()
+		{
+			var contact = new Contact();
+			contact.Phone = "";
+			Assert.Equal("Required", contact.GetErrors("Phone").Single().ToString());
+			Assert.Empty(contact.GetErrors("Mobile"));
+
+			contact.Phone = "1";
+			contact.Mobile = "";
+			Assert.Empty(contact.GetErrors("Phone"));
+			Assert.Equal("Required", contact.GetErrors("Mobile").Single().ToString());
+		}
+
 		[Fact]
 		public async Task AsyncCommandsReportProgressAndCancel()
 		{
@@ -219,6 +326,15 @@ namespace MelmeRix.Tests
 			Assert.False(load.IsExecuting);
 			Assert.Equal(0, load.Progress);
 			Assert.Null(load.LastException);
+
+			var step = editor.Commands["Step"];
+			step.Execute();
+			Assert.Equal(0.5, step.Progress);
+			step.Cancel();
+			editor.StepGate.SetResult(true);
+			for (var i = 0; i < 100 && step.IsExecuting; i++) await Task.Delay(10);
+			Assert.Equal(0, step.Progress);
+			Assert.Null(step.LastException);
 
 			var fail = editor.Commands["Fail"];
 			fail.Execute();

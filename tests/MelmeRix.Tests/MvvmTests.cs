@@ -198,7 +198,7 @@ namespace MelmeRix.Tests
         [Fact]
         public void DesignModeIsOffWithoutAProvider()
         {
-            // The WPF provider cannot load under Mono: ask where the application folder holds only the core.
+            // Ask where the application folder holds only the core, so that no provider is found.
             var folder = Path.Combine(Path.GetTempPath(), "melmerix-no-wpf-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             foreach (var name in new[] { "MelmeRix.dll", "JetBrains.Annotations.dll" })

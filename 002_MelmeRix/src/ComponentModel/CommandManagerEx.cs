@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 
 using JetBrains.Annotations;
 
@@ -13,7 +14,7 @@ namespace MelmeRix.ComponentModel
 
 		static CommandManagerEx()
 		{
-			_Container = new CompositionContainer(new AssemblyCatalog("MelmeRix.Windows.dll"));
+			_Container = new CompositionContainer(new AssemblyCatalog(Path.Combine(Path.GetDirectoryName(typeof(CommandManagerEx).Assembly.Location), "MelmeRix.Windows.dll")));
 			_Current = new CompositionTarget();
 			DoCompose();
 		}
