@@ -77,7 +77,8 @@ namespace MelmeRix
         /// </summary>
         ~CompositeDisposable()
         {
-            if(_DisposeOnFinalizer)
+            // A constructor refused a null list: there is nothing to dispose.
+            if(_DisposeOnFinalizer && _Disposables != null)
             {
                 Dispose(false);
             }

@@ -19,7 +19,7 @@ namespace MelmeRix
 			while (!cancellationToken.IsCancellationRequested && DateTime.Now < endDateTime)
 			{
 				progress?.Report(DateTime.Now - startDateTime);
-				await Task.Delay((endDateTime - DateTime.Now).EnsureBetween(TimeSpan.Zero, tickEvery), cancellationToken);
+				await Task.Delay((int)Math.Ceiling((endDateTime - DateTime.Now).EnsureBetween(TimeSpan.Zero, tickEvery).TotalMilliseconds), cancellationToken);
 			}
 		}
 
@@ -37,7 +37,7 @@ namespace MelmeRix
 			{
 				totalDuration = DateTime.Now - startDateTime;
 				progress?.Report(totalDuration);
-				await Task.Delay((duration - totalDuration).EnsureBetween(TimeSpan.Zero, tickEvery), cancellationToken);
+				await Task.Delay((int)Math.Ceiling((duration - totalDuration).EnsureBetween(TimeSpan.Zero, tickEvery).TotalMilliseconds), cancellationToken);
 			}
 		}
 	}

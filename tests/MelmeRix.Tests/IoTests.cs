@@ -32,7 +32,9 @@ namespace MelmeRix.Tests
                 var bytes = await FileEx.ReadAllBytesAsync(copy);
                 Assert.Equal(File.ReadAllBytes(path), bytes);
                 using (var stream = File.OpenRead(copy))
-                    Assert.Equal(bytes, stream.ToMemoryStream().ToArray());
+                    Assert.Equal(File.ReadAllText(path), new StreamReader(stream.ToMemoryStream()).ReadToEnd());
+                using (var stream = File.OpenRead(copy))
+                    Assert.Equal(File.ReadAllText(path), new StreamReader(await stream.ToMemoryStreamAsync()).ReadToEnd());
                 Assert.Equal(2, scope.Count());
             }
             Assert.False(File.Exists(path));

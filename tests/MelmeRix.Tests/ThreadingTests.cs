@@ -43,15 +43,18 @@ namespace MelmeRix.Tests
 
             var progress = new InlineProgress<TimeSpan>();
             sw.Restart();
-            await Delay.For(TimeSpan.FromMilliseconds(300), progress, TimeSpan.FromMilliseconds(290));
+            await Delay.For(TimeSpan.FromMilliseconds(300), progress, TimeSpan.FromMilliseconds(100));
             var forElapsed = sw.Elapsed.TotalMilliseconds;
+            var forReports = progress.Values.Count;
             sw.Restart();
-            await Delay.Until(DateTime.Now.AddMilliseconds(300), progress, TimeSpan.FromMilliseconds(290));
+            await Delay.Until(DateTime.Now.AddMilliseconds(300), progress, TimeSpan.FromMilliseconds(100));
             var untilElapsed = sw.Elapsed.TotalMilliseconds;
 
             Assert.InRange(forElapsed / plain, 0.6, 1.5);
             Assert.InRange(untilElapsed / plain, 0.6, 1.5);
-            Assert.True(progress.Values.Count >= 3);
+            // one report each interval and one at the end, with room for a timer that fires a little early
+            Assert.InRange(forReports, 2, 300 / 100 + 3);
+            Assert.InRange(progress.Values.Count - forReports, 2, 300 / 100 + 3);
             Assert.True(progress.Values[1] > progress.Values[0]);
         }
 
@@ -247,6 +250,12 @@ namespace MelmeRix.Tests
             Assert.IsType<InvalidOperationException>(Assert.Single(error.InnerExceptions));
             Assert.Equal(1, a.Count);
             Assert.Equal(1, b.Count);
+            // a composite refused at construction is finalized without a fault (which would end a program)
+            for (var i = 0; i < 10; i++)
+                Assert.Throws<ArgumentNullException>(() => new RefusedComposite());
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.Equal(0, RefusedComposite.Faults);
 
             string got = null;
             EventHandler<EventArgs<string>> handler = (s, e) => got = e.Value;
@@ -256,6 +265,17 @@ namespace MelmeRix.Tests
             handler.Raise(this, "w");
             var pair = new EventArgs<int, string>(1, "x");
             Assert.Equal((1, "x"), (pair.Value1, pair.Value2));
+        }
+
+        private sealed class RefusedComposite : CompositeDisposable
+        {
+            public static int Faults;
+            public RefusedComposite() : base((IDisposable[])null) { }
+            protected override void Dispose(bool isDisposing)
+            {
+                try { base.Dispose(isDisposing); }
+                catch (NullReferenceException) { Interlocked.Increment(ref Faults); }
+            }
         }
 
         private sealed class DeferredThrow : IDisposable

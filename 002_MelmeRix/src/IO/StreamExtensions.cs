@@ -37,6 +37,7 @@ namespace MelmeRix.IO
                 ? new MemoryStream(capacity)
                 : new MemoryStream();
             stream.CopyTo(memoryStream);
+            memoryStream.Position = 0;
             return memoryStream;
         }
 
@@ -62,6 +63,7 @@ namespace MelmeRix.IO
                 ? new MemoryStream(capacity)
                 : new MemoryStream();
             await stream.CopyToAsync(memoryStream);
+            memoryStream.Position = 0;
             return memoryStream;
         }
 
