@@ -29,8 +29,13 @@ namespace MelmeRix.Tests
 			Assert.Equal("مليون", ArabicNumberToTextFormatter.Format(1000000));
 			Assert.Equal("ألفان وإثنان", ArabicNumberToTextFormatter.Format(2002));
 			Assert.Equal("إحدى وعشرين", ArabicNumberToTextFormatter.Format(21, Gender.Feminine, CaseForm.Accusative));
-			Assert.Equal("إحدى عشرة ألفاً", ArabicNumberToTextFormatter.Format(11000, Gender.Feminine, CaseForm.Accusative));
-			Assert.Equal("مليون ومئتان وأربعة وثلاثون ألف وخمسمئة وسبعة وستون", ArabicNumberToTextFormatter.Format(1234567));
+			Assert.Equal("أحد عشر ألفاً", ArabicNumberToTextFormatter.Format(11000, Gender.Feminine, CaseForm.Accusative));
+			Assert.Equal("ثلاثة آلاف", ArabicNumberToTextFormatter.Format(3000, Gender.Feminine));
+			Assert.Equal("مليون ومئتان وأربعة وثلاثون ألفاً وخمسمئة وسبعة وستون", ArabicNumberToTextFormatter.Format(1234567));
+			Assert.Equal("مئة ألف", ArabicNumberToTextFormatter.Format(100000, Gender.Masculine, CaseForm.Accusative));
+			Assert.Equal("مئتا ألف", ArabicNumberToTextFormatter.Format(200000));
+			Assert.Equal("إثنتين", ArabicNumberToTextFormatter.Format(2, Gender.Feminine, CaseForm.Accusative));
+			Assert.Equal("المئة والخمسة والعشرون", ArabicNumberToTextFormatter.Format(125, identify: true));
 
 			var books = new CountedEntity()
 				.With(Gender.All, CaseForm.All, NumericForm.One, "كتاب")

@@ -33,7 +33,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			new NumberInfo(2, "إثنين", Gender.Masculine, CaseForm.Accusative | CaseForm.Genitive     , NumericForm.One         , NumberTextualForm.Counting),
 			
             new NumberInfo(2, "إثنتان", Gender.Feminine, CaseForm.Nominative                         , NumericForm.One         , NumberTextualForm.Counting),
-			new NumberInfo(2, "إثنين", Gender.Feminine, CaseForm.Accusative | CaseForm.Genitive      , NumericForm.One         , NumberTextualForm.Counting),
+			new NumberInfo(2, "إثنتين", Gender.Feminine, CaseForm.Accusative | CaseForm.Genitive      , NumericForm.One         , NumberTextualForm.Counting),
 
 			new NumberInfo(2, "إثنا ", Gender.Masculine, CaseForm.Nominative                         , NumericForm.Ten         , NumberTextualForm.Counting),
 			new NumberInfo(2, "إثني ", Gender.Masculine, CaseForm.Accusative | CaseForm.Genitive     , NumericForm.Ten         , NumberTextualForm.Counting),
@@ -281,7 +281,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
                 {
                     int i = index - 1;
                     if (0 <= i && i < __ScaleEntities.Length)
-						str = GenerateMills(subNumbers[index], __ScaleEntities[i], gender, caseForm, identify);
+						str = GenerateMills(subNumbers[index], __ScaleEntities[i], Gender.Masculine, caseForm, identify);
 					else
 						str = GenerateHundreds(subNumbers[index], gender, caseForm, NumericForm.Any, identify);
 				}
@@ -310,8 +310,10 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 				return Format(number, gender, caseForm, identify) + " " + counted[gender, caseForm, NumericForm.ThreeToNine];
 			else if (number == 10)
 				return Format(number, gender, caseForm, identify) + " " + counted[gender, caseForm, NumericForm.Ten];
+			else if (number % 100 == 0)
+				return Format(number, gender, caseForm, identify).TrimEnd('ن') + " " + counted[gender, CaseForm.Genitive, NumericForm.AboveTen];
 			else
-				return Format(number, gender, caseForm, identify) + " " + counted[gender, caseForm, NumericForm.AboveTen];
+				return Format(number, gender, caseForm, identify) + " " + counted[gender, number % 100 > 10 ? CaseForm.Accusative : caseForm, NumericForm.AboveTen];
 		}
 
 		private static string GenerateHundreds(ulong number, Gender gender, CaseForm caseForm, NumericForm numericForm, bool identify)
@@ -333,7 +335,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 				if (m == null)
 					return "NotImplemented";
 				else
-					return m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
+					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
 			}
 			else
 			{
@@ -342,7 +344,7 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 				if (m == null)
 					return "NotImplemented";
 				else
-					return m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
+					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
 			}
 		}
 
