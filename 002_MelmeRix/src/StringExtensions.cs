@@ -257,7 +257,7 @@ namespace MelmeRix
       }
 
       /// <summary>
-      /// Converts the specified string to title case (except for words that are entirely in upper case, which are considered to be acronyms).
+      /// Converts the specified string to lower case and then to title case, so words entirely in upper case are title-cased too rather than kept as acronyms.
       /// </summary>
       /// <param name="value">The value.</param>
       /// <returns>The specified string converted to title case.</returns>
@@ -269,7 +269,7 @@ namespace MelmeRix
       }
 
       /// <summary>
-      /// Converts the specified string to title case (except for words that are entirely in upper case, which are considered to be acronyms).
+      /// Converts the specified string to lower case and then to title case, so words entirely in upper case are title-cased too rather than kept as acronyms.
       /// </summary>
       /// <param name="value">The value.</param>
       /// <param name="culture">The culture.</param>
