@@ -117,6 +117,24 @@ namespace MelmeRix.Tests.Collections
         }
 
         [Fact]
+        public async Task ChangesReachListenersOnAThreadWithoutAContext()
+        {
+            var seen = new TaskCompletionSource<NotifyCollectionChangedAction>();
+            new Thread(() =>
+            {
+                try
+                {
+                    var col = new ThreadAwareObservableCollection<int>();
+                    col.CollectionChanged += (s, e) => seen.TrySetResult(e.Action);
+                    col.Add(1);
+                }
+                catch (Exception e) { seen.TrySetException(e); }
+            }).Start();
+
+            Assert.Equal(NotifyCollectionChangedAction.Add, await seen.Task);
+        }
+
+        [Fact]
         public void MasterDetailFixupKeepsTheMasterThroughMoveAndReplace()
         {
             var order = new Order();

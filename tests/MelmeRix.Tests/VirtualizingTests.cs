@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
@@ -48,7 +49,8 @@ namespace MelmeRix.Tests.Collections
         public void VirtualizingCollectionReportsAGrowingCountItemByItem()
         {
             var total = 25;
-            var col = new VirtualizingCollection<string>(p => Page(p, total), new SizedStrategy(5));
+            var strategy = new SizedStrategy(5);
+            var col = new VirtualizingCollection<string>(p => Page(p, total), strategy);
             var added = new List<int>();
             col.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Add) added.Add(e.NewStartingIndex); };
 
@@ -56,13 +58,15 @@ namespace MelmeRix.Tests.Collections
             Assert.Equal("item 21", col[21].Item);
             Assert.Equal(new[] { 25, 26, 27 }, added);
             Assert.Equal(28, col.Count);
+            Assert.Equal(new[] { 0, 25 }, strategy.Totals);
         }
 
         private class SizedStrategy : PartitioningStrategy
         {
             private readonly int _Size;
+            public readonly List<int> Totals = new List<int>();
             public SizedStrategy(int size) { _Size = size; }
-            public override PageDescription GetPartitionInfo(int index) => new PageDescription(index / _Size * _Size, _Size);
+            public override PageDescription GetPartitionInfo(int index) { Totals.Add(TotalCount); return new PageDescription(index / _Size * _Size, _Size); }
         }
 
         [Fact]
@@ -72,11 +76,12 @@ namespace MelmeRix.Tests.Collections
             {
                 var pages = new List<int>();
                 var release = new TaskCompletionSource<bool>();
+                var strategy = new SizedStrategy(10);
                 var col = await ui.Run(() => new AsyncVirtualizingCollection<string>(p =>
                 {
                     pages.Add(p.StartOffset);
                     return p.StartOffset == 0 ? Task.FromResult(Page(p, 25)) : release.Task.ContinueWith(_ => Page(p, 25));
-                }));
+                }, strategy));
                 Assert.Equal(25, await ui.Run(() => col.Count));
 
                 var item = await ui.Run(() => col[17]);
@@ -87,6 +92,7 @@ namespace MelmeRix.Tests.Collections
 
                 Assert.Equal("item 17", await ui.Run(() => item.Item));
                 Assert.Equal(new[] { 0, 10 }, await ui.Run(() => pages.ToArray()));
+                Assert.Equal(new[] { 0, 25 }, await ui.Run(() => strategy.Totals.ToArray()));
                 Assert.Equal(17, await ui.Run(() => ((IList<IVirtualItem<string>>)col).IndexOf(item)));
             }
         }
@@ -144,6 +150,37 @@ namespace MelmeRix.Tests.Collections
                 await Assert.ThrowsAnyAsync<OperationCanceledException>(() => { cache.Reset(); return cache.Require(new CancellationToken(true)); });
                 await ui.Drain();
             }
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public async Task CacheAllHoldsOnlyTheLoadThatGetHandsOutForAHeldKey(bool bulk)
+        {
+            var calls = new ConcurrentDictionary<string, int>();
+            var raced = new ManualResetEventSlim();
+            var slow = new TaskCompletionSource<bool>();
+            Func<string, CancellationToken, Task<string>> source = (k, ct) =>
+            {
+                var item = k + "#" + calls.AddOrUpdate(k, 1, (_, n) => n + 1);
+                if (item == "race#1") raced.Wait();
+                return item == "slow#1" ? slow.Task.ContinueWith(_ => item) : Task.FromResult(item);
+            };
+            var cache = bulk ? new BulkLoadableAsyncSourcedCacheCollection<string, string>(ct => null, source)
+                : (ICacheCollection<string, string>)new AsyncSourcedCacheCollection<string, string>(source);
+            var all = cache.All;
+
+            var first = Task.Run(() => cache.Get("race"));
+            SpinWait.SpinUntil(() => calls.ContainsKey("race"));
+            var second = cache.Get("race");
+            raced.Set();
+            Assert.Same(await second, await first);
+            Assert.Equal(new[] { await second }, all);
+
+            var pending = cache.Get("slow");
+            cache.Reset();
+            slow.SetResult(true);
+            await pending;
+            Assert.Equal("slow#2", await cache.Get("slow"));
+            Assert.Equal(new[] { "slow#2" }, all);
         }
 
         private static Task<Tuple<IEnumerable<int>, string>> NextPage(string token) =>

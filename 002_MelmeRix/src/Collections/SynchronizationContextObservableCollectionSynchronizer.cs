@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Threading;
 
 namespace MelmeRix.Collections
@@ -9,7 +10,7 @@ namespace MelmeRix.Collections
 
         public SynchronizationContextObservableCollectionSynchronizer()
         {
-            _SynchronizationContext = SynchronizationContext.Current;
+            _SynchronizationContext = AsyncOperationManager.SynchronizationContext;
         }
 
         public void ThreadSafeRaise(IObservableCollection sender, NotifyCollectionChangedEventHandler handler,

@@ -256,6 +256,7 @@ namespace MelmeRix.Data
 
       var data = await _Loader( chunk );
 
+      _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
       Count = data.TotalCount;
 
       var items = data.Data.ToArray();

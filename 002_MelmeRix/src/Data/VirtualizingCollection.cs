@@ -259,6 +259,7 @@ namespace MelmeRix.Data
 
       var data = _Loader( chunk );
 
+      _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
       Count = data.TotalCount;
 
       var items = data.Data.ToArray();

@@ -51,12 +51,29 @@ namespace MelmeRix.Data.Caching {
         public IObservableCollection<TItem> All => _All.DefaultReadOnlyInstance;
 
         public Task<TItem> Get(TKey key, CancellationToken cancellationToken = default(CancellationToken)) {
-            return _Cache.GetOrAdd(key, k => Load(k, cancellationToken));
+            Task<TItem> held = null;
+            var load = new Task<Task<TItem>>(() => Load(key, held, cancellationToken));
+            var item = load.Unwrap();
+
+            held = _Cache.GetOrAdd(key, item);
+
+            if(held == item) {
+                load.RunSynchronously();
+            }
+
+            return held;
         }
 
-        private async Task<TItem> Load(TKey key, CancellationToken cancellationToken) {
+        private async Task<TItem> Load(TKey key, Task<TItem> load, CancellationToken cancellationToken) {
             var item = await _Source(key, cancellationToken);
-            _All.Add(item);
+            Task<TItem> held;
+
+            lock(_All) {
+                if(_Cache.TryGetValue(key, out held) && held == load) {
+                    _All.Add(item);
+                }
+            }
+
             return item;
         }
 
@@ -74,8 +91,10 @@ namespace MelmeRix.Data.Caching {
         }
 
         public void Reset() {
-            _Cache.Clear();
-            _All.Clear();
+            lock(_All) {
+                _Cache.Clear();
+                _All.Clear();
+            }
         }
     }
 }
