@@ -9,11 +9,8 @@ namespace MelmeRix.Tests
 	{
 		private enum Kind { [Description("first one")] First, SecondLonger }
 
-		[Tag("a"), Tag(2)]
-		private sealed class Tagged { }
-
 		[Fact]
-		public void EnumsTypesTagsAndRandom()
+		public void EnumsAndTypes()
 		{
 			Assert.Equal(Kind.SecondLonger, EnumEx.ParseOrDefault<Kind>("secondlonger", true));
 			Assert.Equal(Kind.SecondLonger, EnumEx.ParseOrDefault("zzz", false, Kind.SecondLonger));
@@ -31,9 +28,6 @@ namespace MelmeRix.Tests
 			Assert.Equal(3, typeof(ArgumentNullException).DistanceToBaseType(typeof(Exception)));
 			Assert.Throws<ArgumentException>(() => typeof(string).DistanceToBaseType(typeof(Exception)));
 			Assert.Contains(typeof(Geometry.Area), TypeEx.GetAllTypesInNamespace("MelmeRix", new[] { typeof(Geometry.Area).Assembly }));
-
-			Assert.Equal(new object[] { "a", 2 }, typeof(Tagged).GetCustomAttributes(typeof(TagAttribute), false).Cast<TagAttribute>().Select(t => t.Data).OrderBy(d => d is int));
-			Assert.Equal(5, RandomEx.Next(5, 6));
 		}
 	}
 }

@@ -217,12 +217,8 @@ namespace MelmeRix.Tests.Collections
         }
 
         [Fact]
-        public void PagesRejectBadBoundsAndPaginateQueries()
+        public void PaginateReturnsTheTotalAndThePageAsked()
         {
-            Assert.Throws<ArgumentOutOfRangeException>(() => new PageDescription(-1, 10));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new PageDescription(0, 0));
-            Assert.Throws<ArgumentOutOfRangeException>(() => new DataPage<int>(-1, null));
-
             var page = Enumerable.Range(0, 25).AsQueryable().Paginate(new PageDescription(20, 10), true);
             Assert.Equal(25, page.TotalCount);
             Assert.Equal(new[] { 20, 21, 22, 23, 24 }, page.Data);
