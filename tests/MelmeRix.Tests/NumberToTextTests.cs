@@ -46,6 +46,28 @@ namespace MelmeRix.Tests
 			Assert.Equal("كتابان", ArabicNumberToTextFormatter.Format(2, books, false, Gender.Masculine));
 			Assert.Equal("ثلاثة كتب", ArabicNumberToTextFormatter.Format(3, books, false, Gender.Masculine));
 			Assert.Equal("كتاباً خمسة عشر", ArabicNumberToTextFormatter.Format(15, books, true, Gender.Masculine));
+
+			Assert.Equal("مئة وثلاثة آلاف", ArabicNumberToTextFormatter.Format(103000));
+			Assert.Equal("مئة وعشرة آلاف", ArabicNumberToTextFormatter.Format(110000));
+			Assert.Equal("مئتان وثلاثة ملايين", ArabicNumberToTextFormatter.Format(203000000));
+			Assert.Equal("مئة ألف وألف", ArabicNumberToTextFormatter.Format(101000));
+			Assert.Equal("مئة ألف وألفان", ArabicNumberToTextFormatter.Format(102000));
+
+			var dinars = new CountedEntity()
+				.With(Gender.All, CaseForm.All, NumericForm.One, "دينار")
+				.With(Gender.All, CaseForm.Nominative, NumericForm.Two, "ديناران")
+				.With(Gender.All, CaseForm.Accusative | CaseForm.Genitive, NumericForm.Two, "دينارين")
+				.With(Gender.All, CaseForm.All, NumericForm.ThreeToNine | NumericForm.Ten, "دنانير")
+				.With(Gender.All, CaseForm.Nominative | CaseForm.Genitive, NumericForm.AboveTen, "دينار")
+				.With(Gender.All, CaseForm.Accusative, NumericForm.AboveTen, "ديناراً");
+			Func<ulong, string> amount = n => ArabicNumberToTextFormatter.Format(n, dinars, false, Gender.Masculine);
+			Assert.Equal("خمسة وعشرون ديناراً", amount(25));
+			Assert.Equal("مئتان وخمسون ديناراً", amount(250));
+			Assert.Equal("مئتا دينار", amount(200));
+			Assert.Equal("ألفا دينار", amount(2000));
+			Assert.Equal("أحد عشر ألف دينار", amount(11000));
+			Assert.Equal("خمسة وعشرون ألف دينار", amount(25000));
+			Assert.Equal("مئة وخمسة دنانير", amount(105));
 		}
 
 		[Fact]

@@ -234,30 +234,23 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
                 return counted[gender, caseForm, NumericForm.One] + " " + Format(1, gender, caseForm, identify);
             else if (number == 2)
                 return counted[gender, caseForm, NumericForm.Two];
-            else if (number < 10)
-            {
-                var str = Format(number, gender, caseForm, identify);
-                return (!isSuffix ? str + " " : "") + counted[gender, caseForm, NumericForm.ThreeToNine] + (isSuffix ? " " + str : "");
-            }
-            else if (number == 10)
-            {
-                var str = Format(number, gender, caseForm, identify);
-                return (!isSuffix ? str + " " : "") + counted[gender, caseForm, NumericForm.Ten] + (isSuffix ? " " + str : "");
-            }
             else
-            {
-                var str = Format(number, gender, caseForm, identify);
-                return (!isSuffix ? str + " " : "") + counted[gender, caseForm, NumericForm.AboveTen] + (isSuffix ? " " + str : "");
-            }
+                return GenerateMills(number, counted, gender, caseForm, identify, isSuffix);
         }
 
         [CLSCompliant(false)]
         public static string Format(ulong number, Gender gender = Gender.Masculine, CaseForm caseForm = CaseForm.Nominative, bool identify = false)
         {
+            return Format(number, gender, caseForm, identify, false);
+        }
+
+        /// <param name="construct">Whether a noun follows the number, so that its last word drops the nun of a dual and the tanween.</param>
+        private static string Format(ulong number, Gender gender, CaseForm caseForm, bool identify, bool construct)
+        {
             var numberInfo = TryGetNumberInfo(number, gender, caseForm, NumericForm.Any, NumberTextualForm.Counting);
 
             if (numberInfo != null)
-                return (identify? "ال" : "") + numberInfo.Text;
+                return (identify? "ال" : "") + (construct ? numberInfo.Text.TrimEnd('ن') : numberInfo.Text);
             
 
             var reversedNumberString = new string(number.ToString(CultureInfo.InvariantCulture).Reverse().ToArray());
@@ -275,13 +268,14 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 					continue;
 
 				string str;
+				var isLast = construct && subNumbers.Take(index).All(n => n == 0);
 				if (index == 0)
-					str = GenerateHundreds(subNumbers[index], gender, caseForm, NumericForm.Any, identify);
+					str = GenerateHundreds(subNumbers[index], gender, caseForm, NumericForm.Any, identify, isLast);
 				else
                 {
                     int i = index - 1;
                     if (0 <= i && i < __ScaleEntities.Length)
-						str = GenerateMills(subNumbers[index], __ScaleEntities[i], Gender.Masculine, caseForm, identify);
+						str = GenerateMills(subNumbers[index], __ScaleEntities[i], Gender.Masculine, caseForm, identify, false, isLast);
 					else
 						str = GenerateHundreds(subNumbers[index], gender, caseForm, NumericForm.Any, identify);
 				}
@@ -298,30 +292,40 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			return sb.ToString();
 		}
 		
-		private static string GenerateMills (ulong number, CountedEntity counted, Gender gender, CaseForm caseForm = CaseForm.Nominative, bool identify = false)
+		/// <summary>
+		/// The number with the counted word in the form its last part asks for; <paramref name="construct"/> as in Format.
+		/// </summary>
+		private static string GenerateMills (ulong number, CountedEntity counted, Gender gender, CaseForm caseForm = CaseForm.Nominative, bool identify = false, bool isSuffix = false, bool construct = false)
 		{
+			var last = number % 100;
+			string word;
 			if (number == 0)
 				return "";
 			else if (number == 1)
 				return counted[gender, caseForm, NumericForm.One];
 			else if (number == 2)
-				return counted[gender, caseForm, NumericForm.Two];
-			else if (number < 10)
-				return Format(number, gender, caseForm, identify) + " " + counted[gender, caseForm, NumericForm.ThreeToNine];
-			else if (number == 10)
-				return Format(number, gender, caseForm, identify) + " " + counted[gender, caseForm, NumericForm.Ten];
-			else if (number % 100 == 0)
-				return Format(number, gender, caseForm, identify).TrimEnd('ن') + " " + counted[gender, CaseForm.Genitive, NumericForm.AboveTen];
+				return construct ? counted[gender, caseForm, NumericForm.Two].TrimEnd('ن') : counted[gender, caseForm, NumericForm.Two];
+			else if (last == 1 || last == 2)
+				return GenerateMills(number - last, counted, gender, caseForm, identify, isSuffix) + " و" + GenerateMills(last, counted, gender, caseForm, identify, isSuffix, construct);
+			else if (last == 0)
+				word = counted[gender, CaseForm.Genitive, NumericForm.AboveTen];
+			else if (last < 10)
+				word = counted[gender, caseForm, NumericForm.ThreeToNine];
+			else if (last == 10)
+				word = counted[gender, caseForm, NumericForm.Ten];
 			else
-				return Format(number, gender, caseForm, identify) + " " + counted[gender, number % 100 > 10 ? CaseForm.Accusative : caseForm, NumericForm.AboveTen];
+				word = counted[gender, construct ? CaseForm.Genitive : CaseForm.Accusative, NumericForm.AboveTen];
+
+			var str = Format(number, gender, caseForm, identify, last == 0 && !isSuffix);
+			return isSuffix ? word + " " + str : str + " " + word;
 		}
 
-		private static string GenerateHundreds(ulong number, Gender gender, CaseForm caseForm, NumericForm numericForm, bool identify)
+		private static string GenerateHundreds(ulong number, Gender gender, CaseForm caseForm, NumericForm numericForm, bool identify, bool construct = false)
 		{
 			var numberInfo = TryGetNumberInfo(number, gender, caseForm, numericForm, NumberTextualForm.Counting);
 
 			if (numberInfo != null)
-				return (identify ? "ال" : "") + numberInfo.Text;
+				return (identify ? "ال" : "") + (construct ? numberInfo.Text.TrimEnd('ن') : numberInfo.Text);
 
 			var number1 = (number / 100);
 			var number2 = GenerateTens(number % 100, gender, caseForm, NumericForm.Any, identify);
