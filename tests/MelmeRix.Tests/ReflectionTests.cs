@@ -28,6 +28,8 @@ namespace MelmeRix.Tests
 			Assert.Equal("WriteLine", ((Expression<Action>)(() => Console.WriteLine())).GetMethodName());
 
 			var customer = new Customer();
+			Expression<Func<string>> captured = () => customer.Address.City;
+			Assert.Equal("customer.Address.City", captured.GetMemberNamesFullPath());
 			city.ToPropertySetter()(customer, "Kuwait");
 			Assert.Equal("Kuwait", typeof(Address).GetProperty("City").CreateGetterDelegate<Address, string>()(customer.Address));
 

@@ -105,7 +105,7 @@ namespace MelmeRix.Expressions
                            : memberExpression.Member.Name;
             }
 
-            return String.Empty;
+            return memberExpression.Member.Name;
         }
 
         public static String GetMemberNamesFullPath<T>(this Expression<Func<T>> memberExpression, bool includeParameterNameInOutput = false)
