@@ -14,10 +14,11 @@ namespace MelmeRix.Tests
         {
             private string _Name;
             private Person _Partner;
+            private ObservableCollection<Person> _Friends = new ObservableCollection<Person>();
 
             public string Name { get => _Name; set => Set(ref _Name, value); }
             public Person Partner { get => _Partner; set => Set(ref _Partner, value); }
-            public ObservableCollection<Person> Friends { get; set; } = new ObservableCollection<Person>();
+            public ObservableCollection<Person> Friends { get => _Friends; set => Set(ref _Friends, value); }
 
             public void Check()
             {
@@ -113,6 +114,9 @@ namespace MelmeRix.Tests
             }
 
             root.Partner.Name = "y";
+            var lone = new Person();
+            new PropertyPathObserver("Partner.Name").AttachTo(lone, tags.Add).Dispose();
+            lone.Partner = new Person();
             Assert.Single(tags);
         }
 
@@ -140,6 +144,16 @@ namespace MelmeRix.Tests
                 root.Friends.Remove(friend);
                 friend.Name = "g";
                 Assert.Equal(303, count);
+
+                root.Friends.Add(friend);
+                root.Friends.Clear();
+                friend.Name = "h";
+                Assert.Equal(503, count);
+                var oldFriends = root.Friends;
+                root.Friends = new ObservableCollection<Person> { friend };
+                oldFriends.Add(new Person());
+                friend.Name = "i";
+                Assert.Equal(703, count);
             }
         }
     }

@@ -384,6 +384,9 @@ namespace MelmeRix.ComponentModel
 
             private void OnInstanceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
             {
+                if (e.Action == NotifyCollectionChangedAction.Reset)
+                    ReattachSuccessor();
+
                 if (e.OldItems != null && e.OldItems.Count > 0)
                 {
                     foreach (object oldItem in e.OldItems)
