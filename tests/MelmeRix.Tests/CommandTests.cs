@@ -26,8 +26,10 @@ namespace MelmeRix.Tests
 
             enabled = true;
             Assert.False(typed.CanExecute(0));
+            Assert.False(typed.CanExecute(null));
             plain.Execute(null);
             typed.Execute(0);
+            typed.Execute(null);
             typed.Execute(2);
             untyped.Execute(null);
             untyped.Execute("u");
@@ -73,6 +75,41 @@ namespace MelmeRix.Tests
         }
 
         [Fact]
+        public void ConcurrentAsyncCommandsStayExecutingUntilTheLastRunEnds()
+        {
+            UiThread.Run(async () =>
+            {
+                var gates = new List<TaskCompletionSource<bool>>();
+                Func<CancellationToken, Task> run = async token =>
+                {
+                    var gate = new TaskCompletionSource<bool>();
+                    gates.Add(gate);
+                    await gate.Task;
+                    token.ThrowIfCancellationRequested();
+                };
+                var plain = new AsyncDelegateCommand(run) { IsConcurrent = true };
+                var typed = new AsyncDelegateCommand<int>((x, token) => run(token)) { IsConcurrent = true };
+
+                async Task Overlap(Func<Task> execute, Func<bool> isExecuting, Action cancel)
+                {
+                    gates.Clear();
+                    var first = execute();
+                    var second = execute();
+                    gates[0].SetResult(true);
+                    await first;
+                    Assert.True(isExecuting());
+                    cancel();
+                    gates[1].SetResult(true);
+                    await Assert.ThrowsAsync<OperationCanceledException>(() => second);
+                    Assert.False(isExecuting());
+                }
+
+                await Overlap(plain.ExecuteAsync, () => plain.IsExecuting, plain.Cancel);
+                await Overlap(() => typed.ExecuteAsync(0), () => typed.IsExecuting, typed.Cancel);
+            });
+        }
+
+        [Fact]
         public void AsyncCommandsTakeParametersAndKeepTheLastFailure()
         {
             UiThread.Run(async () =>
@@ -84,6 +121,8 @@ namespace MelmeRix.Tests
                 ((ICommand)typed).Execute(5);
                 await ((IAsyncCommand)typed).ExecuteAsync();
                 Assert.Equal(new[] { "a", "b", null, null }, received);
+                await ((IParameteredAsyncCommand)new AsyncDelegateCommand<int>(x => { received.Add("n" + x); return Task.FromResult(0); })).ExecuteAsync(null);
+                Assert.Contains("n0", received);
 
                 var failing = new AsyncDelegateCommand(() => throw new InvalidOperationException("boom"));
                 ((ICommand)failing).Execute(null);

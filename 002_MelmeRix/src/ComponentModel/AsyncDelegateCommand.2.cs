@@ -30,6 +30,7 @@ namespace MelmeRix.ComponentModel
 
 
         Boolean _IsExecuting;
+        Int32 _RunningCount;
         Double _Progress;
         CancellationTokenSource _LatestCancellationTokenSource;
 
@@ -141,7 +142,7 @@ namespace MelmeRix.ComponentModel
 
         Task IParameteredAsyncCommand.ExecuteAsync(Object parameter)
         {
-            return ExecuteAsync((T) parameter);
+            return ExecuteAsync(parameter is T ? (T) parameter : default(T));
         }
 
         /// <summary>
@@ -159,6 +160,7 @@ namespace MelmeRix.ComponentModel
 
             try
             {
+                Interlocked.Increment(ref _RunningCount);
                 IsExecuting = true;
 
                 if (SupportsCancellation && SupportsProgress)
@@ -199,7 +201,8 @@ namespace MelmeRix.ComponentModel
             }
             finally
             {
-                IsExecuting = false;
+                if (Interlocked.Decrement(ref _RunningCount) == 0)
+                    IsExecuting = false;
             }
         }
 

@@ -30,6 +30,7 @@ namespace MelmeRix.ComponentModel
 
 
         Boolean _IsExecuting;
+        Int32 _RunningCount;
         Double _Progress;
         CancellationTokenSource _LatestCancellationTokenSource;
 
@@ -153,6 +154,7 @@ namespace MelmeRix.ComponentModel
 
             try
             {
+                Interlocked.Increment(ref _RunningCount);
                 IsExecuting = true;
 
                 if (SupportsCancellation && SupportsProgress)
@@ -193,7 +195,8 @@ namespace MelmeRix.ComponentModel
             }
             finally
             {
-                IsExecuting = false;
+                if (Interlocked.Decrement(ref _RunningCount) == 0)
+                    IsExecuting = false;
             }
         }
 

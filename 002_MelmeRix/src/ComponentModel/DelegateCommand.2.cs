@@ -34,7 +34,7 @@ namespace MelmeRix.ComponentModel
                 ExecuteDelegate(parameter);
         }
 
-        void ICommand.Execute(object parameter) => Execute((T)parameter);
+        void ICommand.Execute(object parameter) => Execute(parameter is T ? (T)parameter : default(T));
 
         public Func<T, bool> CanExecuteDelegate
         {
@@ -51,7 +51,7 @@ namespace MelmeRix.ComponentModel
             return _CanExecuteDelegate == null || _CanExecuteDelegate(parameter);
         }
 
-        bool ICommand.CanExecute(object parameter) => CanExecute((T)parameter);
+        bool ICommand.CanExecute(object parameter) => CanExecute(parameter is T ? (T)parameter : default(T));
         public void RefreshCanExecute() => CanExecuteChangedInternal?.Invoke(this, EventArgs.Empty);
 
         private event EventHandler CanExecuteChangedInternal;
