@@ -1969,7 +1969,11 @@ namespace MelmeRix
 							Conditional.OnlyIfNotNull(Conditional.OnlyIfNotNull(instance._ValidationStateManager, x => x.TryGet(item), null), x => x.IsValidating = true, false);
 						}
 
-						await (Task)Method.Invoke(instance, this._PropertiesInActualParameterPositions.Select(prop => prop == null ? Type.Missing : (object)scopes[prop]).ToArray());
+						//a one-parameter validator that names several properties runs once for each of them
+						foreach (var args in propsInPos.Length > this.Method.GetParameters().Length ? propsInPos.Select(x => new[] { x }) : new[] { propsInPos })
+						{
+							await (Task)Method.Invoke(instance, args);
+						}
 
 						foreach (var item in propsInPos.OfType<IDataValidationScope>().Select(x => x.PropertyName))
 						{

@@ -291,8 +291,27 @@ namespace MelmeRix.Tests
 			}
 		}
 
+		private sealed class AsyncContact : Basis
+		{
+			public string Phone { get; set; } = "";
+			public string Mobile { get; set; } = "2";
+
+			[Validator("Phone", "Mobile")]
+			private async Task Filled(DataValidationScope<string> scope)
+			{
+				await Task.Yield();
+				if (String.IsNullOrEmpty(scope.Value)) scope.Error("Required");
+			}
+
+			public Task CheckAsync()
+			{
+				var validator = Metadata.GetValidators().Single();
+				return validator.InvokeWithScopesAsync(this, validator.ForProperties.ToDictionary(x => x, x => (IDataValidationScope)new DataValidationScope<string>(this, (string)x.GetValue(this), x.Name)));
+			}
+		}
+
 		[Fact]
-		public void AValidatorNamingSeveralPropertiesChecksEach()
+		public async Task AValidatorNamingSeveralPropertiesChecksEach()
 		{
 			var contact = new Contact();
 			contact.Phone = "";
@@ -303,6 +322,11 @@ namespace MelmeRix.Tests
 			contact.Mobile = "";
 			Assert.Empty(contact.GetErrors("Phone"));
 			Assert.Equal("Required", contact.GetErrors("Mobile").Single().ToString());
+
+			var other = new AsyncContact();
+			await other.CheckAsync();
+			Assert.Equal("Required", other.GetErrors("Phone").Single().ToString());
+			Assert.Empty(other.GetErrors("Mobile"));
 		}
 
 		[Fact]
