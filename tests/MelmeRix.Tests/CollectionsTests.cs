@@ -120,17 +120,22 @@ namespace MelmeRix.Tests.Collections
         public async Task ChangesReachListenersOnAThreadWithoutAContext()
         {
             var seen = new TaskCompletionSource<NotifyCollectionChangedAction>();
+            var seenOld = new TaskCompletionSource<NotifyCollectionChangedAction>();
             new Thread(() =>
             {
                 try
                 {
+                    var old = new SynchronizationContextAwareObservableCollection<int>();
+                    old.CollectionChanged += (s, e) => seenOld.TrySetResult(e.Action);
+                    old.Add(1);
                     var col = new ThreadAwareObservableCollection<int>();
                     col.CollectionChanged += (s, e) => seen.TrySetResult(e.Action);
                     col.Add(1);
                 }
-                catch (Exception e) { seen.TrySetException(e); }
+                catch (Exception e) { seen.TrySetException(e); seenOld.TrySetException(e); }
             }).Start();
 
+            Assert.Equal(NotifyCollectionChangedAction.Add, await seenOld.Task);
             Assert.Equal(NotifyCollectionChangedAction.Add, await seen.Task);
         }
 
@@ -242,6 +247,7 @@ namespace MelmeRix.Tests.Collections
             Func<string, string, bool> ignoreCase = (x, y) => string.Equals(x, y, StringComparison.OrdinalIgnoreCase);
             var comparer = ignoreCase.ToEqualityComparer(x => x.ToUpperInvariant().GetHashCode());
             Assert.Equal(new[] { "a", "B" }, new[] { "a", "A", "B", "b" }.Distinct(comparer));
+            Assert.Equal(new[] { "a", "B" }, new[] { "a", "A", "B", "b" }.Distinct(ignoreCase.ToEqualityComparer()));
             Assert.True(new DelegateEqualityComparer<int>(x => x % 10).Equals(3, 13));
 
             var s1 = "x";
@@ -272,6 +278,7 @@ namespace MelmeRix.Tests.Collections
                     dict["a"] = 2;
                     dict["b"] = 3;
                     dict.Remove("b");
+                    Assert.False(((ICollection<KeyValuePair<string, int>>)dict).Remove(new KeyValuePair<string, int>("a", 9)));
                 });
                 await ui.Drain();
 
@@ -280,6 +287,14 @@ namespace MelmeRix.Tests.Collections
                 Assert.Equal(2, dict["a"]);
                 Assert.Equal(new[] { 2 }, dict.ObservableValues);
             }
+        }
+
+        [Fact]
+        public void ConcurrentSetsOfOneKeyLeaveItsValueInTheValues()
+        {
+            var dict = new ObservableConcurrentDictionary<int, int>();
+            Parallel.For(0, 100000, i => dict[0] = i);
+            Assert.Equal(new[] { dict[0] }, dict.ObservableValues);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MelmeRix.Generics;
 using MelmeRix.Validation;
 
 namespace MelmeRix.Collections
@@ -44,7 +43,8 @@ namespace MelmeRix.Collections
 		{
 			if (HashCodeDelegate != null)
 				return HashCodeDelegate(obj);
-			return obj.IsNotNullIgnoreNonNullableStructs() ? obj.GetHashCode() : 0;
+			// An equality delegate alone gives no hash to match it, so all items share one.
+			return 0;
 		}
 	}
 }

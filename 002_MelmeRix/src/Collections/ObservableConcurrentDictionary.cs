@@ -106,49 +106,58 @@ namespace MelmeRix.Collections
 
         private void TryAddWithNotification(TKey key, TValue value)
         {
-            if (_Dictionary.TryAdd(key, value))
+            lock (_Items)
             {
-                NotifyAdd(new KeyValuePair<TKey, TValue>(key, value));
-                _Items.Add(value);
+                if (_Dictionary.TryAdd(key, value))
+                {
+                    NotifyAdd(new KeyValuePair<TKey, TValue>(key, value));
+                    _Items.Add(value);
+                }
             }
         }
 
         private bool TryRemoveWithNotification(TKey key, out TValue value)
         {
-            bool ret = _Dictionary.TryRemove(key, out value);
-            if (ret)
+            lock (_Items)
             {
-                NotifyRemove(new KeyValuePair<TKey, TValue>(key, value));
-                _Items.Remove(value);
+                bool ret = _Dictionary.TryRemove(key, out value);
+                if (ret)
+                {
+                    NotifyRemove(new KeyValuePair<TKey, TValue>(key, value));
+                    _Items.Remove(value);
+                }
+                return ret;
             }
-            return ret;
         }
 
         private void UpdateWithNotification(TKey key, TValue value)
         {
             bool isUpdate = false;
             TValue oldValue = default(TValue);
-            _Dictionary.AddOrUpdate(key, value, (z, v) =>
+            lock (_Items)
             {
-                isUpdate = true;
-                oldValue = v;
-                return value;
-            });
-
-            if (isUpdate)
-            {
-                NotifyReplace(new KeyValuePair<TKey, TValue>(key, value),
-                    new KeyValuePair<TKey, TValue>(key, oldValue));
-                int index = _Items.IndexOf(oldValue);
-                if (index >= 0)
+                _Dictionary.AddOrUpdate(key, value, (z, v) =>
                 {
-                    _Items[index] = value;
+                    isUpdate = true;
+                    oldValue = v;
+                    return value;
+                });
+
+                if (isUpdate)
+                {
+                    NotifyReplace(new KeyValuePair<TKey, TValue>(key, value),
+                        new KeyValuePair<TKey, TValue>(key, oldValue));
+                    int index = _Items.IndexOf(oldValue);
+                    if (index >= 0)
+                    {
+                        _Items[index] = value;
+                    }
                 }
-            }
-            else
-            {
-                NotifyAdd(new KeyValuePair<TKey, TValue>(key, value));
-                _Items.Add(value);
+                else
+                {
+                    NotifyAdd(new KeyValuePair<TKey, TValue>(key, value));
+                    _Items.Add(value);
+                }
             }
         }
 
@@ -166,9 +175,12 @@ namespace MelmeRix.Collections
 
         void ICollection<KeyValuePair<TKey, TValue>>.Clear()
         {
-            _Dictionary.Clear();
-            _Items.Clear();
-            NotifyReset();
+            lock (_Items)
+            {
+                _Dictionary.Clear();
+                _Items.Clear();
+                NotifyReset();
+            }
         }
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Contains(KeyValuePair<TKey, TValue> item)
@@ -187,8 +199,16 @@ namespace MelmeRix.Collections
 
         bool ICollection<KeyValuePair<TKey, TValue>>.Remove(KeyValuePair<TKey, TValue> item)
         {
-            TValue discard;
-            return TryRemoveWithNotification(item.Key, out discard);
+            lock (_Items)
+            {
+                bool ret = ((ICollection<KeyValuePair<TKey, TValue>>)_Dictionary).Remove(item);
+                if (ret)
+                {
+                    NotifyRemove(item);
+                    _Items.Remove(item.Value);
+                }
+                return ret;
+            }
         }
         #endregion
 

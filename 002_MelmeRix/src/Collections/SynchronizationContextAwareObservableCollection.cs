@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Threading;
 using JetBrains.Annotations;
 
@@ -12,19 +13,19 @@ namespace MelmeRix.Collections
     {
         private readonly SynchronizationContext _SynchronizationContext;
 
-        public SynchronizationContextAwareObservableCollection() : this(SynchronizationContext.Current)
+        public SynchronizationContextAwareObservableCollection() : this(AsyncOperationManager.SynchronizationContext)
         {
             
         }
 
         public SynchronizationContextAwareObservableCollection(List<T> list) : this(list,
-            SynchronizationContext.Current)
+            AsyncOperationManager.SynchronizationContext)
         {
             
         }
 
         public SynchronizationContextAwareObservableCollection([NotNull]IEnumerable<T> collection) : this(collection,
-            SynchronizationContext.Current)
+            AsyncOperationManager.SynchronizationContext)
         {
             
         }
