@@ -66,6 +66,12 @@ namespace MelmeRix.Tests
 
             var cancelled = new CancellationToken(true);
             await Assert.ThrowsAnyAsync<OperationCanceledException>(() => outer.SelectMany(i => inner[i]).ToList(cancelled));
+
+            var cts = new CancellationTokenSource();
+            var enu = outer.SelectMany(i => inner[i]).GetEnumerator();
+            while (await enu.MoveNext(cts.Token) && enu.Current != 8) { }
+            cts.Cancel();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => enu.MoveNext(cts.Token));
         }
 
         [Fact]

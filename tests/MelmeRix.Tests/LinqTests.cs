@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using MelmeRix.Linq;
 using Xunit;
 
@@ -49,6 +51,21 @@ namespace MelmeRix.Tests
             Assert.Equal(new[] { 1, 2 }, new[] { "1", "2" }.Convert<int>());
             Assert.Equal(new[] { 1, 2 }, new[] { "1", "2" }.Convert<int>(new TypeConverter(), false));
             Assert.Throws<NotSupportedException>(() => new[] { 1 }.Convert<Guid>());
+        }
+
+        [Fact]
+        public void ChunksKeepTheirItemsWhenTheSequenceIsMaterializedFirst()
+        {
+            var chunks = Enumerable.Range(1, 5).SplitToChunksOfSize(2).ToList();
+            Assert.Equal(new[] { "12", "34", "5" }, chunks.Select(c => string.Concat(c)));
+        }
+
+        [Fact]
+        public void CloneKeepsTheKeyComparer()
+        {
+            var source = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase) { ["a"] = 1 };
+            Assert.Equal(1, source.Clone()["A"]);
+            Assert.Equal(1, ((IDictionary<string, int>)source).Clone()["A"]);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace MelmeRix.Linq
     public static IDictionary<TKey, TValue> Clone<TKey, TValue>([NotNull] this IDictionary<TKey, TValue> source)
     {
       source.VerifyNotNull(nameof(source));
-      return source.ToDictionary(x => x.Key, x => x.Value);
+      return source.ToDictionary(x => x.Key, x => x.Value, (source as Dictionary<TKey, TValue>)?.Comparer);
     }
 
     /// <summary>
@@ -102,7 +102,7 @@ namespace MelmeRix.Linq
     public static Dictionary<TKey, TValue> Clone<TKey, TValue>([NotNull] this Dictionary<TKey, TValue> source)
     {
       source.VerifyNotNull(nameof(source));
-      return source.ToDictionary(x => x.Key, x => x.Value);
+      return source.ToDictionary(x => x.Key, x => x.Value, source.Comparer);
     }
   }
 }

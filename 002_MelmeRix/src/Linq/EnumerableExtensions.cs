@@ -282,7 +282,7 @@ namespace MelmeRix.Linq
             {
                 while (enumerator.MoveNext())
                 {
-                    yield return GetChunkImpl(enumerator, chunkSize);
+                    yield return GetChunkImpl(enumerator, chunkSize).ToList();
                 }
             }
         }
