@@ -43,7 +43,7 @@ namespace MelmeRix
         /// <param name="targetMoment">Moment in time to invoke the given method/lambda.</param>
         public static Task InvokeOn(this Action action, DateTime targetMoment)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero));
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace MelmeRix
         /// <param name="cancellationToken">The <see cref="CancellationToken"/> to cancel the delay.</param>
         public static Task InvokeOn(this Action action, DateTime targetMoment, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), cancellationToken);
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace MelmeRix
         /// <param name="param1">Parameter to pass to the given <paramref name="action"/>.</param>
         public static Task InvokeOn<T>(this Action<T> action, DateTime targetMoment, T param1)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1);
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace MelmeRix
         /// <param name="cancellationToken">The <see cref="CancellationToken"/> to cancel the delay.</param>
         public static Task InvokeOn<T>(this Action<T> action, DateTime targetMoment, T param1, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, cancellationToken);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace MelmeRix
         /// <param name="param2">Parameter 2 to pass to the given <paramref name="action"/>.</param>
         public static Task InvokeOn<T1, T2>(this Action<T1, T2> action, DateTime targetMoment, T1 param1, T2 param2)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, param2);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, param2);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace MelmeRix
         /// <param name="cancellationToken">The <see cref="CancellationToken"/> to cancel the delay.</param>
         public static Task InvokeOn<T1, T2>(this Action<T1, T2> action, DateTime targetMoment, T1 param1, T2 param2, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, param2, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, param2, cancellationToken);
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace MelmeRix
         /// <param name="cancellationToken">The <see cref="CancellationToken"/> to cancel the delay.</param>
         public static Task InvokeOn(this Action<CancellationToken> action, DateTime targetMoment, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), cancellationToken);
         }
         #endregion Actions that do not return values
 
@@ -239,7 +239,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<T> InvokeOn<T>(this Func<T> action, DateTime targetMoment)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero));
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<T> InvokeOn<T>(this Func<T> action, DateTime targetMoment, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), cancellationToken);
         }
 
         /// <summary>
@@ -299,7 +299,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<TResult> InvokeOn<T1, TResult>(this Func<T1, TResult> action, DateTime targetMoment, T1 param1)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1);
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<TResult> InvokeOn<T1, TResult>(this Func<T1, TResult> action, DateTime targetMoment, T1 param1, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, cancellationToken);
         }
 
         /// <summary>
@@ -366,7 +366,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<TResult> InvokeOn<T1, T2, TResult>(this Func<T1, T2, TResult> action, DateTime targetMoment, T1 param1, T2 param2)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, param2);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, param2);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<TResult> InvokeOn<T1, T2, TResult>(this Func<T1, T2, TResult> action, DateTime targetMoment, T1 param1, T2 param2, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, param1, param2, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), param1, param2, cancellationToken);
         }
 
         /// <summary>
@@ -412,7 +412,7 @@ namespace MelmeRix
         /// <returns>The value returned from <paramref name="action"/></returns>
         public static Task<TResult> InvokeOn<TResult>(this Func<CancellationToken, TResult> action, DateTime targetMoment, CancellationToken cancellationToken)
         {
-            return InvokeAfter(action, targetMoment - DateTime.Now, cancellationToken);
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero), cancellationToken);
         }
         #endregion
     }

@@ -56,6 +56,11 @@ namespace MelmeRix.Tests
             Assert.InRange(forReports, 2, 300 / 100 + 3);
             Assert.InRange(progress.Values.Count - forReports, 2, 300 / 100 + 3);
             Assert.True(progress.Values[1] > progress.Values[0]);
+
+            // an interval longer than what is left ends the delay at its end
+            sw.Restart();
+            await Delay.For(TimeSpan.FromMilliseconds(300), new InlineProgress<TimeSpan>(), TimeSpan.FromMilliseconds(250));
+            Assert.InRange(sw.Elapsed.TotalMilliseconds / plain, 0.6, 1.5);
         }
 
         [Fact]
@@ -94,6 +99,11 @@ namespace MelmeRix.Tests
 
             Func<int, int, int> add = (a, b) => a + b;
             Assert.Equal(5, await add.InvokeAfter(TimeSpan.FromMilliseconds(20), 2, 3));
+            // a moment already past runs at once
+            Assert.Equal(5, await add.InvokeOn(DateTime.Now.AddSeconds(-1), 2, 3));
+            var pastRan = new ManualResetEventSlim();
+            Threading.DelayedExecutionExtensions.InvokeOn(() => pastRan.Set(), DateTime.Now.AddSeconds(-1));
+            Assert.True(pastRan.Wait(5000));
             var cts = new CancellationTokenSource(50);
             var called = false;
             Action action = () => called = true;
@@ -169,6 +179,8 @@ namespace MelmeRix.Tests
             Func<Task<int>> threadOnScheduler = () => Task.Factory.StartNew(() => Thread.CurrentThread.ManagedThreadId, CancellationToken.None, TaskCreationOptions.None, scheduler);
             var first = await threadOnScheduler();
             Assert.Equal(first, await threadOnScheduler());
+            // another thread can queue while a task on the scheduler runs and waits for it
+            Assert.True(await Task.Factory.StartNew(() => Task.Run(() => { threadOnScheduler(); }).Wait(5000), CancellationToken.None, TaskCreationOptions.None, scheduler));
 
             var context = new SynchronizationContext();
             string sent = null;

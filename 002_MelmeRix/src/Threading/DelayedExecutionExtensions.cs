@@ -68,8 +68,8 @@ namespace MelmeRix.Threading
         {
             // The delay is measured against DateTime.Now, and subtraction ignores DateTime.Kind,
             // so targetMoment should be local time; for example, a moment 30 seconds ahead becomes
-            // a 30-second delay.
-            return InvokeAfter(action, targetMoment - DateTime.Now);
+            // a 30-second delay, and a moment already past runs the action at once.
+            return InvokeAfter(action, (targetMoment - DateTime.Now).EnsureGreaterThanOrEquals(TimeSpan.Zero));
         }
 
         private sealed class DelayedExecution : IDelayedExecution

@@ -71,20 +71,22 @@ namespace MelmeRix.Threading
                 if (_IsStoppRequested)
                     break;
 
-                // The lock stays held while each task runs, so other threads calling QueueTask
-                // block until the pass ends. The worker itself can still queue tasks because
-                // Monitor locks are re-entrant, and the Count check picks those tasks up in the
-                // same pass.
-                lock (_Queue)
+                // The lock is held only to read the front task, not while it runs, so other
+                // threads calling QueueTask never wait for a task, and the Count check picks up
+                // tasks queued meanwhile in the same pass.
+                while (true)
                 {
-                    while (_Queue.Count > 0)
+                    Task task;
+                    lock (_Queue)
                     {
-                        var task = _Queue.First.Value;
-                        // TryDequeue removes the front task before it runs, so a task is never
-                        // executed twice and the loop always moves forward.
-                        if (TryDequeue(task))
-                            TryExecuteTask(task);
+                        if (_Queue.Count == 0)
+                            break;
+                        task = _Queue.First.Value;
                     }
+                    // TryDequeue removes the front task before it runs, so a task is never
+                    // executed twice and the loop always moves forward.
+                    if (TryDequeue(task))
+                        TryExecuteTask(task);
                 }
 
                 // Reset comes before the next drain, so a task queued between Wait returning and
