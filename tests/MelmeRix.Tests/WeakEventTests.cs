@@ -28,6 +28,9 @@ namespace MelmeRix.Tests.Collections
             public void OnPropertyChanged(object sender, PropertyChangedEventArgs e) => _Heard.Value += 10;
         }
 
+        private static int _StaticHeard;
+        private static void OnStatic(object sender, EventArgs e) => _StaticHeard++;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Subscribe(Source source, StrongBox<int> heard)
         {
@@ -50,6 +53,20 @@ namespace MelmeRix.Tests.Collections
 
             Assert.Equal(11, heard.Value);
             Assert.False(source.HasListeners);
+        }
+
+        [Fact]
+        public void WeakHandlerForAStaticMethodAlwaysForwards()
+        {
+            var source = new Source();
+            source.Changed += new WeakEventHandler(OnStatic, h => source.Changed -= h);
+            source.PropertyChanged += new WeakPropertyChangedEventHandler(OnStatic, h => source.PropertyChanged -= h);
+            source.Raise();
+            ((EventHandler<EventArgs>)new WeakEventHandler<EventArgs>(OnStatic))(this, EventArgs.Empty);
+            ((PropertyChangingEventHandler)new WeakPropertyChangingEventHandler(OnStatic))(this, null);
+
+            Assert.Equal(4, _StaticHeard);
+            Assert.True(source.HasListeners);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace MelmeRix.Events
 		private void ReceiveEvent(object sender, EventArgs args)
 		{
 			object target = _Target.Target;
-			if (target != null)
+			if (target != null || _Method.IsStatic)
 			{
 				_Method.Invoke(target, new[] { sender, args });
 			}
@@ -169,7 +169,7 @@ namespace MelmeRix.Events
 		private void ReceiveEvent(object sender, TArgs args)
 		{
 			object target = _Target.Target;
-			if (target != null)
+			if (target != null || _Method.IsStatic)
 			{
 				_Method.Invoke(target, new object[] { sender, args });
 			}

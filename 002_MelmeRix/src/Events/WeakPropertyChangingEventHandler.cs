@@ -42,7 +42,7 @@ namespace MelmeRix.Events
 		private void ReceiveEvent(object sender, PropertyChangingEventArgs args)
 		{
 			object target = _Target.Target;
-			if (target != null)
+			if (target != null || _Method.IsStatic)
 			{
 				_Method.Invoke(target, new[] { sender, args });
 			}
