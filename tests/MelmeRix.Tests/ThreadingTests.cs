@@ -180,7 +180,8 @@ namespace MelmeRix.Tests
             var first = await threadOnScheduler();
             Assert.Equal(first, await threadOnScheduler());
             // another thread can queue while a task on the scheduler runs and waits for it
-            Assert.True(await Task.Factory.StartNew(() => Task.Run(() => { threadOnScheduler(); }).Wait(5000), CancellationToken.None, TaskCreationOptions.None, scheduler));
+            Func<bool> queueFromAnotherThread = () => { var other = new Thread(() => threadOnScheduler()); other.Start(); return other.Join(5000); };
+            Assert.True(await Task.Factory.StartNew(queueFromAnotherThread, CancellationToken.None, TaskCreationOptions.None, scheduler));
 
             var context = new SynchronizationContext();
             string sent = null;
@@ -226,6 +227,11 @@ namespace MelmeRix.Tests
             Assert.Equal(1, built);
             Assert.All(results, r => Assert.Same(field, r));
             Assert.Null(lockObject);
+            // two threads that meet on each field: one clears the lock slot while the other takes the lock
+            var fields = new object[2000000];
+            var locks = new object[fields.Length];
+            Action walk = () => { for (var i = 0; i < fields.Length; i++) LazyInitializerEx.EnsureInitialized(ref fields[i], ref locks[i]); };
+            await Task.WhenAll(Task.Run(walk), Task.Run(walk));
 
             var made = 0;
             var locked = new ResettableLockedValue<int>(() => ++made);
