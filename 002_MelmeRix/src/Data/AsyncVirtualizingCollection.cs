@@ -106,7 +106,7 @@ namespace MelmeRix.Data
     void ICollection.CopyTo( Array array, int index ) { throw new NotSupportedException(); }
 
     /// <inheritdoc />
-    object ICollection.SyncRoot { get; }
+    object ICollection.SyncRoot { get; } = new object();
 
     /// <inheritdoc />
     bool ICollection.IsSynchronized => false;
@@ -254,20 +254,29 @@ namespace MelmeRix.Data
 
       Trace.WriteLine( "VirtualizingCollection loading range [" + chunk.StartOffset + "," + ( chunk.StartOffset + chunk.Length ) + "), Thread Id " + Thread.CurrentThread.ManagedThreadId );
 
-      var data = await _Loader( chunk );
+      try
+      {
+        var data = await _Loader( chunk );
 
-      _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
-      Count = data.TotalCount;
+        _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
+        Count = data.TotalCount;
 
-      var items = data.Data.ToArray();
+        var items = data.Data.ToArray();
 
-      for ( var i = 0 ; i < chunk.Length && i + chunk.StartOffset < _Count ; i++ )
-        GetWrapper( i + chunk.StartOffset ).ReceiveItem( items[ i ] );
+        for ( var i = 0 ; i < chunk.Length && i + chunk.StartOffset < _Count ; i++ )
+          GetWrapper( i + chunk.StartOffset ).ReceiveItem( items[ i ] );
+      }
+      catch ( Exception )
+      {
+        // the page stays unloaded; reading one of its items loads it again
+      }
+      finally
+      {
+        _CurrentlyLoadingChunks.Remove( chunk );
 
-      _CurrentlyLoadingChunks.Remove( chunk );
-
-      if ( !_CurrentlyLoadingChunks.Any() )
-        IsLoading = false;
+        if ( !_CurrentlyLoadingChunks.Any() )
+          IsLoading = false;
+      }
     }
 
     public bool IsLoading

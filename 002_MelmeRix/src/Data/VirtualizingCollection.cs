@@ -98,7 +98,7 @@ namespace MelmeRix.Data
 
     void ICollection.CopyTo( Array array, int index ) { throw new NotSupportedException(); }
 
-    object ICollection.SyncRoot { get; }
+    object ICollection.SyncRoot { get; } = new object();
 
     bool ICollection.IsSynchronized => false;
 
@@ -257,20 +257,25 @@ namespace MelmeRix.Data
 
       Trace.WriteLine( "VirtualizingCollection loading range [" + chunk.StartOffset + "," + ( chunk.StartOffset + chunk.Length ) + "), Thread Id " + Thread.CurrentThread.ManagedThreadId );
 
-      var data = _Loader( chunk );
+      try
+      {
+        var data = _Loader( chunk );
 
-      _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
-      Count = data.TotalCount;
+        _PartitioningStrategy.UpdateTotalCount( data.TotalCount );
+        Count = data.TotalCount;
 
-      var items = data.Data.ToArray();
+        var items = data.Data.ToArray();
 
-      for ( var i = 0 ; i < chunk.Length && i + chunk.StartOffset < _Count ; i++ )
-        GetWrapper( i + chunk.StartOffset ).ReceiveItem( items[ i ] );
+        for ( var i = 0 ; i < chunk.Length && i + chunk.StartOffset < _Count ; i++ )
+          GetWrapper( i + chunk.StartOffset ).ReceiveItem( items[ i ] );
+      }
+      finally
+      {
+        _CurrentlyLoadingChunks.Remove( chunk );
 
-      _CurrentlyLoadingChunks.Remove( chunk );
-
-      if ( !_CurrentlyLoadingChunks.Any() )
-        IsLoading = false;
+        if ( !_CurrentlyLoadingChunks.Any() )
+          IsLoading = false;
+      }
     }
 
     public bool IsLoading
@@ -365,8 +370,8 @@ namespace MelmeRix.Data
         IsLoaded = true;
 
         _ParentCollection.OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Replace,
-                                                                                     item,
-                                                                                     null,
+                                                                                     this,
+                                                                                     this,
                                                                                      _Index ) );
       }
 
