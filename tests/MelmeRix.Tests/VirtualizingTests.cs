@@ -31,10 +31,13 @@ namespace MelmeRix.Tests.Collections
             var total = 25;
             var pages = new List<int>();
             var col = new VirtualizingCollection<string>(p => { pages.Add(p.StartOffset); return Page(p, total); });
+            var replaced = new List<object>();
+            col.CollectionChanged += (s, e) => { if (e.NewStartingIndex == 17) replaced.AddRange(new[] { e.NewItems[0], e.OldItems[0] }); };
 
             Assert.Equal(25, col.Count);
             Assert.False(col[17].IsLoaded);
             Assert.Equal("item 17", col[17].Item);
+            Assert.Equal(new object[] { col[17], col[17] }, replaced);
             Assert.True(col[17].IsLoaded);
             Assert.Equal("item 3", col.First(x => x.Index == 3).Item);
             Assert.Equal(new[] { 0, 10 }, pages);
@@ -46,19 +49,25 @@ namespace MelmeRix.Tests.Collections
         }
 
         [Fact]
-        public void VirtualizingCollectionReportsAGrowingCountItemByItem()
+        public void VirtualizingCollectionReportsACountChangeItemByItem()
         {
             var total = 25;
             var strategy = new SizedStrategy(5);
             var col = new VirtualizingCollection<string>(p => Page(p, total), strategy);
             var added = new List<int>();
+            var removed = new List<int>();
             col.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Add) added.Add(e.NewStartingIndex); };
+            col.CollectionChanged += (s, e) => { if (e.Action == NotifyCollectionChangedAction.Remove) removed.Add(e.OldStartingIndex); };
 
             total = 28;
             Assert.Equal("item 21", col[21].Item);
             Assert.Equal(new[] { 25, 26, 27 }, added);
             Assert.Equal(28, col.Count);
             Assert.Equal(new[] { 0, 25 }, strategy.Totals);
+
+            total = 18;
+            Assert.Equal("item 12", col[12].Item);
+            Assert.Equal(Enumerable.Range(18, 10).Reverse(), removed);
         }
 
         private class SizedStrategy : PartitioningStrategy
@@ -80,7 +89,7 @@ namespace MelmeRix.Tests.Collections
                 var col = await ui.Run(() => new AsyncVirtualizingCollection<string>(p =>
                 {
                     pages.Add(p.StartOffset);
-                    return p.StartOffset == 0 ? Task.FromResult(Page(p, 25)) : release.Task.ContinueWith(_ => Page(p, 25));
+                    return p.StartOffset == 0 ? Task.FromResult(Page(p, 25)) : release.Task.ContinueWith(_ => Page(p, 28));
                 }, strategy));
                 Assert.Equal(25, await ui.Run(() => col.Count));
 
@@ -91,9 +100,30 @@ namespace MelmeRix.Tests.Collections
                 await WaitFor(ui, () => item.IsLoaded);
 
                 Assert.Equal("item 17", await ui.Run(() => item.Item));
+                Assert.Equal(28, await ui.Run(() => col.Count));
                 Assert.Equal(new[] { 0, 10 }, await ui.Run(() => pages.ToArray()));
                 Assert.Equal(new[] { 0, 25 }, await ui.Run(() => strategy.Totals.ToArray()));
                 Assert.Equal(17, await ui.Run(() => ((IList<IVirtualItem<string>>)col).IndexOf(item)));
+            }
+        }
+
+        [Fact]
+        public async Task VirtualizingCollectionsLoadAPageAgainAfterItsLoadFailed()
+        {
+            var failures = 1;
+            var col = new VirtualizingCollection<string>(p => p.StartOffset == 10 && failures-- > 0 ? throw new TimeoutException() : Page(p, 25));
+            Assert.Throws<TimeoutException>(() => col[17].Item);
+            Assert.Equal("item 17", col[17].Item);
+            Assert.False(col.IsLoading);
+
+            using (var ui = new SingleThreadContext())
+            {
+                failures = 1;
+                var async = await ui.Run(() => new AsyncVirtualizingCollection<string>(p =>
+                    p.StartOffset == 10 && failures-- > 0 ? Task.FromException<DataPage<string>>(new TimeoutException()) : Task.FromResult(Page(p, 25))));
+                Assert.Null(await ui.Run(() => async[17].Item));
+                Assert.False(await ui.Run(() => async.IsLoading));
+                Assert.Equal("item 17", await ui.Run(() => async[17].Item));
             }
         }
 
@@ -162,6 +192,7 @@ namespace MelmeRix.Tests.Collections
             {
                 var item = k + "#" + calls.AddOrUpdate(k, 1, (_, n) => n + 1);
                 if (item == "race#1") raced.Wait();
+                if (item == "fail#1") return Task.FromException<string>(new TimeoutException());
                 return item == "slow#1" ? slow.Task.ContinueWith(_ => item) : Task.FromResult(item);
             };
             var cache = bulk ? new BulkLoadableAsyncSourcedCacheCollection<string, string>(ct => null, source)
@@ -174,6 +205,9 @@ namespace MelmeRix.Tests.Collections
             raced.Set();
             Assert.Same(await second, await first);
             Assert.Equal(new[] { await second }, all);
+
+            await Assert.ThrowsAsync<TimeoutException>(() => cache.Get("fail"));
+            Assert.Equal("fail#2", await cache.Get("fail"));
 
             var pending = cache.Get("slow");
             cache.Reset();

@@ -67,8 +67,15 @@ namespace MelmeRix.Data.Caching {
         }
 
         private async Task<TItem> Load(TKey key, Task<TItem> load, CancellationToken cancellationToken) {
-            var item = await _SingleSource(key, cancellationToken);
+            TItem item;
             Task<TItem> held;
+
+            try {
+                item = await _SingleSource(key, cancellationToken);
+            } catch {
+                ((ICollection<KeyValuePair<TKey, Task<TItem>>>)_Cache).Remove(new KeyValuePair<TKey, Task<TItem>>(key, load));
+                throw;
+            }
 
             lock(_All) {
                 if(_Cache.TryGetValue(key, out held) && held == load) {
