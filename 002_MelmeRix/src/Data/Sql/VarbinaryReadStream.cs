@@ -159,6 +159,15 @@ namespace MelmeRix.Data.Sql {
         public override void SetLength(long value) {
             throw new NotImplementedException();
         }
+
+        protected override void Dispose(bool disposing) {
+            if(disposing) {
+                _SqlReader?.Dispose();
+                _Connection.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
         #endregion
     }
 }

@@ -140,6 +140,14 @@ namespace MelmeRix.Data.Sql {
         public override void SetLength(long value) {
             throw new NotImplementedException();
         }
+
+        protected override void Dispose(bool disposing) {
+            if(disposing) {
+                _Connection.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
         #endregion
     }
 }
