@@ -36,6 +36,7 @@ namespace MelmeRix.Tests
 			var kuwait = Country.BuiltIn.FindByISO43DigitCode("KWT");
 			Assert.Equal("الكويت", kuwait.Name.Arabic());
 			Assert.Equal("KWD", kuwait.Currency.ISO4217Alpha);
+			Assert.Equal(new[] { "XAF", "CDF", "MNT" }, new[] { "COG", "COD", "MNG" }.Select(c => Country.BuiltIn.FindByISO43DigitCode(c).Currency?.ISO4217Alpha));
 			Assert.Null(Country.BuiltIn.FindByISO43DigitCode("XXX"));
 			Assert.Null(Currency.BuiltIn.FindByISO4217Alpha("XXX"));
 
@@ -43,6 +44,7 @@ namespace MelmeRix.Tests
 			Assert.Equal(new[] { "Dr. Mohammad Ahmad Al-Sabah", "Mohammad", "Ahmad", "Al-Sabah" }, new[] { name.Full, name.First, name.Middle, name.Last });
 			Assert.Equal("أنثى", new Sex(false).Text.Arabic());
 			Assert.Equal("AB+", new BloodType("ab+").Full);
+			Assert.Throws<System.ArgumentException>(() => new BloodType("Q+"));
 		}
 	}
 }

@@ -52,7 +52,7 @@ namespace MelmeRix.Data.BuiltIn {
         #endregion
 
         #region Matchers
-        private static readonly Regex _MatchingRegex = new Regex(@"\s*(?<bloodGroup>AB|ab|Ab|aB|A|a|B|b|O|o)?(?<bloodRh>[+|-])?\s*", RegexOptions.Compiled);
+        private static readonly Regex _MatchingRegex = new Regex(@"^\s*(?<bloodGroup>AB|ab|Ab|aB|A|a|B|b|O|o)?(?<bloodRh>[+-])?\s*$", RegexOptions.Compiled);
         #endregion
     }
 }

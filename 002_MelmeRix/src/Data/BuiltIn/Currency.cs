@@ -212,6 +212,7 @@ namespace MelmeRix.Data.BuiltIn
                { "MGF", new Currency( "MGF", 450, "Malagasy Franc", "فرنك مالاغاسي", "MGF", "MGF", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
                { "MKD", new Currency( "MKD", 807, "Denar", "دينار مقدوني", "MKD", "MKD", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
                { "MMK", new Currency( "MMK", 104, "Kyat", "كيات ميانمار", "MMK", "MMK", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
+               { "MNT", new Currency( "MNT", 496, "Tugrik", "توغروغ منغولي", "MNT", "MNT", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
                { "MOP", new Currency( "MOP", 446, "Pataca", "باتاكا ماكاو", "MOP", "MOP", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
                { "MRO", new Currency( "MRO", 478, "Ouguiya", "أوغويا موريتاني", "MRO", "MRO", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
                { "MTL", new Currency( "MTL", 470, "Maltese Lira", "ليرة مالطية", "MTL", "MTL", CurrencySymbolPlacement.BeforeNumber, CurrencySymbolPlacement.BeforeNumber, "0.00" ) },
