@@ -14,6 +14,12 @@
  * insert a complete card at once, build the image elsewhere and rename it into place. The card
  * speaks T=0 and computes every answer from the image and the command.
  *
+ * The environment variable MELMERIX_READERS (read at every call) sets another number of readers,
+ * 0 to 9: the card is in reader 0, "Virtual Card Reader 1" and on are always empty. With none, the resource manager stops,
+ * as Windows' does when the last reader goes: calls on a context established before answer
+ * SCARD_E_SERVICE_STOPPED (a wait in SCardGetStatusChange ends so), the card is out, and
+ * SCardEstablishContext answers SCARD_E_NO_SERVICE until a reader is back.
+ *
  * Card image (a folder):
  *   atr          the answer to reset, as hex text (spaces and line breaks allowed) or raw bytes;
  *                an empty or missing atr makes the card mute (it cannot be connected to)
@@ -47,7 +53,8 @@
  *   Anything else: 6E 00 (class), 6D 00 (instruction), 6A 86 (P1 P2), 67 00 (length), 6A 82 (not
  *   found). Resetting the card (a reconnect or disconnect with SCARD_RESET_CARD) clears the
  *   selection; other connections then get SCARD_W_RESET_CARD until they reconnect. An answer
- *   longer than the receive buffer is lost: SCardTransmit returns SCARD_E_INSUFFICIENT_BUFFER.
+ *   longer than the receive buffer is lost: SCardTransmit returns SCARD_E_INSUFFICIENT_BUFFER and,
+ *   as pcsc-lite does, the answer's length in place of the buffer's.
  *   While one connection holds a transaction (they nest), the others' calls wait for its end.
  */
 #include <errno.h>
@@ -95,6 +102,8 @@ typedef struct {
 #define SCARD_E_PROTOCOL_MISMATCH    ((LONG)0x8010000Fu)
 #define SCARD_E_INVALID_VALUE        ((LONG)0x80100011u)
 #define SCARD_E_NOT_TRANSACTED       ((LONG)0x80100016u)
+#define SCARD_E_NO_SERVICE           ((LONG)0x8010001Du)
+#define SCARD_E_SERVICE_STOPPED      ((LONG)0x8010001Eu)
 #define SCARD_E_UNSUPPORTED_FEATURE  ((LONG)0x80100022u)
 #define SCARD_W_UNRESPONSIVE_CARD    ((LONG)0x80100066u)
 #define SCARD_W_RESET_CARD           ((LONG)0x80100068u)
@@ -120,11 +129,13 @@ typedef struct {
 #define INFINITE                0xFFFFFFFFu
 
 #define IMAGE_VARIABLE "MELMERIX_CARD_IMAGE"
+#define READERS_VARIABLE "MELMERIX_READERS"
+#define MAX_READERS 9
 #define MAX_CONTEXTS 64
 #define MAX_HANDLES 64
 #define MAX_ATR 33
 
-static const char reader_name[] = "Virtual Card Reader 0";
+static const char reader_prefix[] = "Virtual Card Reader ";
 
 struct handle {
 	SCARDHANDLE id;
@@ -138,6 +149,9 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t released = PTHREAD_COND_INITIALIZER;
 static uintptr_t next_id = 0x1000;
 static SCARDCONTEXT contexts[MAX_CONTEXTS];
+static unsigned context_stops[MAX_CONTEXTS];	/* the service's stops when the context was established */
+static unsigned service_stops;
+static int service_stopped;
 static struct handle handles[MAX_HANDLES];
 
 /* The reader: whether a card is in it, which folder it is, and the insertion/removal count. */
@@ -162,6 +176,23 @@ static const char *image_path(void)
 	return path && *path ? path : NULL;
 }
 
+static int reader_count(void)
+{
+	const char *count = getenv(READERS_VARIABLE);
+	int n = count && *count ? atoi(count) : 1;
+	return n < 0 ? 0 : n > MAX_READERS ? MAX_READERS : n;
+}
+
+/* Whether the resource manager runs: it stops when the last reader goes. Called with the lock held. */
+static int service_running(void)
+{
+	int running = reader_count() > 0;
+	if (!running && !service_stopped)
+		service_stops++;
+	service_stopped = !running;
+	return running;
+}
+
 static void reset_card(void)
 {
 	application_selected = 0;
@@ -174,7 +205,7 @@ static void observe(void)
 {
 	struct stat st;
 	const char *path = image_path();
-	int now = path && stat(path, &st) == 0 && S_ISDIR(st.st_mode);
+	int now = path && service_running() && stat(path, &st) == 0 && S_ISDIR(st.st_mode);
 
 	if (now && present && st.st_dev == image_dev && st.st_ino == image_ino && strcmp(path, image_seen) == 0)
 		return;
@@ -288,6 +319,16 @@ static int valid_context(SCARDCONTEXT context)
 	return 0;
 }
 
+/* A valid context established before the service last stopped is of no use. */
+static int context_stopped(SCARDCONTEXT context)
+{
+	service_running();
+	for (int i = 0; i < MAX_CONTEXTS; i++)
+		if (context && contexts[i] == context)
+			return context_stops[i] != service_stops;
+	return 0;
+}
+
 static struct handle *find_handle(SCARDHANDLE id)
 {
 	for (int i = 0; i < MAX_HANDLES; i++)
@@ -351,6 +392,18 @@ static int wide_equals(const WCHAR *wide, const char *text)
 		if (*wide != (WCHAR)*text)
 			return 0;
 	return *wide == 0;
+}
+
+/* The number of the reader with this name, or -1 if there is no such reader. */
+static int reader_index(const WCHAR *wide)
+{
+	char name[sizeof reader_prefix + 1];
+	for (int i = 0; i < reader_count(); i++) {
+		snprintf(name, sizeof name, "%s%d", reader_prefix, i);
+		if (wide_equals(wide, name))
+			return i;
+	}
+	return -1;
 }
 
 /* ---- The card ---- */
@@ -595,12 +648,16 @@ API LONG SCardEstablishContext(DWORD scope, const void *reserved1, const void *r
 	if (scope > 2)
 		return SCARD_E_INVALID_VALUE;
 	pthread_mutex_lock(&lock);
-	for (int i = 0; i < MAX_CONTEXTS; i++)
-		if (!contexts[i]) {
-			*context = contexts[i] = next_id++;
-			result = SCARD_S_SUCCESS;
-			break;
-		}
+	if (!service_running())
+		result = SCARD_E_NO_SERVICE;
+	else
+		for (int i = 0; i < MAX_CONTEXTS; i++)
+			if (!contexts[i]) {
+				*context = contexts[i] = next_id++;
+				context_stops[i] = service_stops;
+				result = SCARD_S_SUCCESS;
+				break;
+			}
 	pthread_mutex_unlock(&lock);
 	return result;
 }
@@ -628,7 +685,7 @@ API LONG SCardReleaseContext(SCARDCONTEXT context)
 
 API LONG SCardListReadersW(SCARDCONTEXT context, const WCHAR *groups, WCHAR *readers, DWORD *length)
 {
-	DWORD needed = sizeof reader_name + 1;	/* the name, its terminator and the list's */
+	DWORD count = reader_count(), needed = count * (sizeof reader_prefix + 1) + 1;	/* the names, their terminators and the list's */
 	LONG result = SCARD_S_SUCCESS;
 	(void)groups;
 	if (!length)
@@ -636,6 +693,10 @@ API LONG SCardListReadersW(SCARDCONTEXT context, const WCHAR *groups, WCHAR *rea
 	pthread_mutex_lock(&lock);
 	if (context && !valid_context(context))
 		result = SCARD_E_INVALID_HANDLE;
+	else if (context_stopped(context))
+		result = SCARD_E_SERVICE_STOPPED;
+	else if (!service_running())
+		result = SCARD_E_NO_SERVICE;
 	else if (readers && *length == SCARD_AUTOALLOCATE) {
 		/* readers is then where the address of a list allocated here goes (SCardFreeMemory). */
 		WCHAR *list = malloc(needed * sizeof(WCHAR));
@@ -648,8 +709,12 @@ API LONG SCardListReadersW(SCARDCONTEXT context, const WCHAR *groups, WCHAR *rea
 	} else if (readers && *length < needed)
 		result = SCARD_E_INSUFFICIENT_BUFFER;
 	if (readers && result == SCARD_S_SUCCESS) {
-		for (DWORD i = 0; i < sizeof reader_name; i++)
-			readers[i] = (WCHAR)reader_name[i];
+		for (DWORD n = 0, at = 0; n < count; n++, at += sizeof reader_prefix + 1) {
+			for (DWORD i = 0; i < sizeof reader_prefix - 1; i++)
+				readers[at + i] = (WCHAR)reader_prefix[i];
+			readers[at + sizeof reader_prefix - 1] = (WCHAR)('0' + n);
+			readers[at + sizeof reader_prefix] = 0;
+		}
 		readers[needed - 1] = 0;
 	}
 	if (result == SCARD_S_SUCCESS || result == SCARD_E_INSUFFICIENT_BUFFER)
@@ -673,19 +738,27 @@ API LONG SCardGetStatusChangeW(SCARDCONTEXT context, DWORD timeout, SCARD_READER
 			result = SCARD_E_INVALID_HANDLE;
 			break;
 		}
+		if (context_stopped(context)) {
+			result = SCARD_E_SERVICE_STOPPED;
+			break;
+		}
 		observe();
 		for (DWORD i = 0; i < count; i++) {
 			SCARD_READERSTATEW *s = &states[i];
 			DWORD current = s->dwCurrentState, event, atr_length;
 			BYTE atr[MAX_ATR];
+			int index;
 			if (current & SCARD_STATE_IGNORE)
 				continue;
-			if (!wide_equals(s->szReader, reader_name)) {
+			if ((index = reader_index(s->szReader)) < 0) {
 				s->dwEventState = SCARD_STATE_UNKNOWN | SCARD_STATE_CHANGED | SCARD_STATE_IGNORE;
 				changed = 1;
 				continue;
 			}
-			event = reader_state(atr, &atr_length);
+			if (index > 0)
+				event = SCARD_STATE_EMPTY, atr_length = 0;
+			else
+				event = reader_state(atr, &atr_length);
 			/* Changed: the caller knew nothing, or the state bits or the event count differ. */
 			if (current == SCARD_STATE_UNAWARE
 				|| ((current ^ event) & 0xFFFFu & ~(SCARD_STATE_CHANGED | SCARD_STATE_IGNORE))
@@ -725,11 +798,13 @@ API LONG SCardConnectW(SCARDCONTEXT context, const WCHAR *reader, DWORD share, D
 	observe();
 	if (!valid_context(context))
 		result = SCARD_E_INVALID_HANDLE;
-	else if (!wide_equals(reader, reader_name))
+	else if (context_stopped(context))
+		result = SCARD_E_SERVICE_STOPPED;
+	else if (reader_index(reader) < 0)
 		result = SCARD_E_UNKNOWN_READER;
 	else if (share != SCARD_SHARE_EXCLUSIVE && share != SCARD_SHARE_SHARED)
 		result = SCARD_E_INVALID_VALUE;
-	else if (!present)
+	else if (!present || reader_index(reader) > 0)
 		result = SCARD_E_NO_SMARTCARD;
 	else if (read_atr(atr) == 0)
 		result = SCARD_W_UNRESPONSIVE_CARD;
@@ -911,10 +986,11 @@ API LONG SCardTransmit(SCARDHANDLE card, const SCARD_IO_REQUEST *send_pci, const
 		result = SCARD_E_INVALID_VALUE;
 	else if ((result = wait_for_transaction(h)) == SCARD_S_SUCCESS) {
 		reply_length = run_command(send, (int)send_length, reply);
-		/* The card has answered; a buffer too small for the answer loses it and keeps its length. */
-		if (*receive_length < (DWORD)reply_length)
+		/* The card has answered; a buffer too small for the answer loses it and gets its length. */
+		if (*receive_length < (DWORD)reply_length) {
 			result = SCARD_E_INSUFFICIENT_BUFFER;
-		else {
+			*receive_length = (DWORD)reply_length;
+		} else {
 			memcpy(receive, reply, reply_length);
 			*receive_length = (DWORD)reply_length;
 		}

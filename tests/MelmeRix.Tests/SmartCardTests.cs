@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using MelmeRix.SmartCards;
 using Xunit;
@@ -52,7 +51,6 @@ namespace MelmeRix.Tests
             var ejected = new TaskCompletionSource<Card>();
             using (SmartCardManager.Connect())
             {
-                Assert.True(SpinWait.SpinUntil(() => SmartCardManager.Readers.Count == 1, 5000));
                 var reader = SmartCardManager.Readers.Single();
                 Assert.Null(reader.Card);
                 SmartCardManager.CardInserted += (s, e) => inserted.TrySetResult(e.Value);
@@ -69,6 +67,8 @@ namespace MelmeRix.Tests
                 var serial = await card.TransmitAsync(new Command(0x00, 0xCA, 0x01, 0x01, 5));
                 Assert.True(serial.MeansSuccess);
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, serial.Contents);
+                // An answer longer than the two bytes expected comes on the second try.
+                Assert.Equal(serial.Contents, (await card.TransmitRawAsync(new byte[] { 0x00, 0xCA, 0x01, 0x01, 0x05 })).Contents);
 
                 // Reads the tail of file 0202 from byte 250 the way the Civil ID drivers do, in one transaction.
                 var tail = await card.Batch(c =>
@@ -82,12 +82,54 @@ namespace MelmeRix.Tests
                 Assert.True(tail.MeansSuccess);
                 Assert.Equal(Enumerable.Range(250, 50).Select(i => (byte)i), tail.Contents);
 
+                // A reader added beside the card leaves the card as it is.
+                var added = new TaskCompletionSource<Reader>();
+                SmartCardManager.ReaderConnected += (s, e) => added.TrySetResult(e.Value);
+                Environment.SetEnvironmentVariable("MELMERIX_READERS", "2");
+                Assert.Equal("Virtual Card Reader 1", (await Within(added.Task)).Name);
+
                 Directory.Delete(image, true);
                 Assert.Same(card, await Within(ejected.Task));
                 Assert.Null(reader.Card);
                 var error = await Assert.ThrowsAsync<SmartCardException>(() => card.TransmitAsync(Command.GetResponse(2)));
                 Assert.Equal(SmartCardErrorCode.RemovedCard, error.SmartCardErrorCode);
+                Environment.SetEnvironmentVariable("MELMERIX_READERS", null);
             }
+        }
+
+        [Fact]
+        public async Task ReadersGoWithTheServiceWhenTheLastIsRemovedAndComeBackWithIt()
+        {
+            var image = NewImagePath();
+            var inserted = new TaskCompletionSource<Card>();
+            var ejected = new TaskCompletionSource<Card>();
+            var gone = new TaskCompletionSource<Reader>();
+            using (SmartCardManager.Connect())
+            {
+                var reader = SmartCardManager.Readers.Single();
+                SmartCardManager.CardInserted += (s, e) => inserted.TrySetResult(e.Value);
+                SmartCardManager.CardEjected += (s, e) => ejected.TrySetResult(e.Value);
+                SmartCardManager.ReaderDisconnected += (s, e) => gone.TrySetResult(e.Value);
+                Insert(image, new byte[10]);
+                var card = await Within(inserted.Task);
+                inserted = new TaskCompletionSource<Card>();
+                try
+                {
+                    Environment.SetEnvironmentVariable("MELMERIX_READERS", "0");
+                    Assert.Same(reader, await Within(gone.Task));
+                    Assert.Same(card, await Within(ejected.Task));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("MELMERIX_READERS", null);
+                }
+
+                card = await Within(inserted.Task);
+                Assert.NotSame(reader, card.Reader);
+                await card.ConnectAsync();
+                Assert.True((await card.TransmitAsync(new Command(0x00, 0xCA, 0x01, 0x01, 5))).MeansSuccess);
+            }
+            Directory.Delete(image, true);
         }
 
         [Fact]
@@ -138,6 +180,8 @@ namespace MelmeRix.Tests
             var extended = new Command(0x80, 0x10, 0x00, 0x00, new byte[300], 1000).GenerateBytes();
             Assert.Equal(new byte[] { 0x00, 0x01, 0x2C }, extended.Skip(4).Take(3));
             Assert.Equal(new byte[] { 0x03, 0xE8 }, extended.Skip(307));
+            Assert.Equal(new byte[] { 0x00, 0x00 }, new Command(0x80, 0x10, 0x00, 0x00, new byte[300], 0).GenerateBytes().Skip(307));
+            Assert.Equal((1, 3), (new Command(0x00, 0xA4, 0x04, 0x00).Case, Command.SelectApplet(new byte[] { 0xA0, 0x01 }).Case));
             var parsed = Command.ParseBytes(extended);
             Assert.Equal((300, 1000, true), (parsed.DataLength, parsed.ExpectedResponseLength, parsed.IsExtended));
             Assert.Equal(256, Command.ParseBytes(new byte[] { 0x00, 0xB0, 0x00, 0x00, 0x00 }).ExpectedResponseLength);

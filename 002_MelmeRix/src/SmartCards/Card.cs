@@ -232,8 +232,9 @@ namespace MelmeRix.SmartCards
             switch (readerResponse)
             {
                 case SmartCardErrorCode.InsufficientBuffer:
-                    // Retries once with the same buffer and the recSize left by the first call.
-                    // Any error from this second call is thrown by Verify.
+                    // Retries once with a buffer of the recSize left by the first call (the length
+                    // of the answer). Any error from this second call is thrown by Verify.
+                    receivedBytes = new byte[recSize];
                     SmartCardException.Verify(NativeMethods.WinSCard.Transmit(_CardHandle, _ScardIoRequest, fullCommand, fullCommand.Length, _ScardIoRequest, receivedBytes, ref recSize));
                     break;
 

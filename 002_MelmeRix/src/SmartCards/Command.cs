@@ -60,9 +60,9 @@ namespace MelmeRix.SmartCards {
 		}
 		public int Case =>
 		DataLength == 0
-			? (_ExpectedResponseLength == 0 ? 1 : _ExpectedResponseLength > 0 ? 2 : 4)
+			? (ExpectedResponseLength == 0 ? 1 : ExpectedResponseLength > 0 ? 2 : 4)
 			: DataLength > 0
-				? (_ExpectedResponseLength == 0 ? 3 : 4)
+				? (ExpectedResponseLength == 0 ? 3 : 4)
 				: 4;
 		public byte Class {
 			get {
@@ -126,7 +126,7 @@ namespace MelmeRix.SmartCards {
 				if (iDataLength > 0) {
 					iCommandLength += 1;
 				}
-				if (_ExpectedResponseLength > 0) {
+				if (_ExpectedResponseLength.HasValue) {
 					iCommandLength += 1;
 				}
 			}

@@ -17,6 +17,9 @@ namespace MelmeRix.SmartCards
         [Description("The user-specified timeout value has expired.")]
         Timeout = 0x8010000A,
 
+        [Description("The Smart Card Resource Manager is not running.")]
+        NoService = 0x8010001D,
+
         [Description("The Smart Card Resource Manager has shut down.")]
         ServiceStopped = 0x8010001E,
 

@@ -85,11 +85,13 @@ namespace MelmeRix.SmartCards {
 					try {
 						oReaderNames = ListReaderNames().ToArray();
 					} catch (SmartCardException ex) {
-						if (ex.SmartCardErrorCode == SmartCardErrorCode.ServiceStopped) {
+						if (ex.SmartCardErrorCode == SmartCardErrorCode.ServiceStopped || ex.SmartCardErrorCode == SmartCardErrorCode.NoService) {
+							// the readers went with the service; they come back, on a new context, once it runs again
 							_Context.Reset();
-							continue;
+							oReaderNames = new string[0];
+						} else {
+							throw;
 						}
-						throw;
 					}
 
 					// check for new readers first
@@ -111,6 +113,13 @@ namespace MelmeRix.SmartCards {
 						if (!oReaderNames.Contains(reader.Name)) {
 							_Readers.RemoveAt(i);
 							i--;
+							if (reader.Card != null) {
+								// its card went with it unseen (as when the service stopped with the last reader)
+								Card card = reader.Card;
+								card.Reader = null;
+								reader.Card = null;
+								RaiseCardEjected(reader, card);
+							}
 							RaiseReaderDisconnected(reader);
 						}
 					}
@@ -120,8 +129,8 @@ namespace MelmeRix.SmartCards {
 						_Readerstates = _Readers.Select(x => x.Readerstate).ToArray();
 					}
 
-					// wait for card changes
-					if (UpdateReaderStatesAndTryDetectChanges(ref _Readerstates, cmdcsLongPause)) {
+					// wait for card changes (while there is a context)
+					if (_Context.IsValueCreated && UpdateReaderStatesAndTryDetectChanges(ref _Readerstates, cmdcsLongPause)) {
 						for (int i = 0; i < _Readerstates.Length; i++) {
 							Reader reader = _Readers[i];
 							SCARD_READERSTATE readerstate = _Readerstates[i];
@@ -140,6 +149,8 @@ namespace MelmeRix.SmartCards {
 								RaiseCardEjected(reader, card);
 							}
 							_Readerstates[i].dwCurrentState = _Readerstates[i].dwEventState;
+							// kept with the reader, for the states rebuilt when the number of readers changes
+							reader.Readerstate = _Readerstates[i];
 						}
 					}
 				}
@@ -196,7 +207,8 @@ namespace MelmeRix.SmartCards {
 					if (returnValue == SmartCardErrorCode.Success) {
 						return (true);
 					}
-					if (returnValue == SmartCardErrorCode.Timeout) {
+					// a stopped service is met again by the listing of the readers
+					if (returnValue == SmartCardErrorCode.Timeout || returnValue == SmartCardErrorCode.ServiceStopped) {
 						return (false);
 					}
 					throw (SmartCardException.FromCode(returnValue));
@@ -249,8 +261,8 @@ namespace MelmeRix.SmartCards {
 		private static void Start() {
 			lock (_ActualLock) {
 				if (_Actual == null) {
-					_Actual = new Actual();
 					_Readers.Clear();
+					_Actual = new Actual();
 				}
 			}
 		}
