@@ -111,6 +111,19 @@ namespace MelmeRix.Tests
         }
 
         [Fact]
+        public async Task AZeroPhoneNumberIsNoPhoneAndALandLineIsTheHomePhone()
+        {
+            using (var source = new KwCivilIdSource())
+            {
+                var read = source.GetDataAsync();
+                Insert(CitizenAtr, (1000, "0"), (1008, "12345678"));
+                var contacts = (await Within(read)).Data.Contacts;
+
+                Assert.Equal(("+965 12345678", "12345678"), (contacts.GetFirstAvailablePhone().InternationalNumber, contacts.WorkOrHome.LocalNumber));
+            }
+        }
+
+        [Fact]
         public async Task ThePhotoComesOutAsPngOfTheSizeOnTheCard()
         {
             using (var source = new KwCivilIdSource())

@@ -12,6 +12,7 @@ namespace MelmeRix.Data.BuiltIn
             {
                 LocalNumber = "";
                 InternationalNumber = "";
+                IsUnknown = true;
             }
             else
             {
