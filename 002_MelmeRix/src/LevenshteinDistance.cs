@@ -1,12 +1,13 @@
 /*
  * Computes the Levenshtein edit distance between two strings in two ways. The first is a two-row
  * dynamic program over the full matrix. The second, pointer-based, strips shared prefix and
- * suffix, handles a one-character remainder directly, and otherwise fills a single stack-allocated
- * row. Its string overloads pin both strings and map a substitution cost of 1 or 2 to the extra
- * cost 0 or 1 the core routine takes.
+ * suffix, handles a one-character remainder directly, and otherwise fills a single pinned heap
+ * row, as a stack row would overflow the stack for long strings. Its string overloads pin both
+ * strings and map a substitution cost of 1 or 2 to the extra cost 0 or 1 the core routine takes.
  */
 #region
 
+using System.Runtime.InteropServices;
 using MelmeRix.Validation;
 
 #endregion
@@ -223,7 +224,8 @@ namespace MelmeRix
       l1++;
       l2++;
       var h = l1 >> 1;
-      int* vla = stackalloc int[l2];
+      var vlaHandle = GCHandle.Alloc(new int[l2], GCHandleType.Pinned);
+      int* vla = (int*) vlaHandle.AddrOfPinnedObject();
       var q = 0;
       var p = 0;
       int* v0;
@@ -327,6 +329,7 @@ namespace MelmeRix
         }
       }
       qdis = *v0;
+      vlaHandle.Free();
       return qdis;
     }
     #endregion

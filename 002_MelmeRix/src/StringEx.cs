@@ -300,12 +300,12 @@ namespace MelmeRix
                         {
                             var indexerProperty = current.Type.GetProperties().FirstOrDefault(x => x.GetIndexParameters().Length != 0);
 
-                            if (indexerProperty == null)
+                            if (indexerProperty == null && !current.Type.IsArray)
                             {
                                 throw new ArgumentException("Cannot find indexer on type '" + current.Type.FullName + "' in expression '" + path + "'");
                             }
 
-                            current = Expression.MakeIndex(current, indexerProperty, new[] { Expression.Constant(index) });
+                            current = current.Type.IsArray ? Expression.ArrayIndex(current, Expression.Constant(index)) : Expression.MakeIndex(current, indexerProperty, new[] { Expression.Constant(index) });
                         }
                     }
 

@@ -377,12 +377,12 @@ namespace MelmeRix
       [ContractAnnotation("value:null => null; value:notnull => notnull")]
       public static string StripFromEnd(this string value, int length)
       {
-         if (value == null || value.Length <= length)
+         if (value == null)
          {
             return value;
          }
 
-         return value.Substring(0, value.Length - length);
+         return value.Substring(0, Math.Max(0, value.Length - length));
       }
 
       /// <summary>
@@ -474,12 +474,12 @@ namespace MelmeRix
       [ContractAnnotation("value:null => null; value:notnull => notnull")]
       public static string StripFromStart(this string value, int length)
       {
-         if (value == null || value.Length <= length)
+         if (value == null)
          {
             return value;
          }
 
-         return value.Substring(length);
+         return value.Substring(Math.Min(length, value.Length));
       }
 
       /// <summary>

@@ -7,7 +7,7 @@ namespace MelmeRix.Tests
 {
 	public class StringTests
 	{
-		public class Person { public string Name { get; set; } public int Age { get; set; } public List<string> Tags { get; set; } public Person Boss { get; set; } }
+		public class Person { public string Name { get; set; } public int Age { get; set; } public List<string> Tags { get; set; } public string[] Nicks { get; set; } public Person Boss { get; set; } }
 
 		[Fact]
 		public void HexBase64Md5AndNamedFormatsWithFallbacks()
@@ -18,8 +18,8 @@ namespace MelmeRix.Tests
 			Assert.Equal("900150983CD24FB0D6963F7D28E17F72", StringEx.Md5HashAndGetHexString("abc", Encoding.UTF8));
 			Assert.Equal("kAFQmDzST7DWlj99KOF_cg", StringEx.Md5HashAndGetFileSystemFriendlyBase64String("abc", Encoding.UTF8));
 
-			var ali = new Person { Name = "Ali", Age = 5, Tags = new List<string> { "x", "y" }, Boss = new Person { Name = " " } };
-			Assert.Equal("Ali is 05 [y], boss none", StringEx.NamedFormat("{Name} is {Age:00} [{Tags[1]}], boss {Boss.Name:??none}", ali));
+			var ali = new Person { Name = "Ali", Age = 5, Tags = new List<string> { "x", "y" }, Nicks = new[] { "Al" }, Boss = new Person { Name = " " } };
+			Assert.Equal("Ali is 05 [y] Al, boss none", StringEx.NamedFormat("{Name} is {Age:00} [{Tags[1]}] {Nicks[0]}, boss {Boss.Name:??none}", ali));
 			Assert.Equal("1 -", StringEx.NamedFormatDictionary("{a} {b:??'-'}", new Dictionary<string, object> { { "a", 1 }, { "b", null } }));
 		}
 
@@ -36,6 +36,7 @@ namespace MelmeRix.Tests
 		{
 			Assert.Equal(new[] { "xabc", "abc.", "ef", "abcd", "cdef", "abcdef" },
 				new[] { "abc".EnsureStartsWith("x"), "abc.".EnsureEndsWith("."), "abcdef".TakeFromEnd(2), "abcdef".StripFromEnd("ef"), "abcdef".StripFromStart("AB", StringComparison.OrdinalIgnoreCase), "abcdef".StripFromEnd("xx") });
+			Assert.Equal(new[] { "", "" }, new[] { "abc".StripFromEnd("abc"), "abc".StripFromStart(5) });
 			Assert.Equal(new[] { 0, 3, 6 }, "abcabca".IndicesOf("a"));
 
 			Assert.Equal("aababab   42x  ....", new StringBuilder().AppendIf(true, "a").AppendIf(false, "b").AppendIfNotNullNorWhiteSpace(" ")
@@ -44,6 +45,7 @@ namespace MelmeRix.Tests
 
 			Assert.Equal(new[] { 3, 3, 3, 2, 3 }, new[] { "kitten".DistanceFrom("sitting"), "kitten".DistanceFrom("sitting", true),
 				"Saturday".DistanceFrom("Sunday"), "a".DistanceFrom("cat"), "".DistanceFrom("abc") });
+			Assert.Equal(4000000, "ab".DistanceFrom(new string('x', 4000000)));
 			Assert.True("abc".AlmostEquals("xbz"));
 			Assert.False("abc".AlmostEquals("xyz"));
 		}
