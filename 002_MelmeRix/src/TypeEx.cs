@@ -84,9 +84,9 @@ namespace MelmeRix
       var types = assemblies.SelectMany(x => x.GetTypes());
       if (!searchMoreNestedNamespacesToo)
         return types.Where(x => x.Namespace is not null && x.Namespace == @namespace);
-      // A plain prefix test on the namespace text: the namespace itself and every namespace whose
-      // name begins with it match, and types without a namespace are excluded.
-      return types.Where(x => x.Namespace is not null && x.Namespace.StartsWith(@namespace));
+      // The namespace itself and every namespace nested under it (its name and a dot) match, and
+      // types without a namespace are excluded.
+      return types.Where(x => x.Namespace is not null && (x.Namespace == @namespace || x.Namespace.StartsWith(@namespace + ".")));
     }
   }
 }

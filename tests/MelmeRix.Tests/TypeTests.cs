@@ -28,6 +28,7 @@ namespace MelmeRix.Tests
 			Assert.Equal(3, typeof(ArgumentNullException).DistanceToBaseType(typeof(Exception)));
 			Assert.Throws<ArgumentException>(() => typeof(string).DistanceToBaseType(typeof(Exception)));
 			Assert.Contains(typeof(Geometry.Area), TypeEx.GetAllTypesInNamespace("MelmeRix", new[] { typeof(Geometry.Area).Assembly }));
+			Assert.DoesNotContain(typeof(Geometry.Area), TypeEx.GetAllTypesInNamespace("MelmeRix.Geo", new[] { typeof(Geometry.Area).Assembly }));
 		}
 	}
 }
