@@ -37,6 +37,8 @@ namespace MelmeRix.Tests
 			Assert.Equal(3.5, NumericOperations.Add(1, 2.5, typeof(double)));
 			Assert.Equal(5, NumericOperations.Subtract(new object[] { 10, 2, 3 }, typeof(int)));
 			Assert.Equal(24L, NumericOperations.Multiply(new object[] { 2, 3, 4 }, typeof(long)));
+			Assert.Equal(new object[] { (byte)3, (sbyte)-1, (short)6, (ushort)2, (short)5 }, new[] { NumericOperations.Add(1, 2, typeof(byte)), NumericOperations.Subtract(1, 2, typeof(sbyte)),
+				NumericOperations.Multiply(2, 3, typeof(short)), NumericOperations.Divide(4, 2, typeof(ushort)), NumericOperations.Subtract(new object[] { 10, 2, 3 }, typeof(short)) });
 			Assert.Null(NumericOperations.Add(1, 2, typeof(string), false));
 			Assert.Throws<ArgumentOutOfRangeException>(() => NumericOperations.Add(1, 2, typeof(string)));
 			Assert.Throws<DivideByZeroException>(() => NumericOperations.Divide(1, 0, typeof(int)));

@@ -22,13 +22,13 @@ namespace MelmeRix.Numeric
                 if (targetType == typeof(float))
                     return Convert.ToSingle(left) + Convert.ToSingle(right);
                 if (targetType == typeof(byte))
-                    return Convert.ToByte(left) + Convert.ToByte(right);
+                    return (byte)(Convert.ToByte(left) + Convert.ToByte(right));
                 if (targetType == typeof(sbyte))
-                    return Convert.ToSByte(left) + Convert.ToSByte(right);
+                    return (sbyte)(Convert.ToSByte(left) + Convert.ToSByte(right));
                 if (targetType == typeof(short))
-                    return Convert.ToInt16(left) + Convert.ToInt16(right);
+                    return (short)(Convert.ToInt16(left) + Convert.ToInt16(right));
                 if (targetType == typeof(ushort))
-                    return Convert.ToUInt16(left) + Convert.ToUInt16(right);
+                    return (ushort)(Convert.ToUInt16(left) + Convert.ToUInt16(right));
                 if (targetType == typeof(uint))
                     return Convert.ToUInt32(left) + Convert.ToUInt32(right);
                 if (targetType == typeof(ulong))
@@ -98,13 +98,13 @@ namespace MelmeRix.Numeric
                 if (targetType == typeof(float))
                     return Convert.ToSingle(left) - Convert.ToSingle(right);
                 if (targetType == typeof(byte))
-                    return Convert.ToByte(left) - Convert.ToByte(right);
+                    return (byte)(Convert.ToByte(left) - Convert.ToByte(right));
                 if (targetType == typeof(sbyte))
-                    return Convert.ToSByte(left) - Convert.ToSByte(right);
+                    return (sbyte)(Convert.ToSByte(left) - Convert.ToSByte(right));
                 if (targetType == typeof(short))
-                    return Convert.ToInt16(left) - Convert.ToInt16(right);
+                    return (short)(Convert.ToInt16(left) - Convert.ToInt16(right));
                 if (targetType == typeof(ushort))
-                    return Convert.ToUInt16(left) - Convert.ToUInt16(right);
+                    return (ushort)(Convert.ToUInt16(left) - Convert.ToUInt16(right));
                 if (targetType == typeof(uint))
                     return Convert.ToUInt32(left) - Convert.ToUInt32(right);
                 if (targetType == typeof(ulong))
@@ -136,10 +136,10 @@ namespace MelmeRix.Numeric
                 if (targetType == typeof(float))
                     return values.Select(Convert.ToSingle).Select((x, i) => i == 0 ? x : -x).Sum();
                 if (targetType == typeof(sbyte))
-                    return values.Select(Convert.ToSByte).Select((x, i) => i == 0 ? x : -x)
+                    return (sbyte)values.Select(Convert.ToSByte).Select((x, i) => i == 0 ? x : -x)
                         .Aggregate((int a, int b) => (sbyte)(a + b));
                 if (targetType == typeof(short))
-                    return values.Select(Convert.ToInt16).Select((x, i) => i == 0 ? x : -x)
+                    return (short)values.Select(Convert.ToInt16).Select((x, i) => i == 0 ? x : -x)
                         .Aggregate((int a, int b) => (short)(a + b));
             }
             catch (Exception)
@@ -168,13 +168,13 @@ namespace MelmeRix.Numeric
                 if (targetType == typeof(float) || targetType == typeof(float?))
                     return Convert.ToSingle(left) * Convert.ToSingle(right);
                 if (targetType == typeof(byte) || targetType == typeof(byte?))
-                    return Convert.ToByte(left) * Convert.ToByte(right);
+                    return (byte)(Convert.ToByte(left) * Convert.ToByte(right));
                 if (targetType == typeof(sbyte) || targetType == typeof(sbyte?))
-                    return Convert.ToSByte(left) * Convert.ToSByte(right);
+                    return (sbyte)(Convert.ToSByte(left) * Convert.ToSByte(right));
                 if (targetType == typeof(short) || targetType == typeof(short?))
-                    return Convert.ToInt16(left) * Convert.ToInt16(right);
+                    return (short)(Convert.ToInt16(left) * Convert.ToInt16(right));
                 if (targetType == typeof(ushort) || targetType == typeof(ushort?))
-                    return Convert.ToUInt16(left) * Convert.ToUInt16(right);
+                    return (ushort)(Convert.ToUInt16(left) * Convert.ToUInt16(right));
                 if (targetType == typeof(uint) || targetType == typeof(uint?))
                     return Convert.ToUInt32(left) * Convert.ToUInt32(right);
                 if (targetType == typeof(ulong) || targetType == typeof(ulong?))
@@ -244,13 +244,13 @@ namespace MelmeRix.Numeric
                 if (targetType == typeof(float))
                     return Convert.ToSingle(left) / Convert.ToSingle(right);
                 if (targetType == typeof(byte))
-                    return Convert.ToByte(left) / Convert.ToByte(right);
+                    return (byte)(Convert.ToByte(left) / Convert.ToByte(right));
                 if (targetType == typeof(sbyte))
-                    return Convert.ToSByte(left) / Convert.ToSByte(right);
+                    return (sbyte)(Convert.ToSByte(left) / Convert.ToSByte(right));
                 if (targetType == typeof(short))
-                    return Convert.ToInt16(left) / Convert.ToInt16(right);
+                    return (short)(Convert.ToInt16(left) / Convert.ToInt16(right));
                 if (targetType == typeof(ushort))
-                    return Convert.ToUInt16(left) / Convert.ToUInt16(right);
+                    return (ushort)(Convert.ToUInt16(left) / Convert.ToUInt16(right));
                 if (targetType == typeof(uint))
                     return Convert.ToUInt32(left) / Convert.ToUInt32(right);
                 if (targetType == typeof(ulong))
