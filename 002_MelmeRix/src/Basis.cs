@@ -201,10 +201,10 @@ namespace MelmeRix
 
 		void IPropertyPathChangeListener.Changed(object tag)
 		{
-			var observer = tag as string;
-			if (observer != null)
+			var propertyName = tag as string;
+			if (propertyName != null)
 			{
-				RaisePropertyChangedFor(observer);
+				RaisePropertyChangedFor(propertyName);
 			}
 		}
 
@@ -1335,7 +1335,7 @@ namespace MelmeRix
 
 			private void PrepareProperties()
 			{
-				bool isManualMeta = TargetType.GetCustomAttribute<ManualMetadataAttribute>() == null;
+				bool isAutomaticMeta = TargetType.GetCustomAttribute<ManualMetadataAttribute>() == null;
 
 				var typeofBasis = typeof(Basis);
 
@@ -1354,7 +1354,7 @@ namespace MelmeRix
 						}
 					}
 
-					if (isManualMeta && prop.GetCustomAttribute<ManualDependencyAttribute>() == null)
+					if (isAutomaticMeta && prop.GetCustomAttribute<ManualDependencyAttribute>() == null)
 					{
 						var paths = ILParser.ExtractPropertyPathsFromGetter(prop);
 
@@ -1729,9 +1729,7 @@ namespace MelmeRix
 
 					internal Task InvokeAsync(Basis instance, object parameter, CancellationToken cancellationToken, IProgress<double> progress, IProgress<string> messages)
 					{
-						var result = (Task)Method.Invoke(instance, GenerateInvokeParameters(parameter, cancellationToken, progress, messages));
-
-						return result;
+						return (Task)Method.Invoke(instance, GenerateInvokeParameters(parameter, cancellationToken, progress, messages));
 					}
 
 					private object[] GenerateInvokeParameters(object commandParameter, CancellationToken cancellationToken = default, IProgress<double> progress = null, IProgress<string> messages = null)

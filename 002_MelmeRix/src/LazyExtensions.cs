@@ -64,8 +64,7 @@ namespace MelmeRix
          {
             T valueT = lazy.Value;
             TA valueA = selector(valueT).Value;
-            TResult valueResult = resultSelector(valueT, valueA);
-            return valueResult;
+            return resultSelector(valueT, valueA);
          });
       }
       #endregion

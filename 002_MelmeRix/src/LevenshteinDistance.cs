@@ -114,8 +114,7 @@ namespace MelmeRix
       {
         fixed (char* p2 = s2)
         {
-          int result = YetiLevenshtein(p1, s1.Length, p2, s2.Length, 0);
-          return result;
+          return YetiLevenshtein(p1, s1.Length, p2, s2.Length, 0);
         }
       }
     }
@@ -150,8 +149,7 @@ namespace MelmeRix
         // s2 is the DISK (FILE) measured
         fixed (char* p2 = s2)
         {
-          int result = YetiLevenshtein(p1, s1.Length, p2, s2.Length, xcost);
-          return result;
+          return YetiLevenshtein(p1, s1.Length, p2, s2.Length, xcost);
         }
       }
     }

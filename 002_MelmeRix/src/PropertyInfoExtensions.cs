@@ -11,8 +11,7 @@ namespace MelmeRix
 			var targetParameter = Expression.Parameter(typeof(TObj));
 			var property = Expression.Property(targetParameter, pi);
 			var lambdaExpression = Expression.Lambda<Func<TObj, TProp>>(property, targetParameter);
-			var getter = lambdaExpression.Compile();
-			return getter;
+			return lambdaExpression.Compile();
 		}
 
 		public static Action<TObj, TProp> CreateSetterDelegate<TObj, TProp>(this PropertyInfo pi)
@@ -22,8 +21,7 @@ namespace MelmeRix
 			var property = Expression.Property(targetParameter, pi);
 			var assign = Expression.Assign(property, valueParameter);
 			var lambdaExpression = Expression.Lambda<Action<TObj, TProp>>(assign, targetParameter, valueParameter);
-			var setter = lambdaExpression.Compile();
-			return setter;
+			return lambdaExpression.Compile();
 		}
 	}
 }

@@ -38,11 +38,11 @@ namespace MelmeRix.DesignTime
 
 	    public static bool IsInDesignMode([CanBeNull] String preferredPlatform = null)
 		{
-			var providerValue = string.IsNullOrWhiteSpace(preferredPlatform)
+			var providers = string.IsNullOrWhiteSpace(preferredPlatform)
 				? _Current.Providers
 				: _Current.Providers.OrderByStringDistance(x => x.Metadata.Platform, preferredPlatform);
 
-			var provider = providerValue.FirstOrDefault();
+			var provider = providers.FirstOrDefault();
 			return provider?.Value.IsInDesignMode ?? false;
 		}
     }

@@ -98,8 +98,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakEventHandler;
-			return events != null && Equals(events);
+			var other = obj as WeakEventHandler;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>
@@ -231,8 +231,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakEventHandler<TArgs>;
-			return events != null && Equals(events);
+			var other = obj as WeakEventHandler<TArgs>;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>
@@ -360,8 +360,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakEventHandler<TInstance, TArgs>;
-			return events != null && Equals(events);
+			var other = obj as WeakEventHandler<TInstance, TArgs>;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>

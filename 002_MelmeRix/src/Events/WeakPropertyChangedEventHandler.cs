@@ -104,8 +104,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakPropertyChangedEventHandler;
-			return events != null && Equals(events);
+			var other = obj as WeakPropertyChangedEventHandler;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>
@@ -231,8 +231,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakPropertyChangedEventHandler<TInstance>;
-			return events != null && Equals(events);
+			var other = obj as WeakPropertyChangedEventHandler<TInstance>;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>

@@ -104,8 +104,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakPropertyChangingEventHandler;
-			return events != null && Equals(events);
+			var other = obj as WeakPropertyChangingEventHandler;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>
@@ -231,8 +231,8 @@ namespace MelmeRix.Events
 			{
 				return true;
 			}
-			var events = obj as WeakPropertyChangingEventHandler<TInstance>;
-			return events != null && Equals(events);
+			var other = obj as WeakPropertyChangingEventHandler<TInstance>;
+			return other != null && Equals(other);
 		}
 
 		/// <inheritdoc/>

@@ -38,12 +38,12 @@ namespace MelmeRix.SmartCards {
 			Disconnected?.Invoke(this, EventArgs.Empty);
 		}
 		internal SmartCardSafeHandle ConnectToCard(bool sharedMode, WinSCard.Protocol protocol, out uint activeProtocol) {
-			SmartCardException.Verify(WinSCard.Connect(Context, Name, (WinSCard.CardShare)(sharedMode ? WinSCard.CardShare.Shared : WinSCard.CardShare.Exclusive), protocol, out SmartCardSafeHandle cardHandle, out WinSCard.Protocol iActiveProtocol));
+			SmartCardException.Verify(WinSCard.Connect(Context, Name, sharedMode ? WinSCard.CardShare.Shared : WinSCard.CardShare.Exclusive, protocol, out SmartCardSafeHandle cardHandle, out WinSCard.Protocol iActiveProtocol));
 			activeProtocol = (uint)iActiveProtocol;
 			return cardHandle;
 		}
 		internal SmartCardSafeHandle ReconnectToCard(SmartCardSafeHandle cardHandle, bool sharedMode, WinSCard.Protocol protocol, out uint activeProtocol) {
-			SmartCardException.Verify(WinSCard.Reconnect(cardHandle, (WinSCard.CardShare)(sharedMode ? WinSCard.CardShare.Shared : WinSCard.CardShare.Exclusive), protocol, WinSCard.CardPosition.Leave, out WinSCard.Protocol iActiveProtocol));
+			SmartCardException.Verify(WinSCard.Reconnect(cardHandle, sharedMode ? WinSCard.CardShare.Shared : WinSCard.CardShare.Exclusive, protocol, WinSCard.CardPosition.Leave, out WinSCard.Protocol iActiveProtocol));
 			activeProtocol = (uint)iActiveProtocol;
 			return cardHandle;
 		}

@@ -78,9 +78,9 @@ namespace MelmeRix.SmartCards {
 				}
 			}
 			private void MonitorReadersLoop() {
-				TimeSpan cmdcsShortPause = TimeSpan.FromMilliseconds(1);
-				TimeSpan cmdcsLongPause = TimeSpan.FromMilliseconds(500);
-				while (!_ReaderMonitorThreadExitRequestedEvent.WaitOne(cmdcsShortPause)) {
+				TimeSpan shortPause = TimeSpan.FromMilliseconds(1);
+				TimeSpan longPause = TimeSpan.FromMilliseconds(500);
+				while (!_ReaderMonitorThreadExitRequestedEvent.WaitOne(shortPause)) {
 					string[] oReaderNames;
 					try {
 						oReaderNames = ListReaderNames().ToArray();
@@ -130,18 +130,18 @@ namespace MelmeRix.SmartCards {
 					}
 
 					// wait for card changes (while there is a context)
-					if (_Context.IsValueCreated && UpdateReaderStatesAndTryDetectChanges(ref _Readerstates, cmdcsLongPause)) {
+					if (_Context.IsValueCreated && UpdateReaderStatesAndTryDetectChanges(ref _Readerstates, longPause)) {
 						for (int i = 0; i < _Readerstates.Length; i++) {
 							Reader reader = _Readers[i];
 							SCARD_READERSTATE readerstate = _Readerstates[i];
-							bool ocState = ((readerstate.dwCurrentState & 0x20u) != 0);
-							bool ncState = ((readerstate.dwEventState & 0x20u) != 0);
-							if (!ocState && ncState) {
+							bool wasPresent = ((readerstate.dwCurrentState & 0x20u) != 0);
+							bool isPresent = ((readerstate.dwEventState & 0x20u) != 0);
+							if (!wasPresent && isPresent) {
 								// card inserted
 								Card card = new Card(reader);
 								reader.Card = card;
 								RaiseCardInserted(reader, card);
-							} else if (ocState && !ncState) {
+							} else if (wasPresent && !isPresent) {
 								// card removed
 								Card card = reader.Card;
 								card.Reader = null;

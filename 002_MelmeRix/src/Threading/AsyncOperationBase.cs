@@ -244,11 +244,11 @@ namespace MelmeRix.Threading
             // One event is raised per argument, in the order given, so listeners see Status before
             // IsCompleted when OnCompleted passes them in that order; an empty array raises
             // nothing.
-            foreach (var args1 in args)
+            foreach (var e in args)
             {
                 // Each listener runs synchronously on the calling thread; an exception from a
                 // listener stops the remaining arguments from being raised.
-                eventHandler(sender, args1);
+                eventHandler(sender, e);
             }
         }
 
@@ -352,7 +352,7 @@ namespace MelmeRix.Threading
             // instead.
             return innerTask.ContinueWith(t =>
             {
-                // OnEnd... invalidates IsCompleted
+                // OnCompleted invalidates IsCompleted
                 OnCompleted();
 
                 // Canceled is tested before faulted, and the final else covers RanToCompletion,

@@ -55,11 +55,11 @@ namespace MelmeRix.Data.Caching {
         public Task<TItem> Get(TKey key, CancellationToken cancellationToken = default(CancellationToken)) {
             Task<TItem> held = null;
             var load = new Task<Task<TItem>>(() => Load(key, held, cancellationToken));
-            var item = load.Unwrap();
+            var task = load.Unwrap();
 
-            held = _Cache.GetOrAdd(key, item);
+            held = _Cache.GetOrAdd(key, task);
 
-            if(held == item) {
+            if(held == task) {
                 load.RunSynchronously();
             }
 

@@ -1902,16 +1902,16 @@ namespace MelmeRix.Linq.Async
     /// </summary>
     private class AnonymousAsyncEnumerable<T> : IAsyncEnumerable<T>
     {
-      private readonly Func<IAsyncEnumerator<T>> _Enumerator;
+      private readonly Func<IAsyncEnumerator<T>> _EnumeratorFactory;
 
-      public AnonymousAsyncEnumerable(Func<IAsyncEnumerator<T>> enumerator)
+      public AnonymousAsyncEnumerable(Func<IAsyncEnumerator<T>> enumeratorFactory)
       {
-        _Enumerator = enumerator;
+        _EnumeratorFactory = enumeratorFactory;
       }
 
       public IAsyncEnumerator<T> GetEnumerator()
       {
-        return _Enumerator();
+        return _EnumeratorFactory();
       }
     }
 

@@ -327,28 +327,28 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			if (numberInfo != null)
 				return (identify ? "ال" : "") + (construct ? numberInfo.Text.TrimEnd('ن') : numberInfo.Text);
 
-			var number1 = (number / 100);
-			var number2 = GenerateTens(number % 100, gender, caseForm, NumericForm.Any, identify);
+			var hundreds = (number / 100);
+			var tensText = GenerateTens(number % 100, gender, caseForm, NumericForm.Any, identify);
 			
-			if (number1 == 0)
-				return number2;
-			else if (number1 <= 2)
+			if (hundreds == 0)
+				return tensText;
+			else if (hundreds <= 2)
 			{
-				var m = TryGetNumberInfo(number1 * 100, gender,  caseForm, numericForm, NumberTextualForm.Counting);
+				var m = TryGetNumberInfo(hundreds * 100, gender,  caseForm, numericForm, NumberTextualForm.Counting);
 
 				if (m == null)
 					return "NotImplemented";
 				else
-					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
+					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(tensText) ? "" : " و" + tensText);
 			}
 			else
 			{
-				var m = TryGetNumberInfo(number1 * 100, gender, caseForm, numericForm, NumberTextualForm.Counting);
+				var m = TryGetNumberInfo(hundreds * 100, gender, caseForm, numericForm, NumberTextualForm.Counting);
 
 				if (m == null)
 					return "NotImplemented";
 				else
-					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(number2) ? "" : " و" + number2);
+					return (identify ? "ال" : "") + m.Text + (string.IsNullOrWhiteSpace(tensText) ? "" : " و" + tensText);
 			}
 		}
 
@@ -359,16 +359,16 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
 			if (numberInfo != null)
 				return (identify ? "ال" : "") + numberInfo.Text;
 
-			var number1 = (number / 10);
-			var number2 = (number % 10);
+			var tens = (number / 10);
+			var ones = (number % 10);
 
-			if (number1 == 0)
-				return GenerateOnes(number2, gender, caseForm, NumericForm.Any, identify);
+			if (tens == 0)
+				return GenerateOnes(ones, gender, caseForm, NumericForm.Any, identify);
 
-            if (number1 == 1)
+            if (tens == 1)
             {
                 NumberInfo m;
-                switch (number2)
+                switch (ones)
                 {
                     case 0:
                         m = TryGetNumberInfo(10, gender, caseForm, NumericForm.Zero | NumericForm.Ten, NumberTextualForm.Counting);
@@ -383,28 +383,28 @@ namespace MelmeRix.Localization.NaturalLanguage.Arabic
                         m = TryGetNumberInfo(10, gender, caseForm, NumericForm.ThreeToNine | NumericForm.Ten, NumberTextualForm.Counting);
                         break;
                 }
-                return GenerateOnes(number2, gender, caseForm, NumericForm.Ten, identify) +  m.Text;
+                return GenerateOnes(ones, gender, caseForm, NumericForm.Ten, identify) +  m.Text;
 			}
 
 			NumberInfo m2;
 
-			switch (number2)
+			switch (ones)
             {
                 case 0:
-                     m2 = TryGetNumberInfo(number1 * 10, gender, caseForm, NumericForm.Zero | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
+                     m2 = TryGetNumberInfo(tens * 10, gender, caseForm, NumericForm.Zero | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
                     break;
                 case 1:
-                    m2 = TryGetNumberInfo(number1 * 10, gender, caseForm, NumericForm.One | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
+                    m2 = TryGetNumberInfo(tens * 10, gender, caseForm, NumericForm.One | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
                     break;
                 case 2:
-                    m2 = TryGetNumberInfo(number1 * 10, gender, caseForm, NumericForm.Two | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
+                    m2 = TryGetNumberInfo(tens * 10, gender, caseForm, NumericForm.Two | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
                     break;
                 default:
-                    m2 = TryGetNumberInfo(number1 * 10, gender, caseForm, NumericForm.ThreeToNine | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
+                    m2 = TryGetNumberInfo(tens * 10, gender, caseForm, NumericForm.ThreeToNine | NumericForm.TwentyToNinety, NumberTextualForm.Counting);
                     break;
             }
 
-			return GenerateOnes(number2, gender, caseForm, NumericForm.TwentyToNinety, identify) + (identify ? "ال" : "") +  m2.Text;
+			return GenerateOnes(ones, gender, caseForm, NumericForm.TwentyToNinety, identify) + (identify ? "ال" : "") +  m2.Text;
 		}
 
 		private static string GenerateOnes(ulong number, Gender gender, CaseForm caseForm, NumericForm numericForm, bool identify)

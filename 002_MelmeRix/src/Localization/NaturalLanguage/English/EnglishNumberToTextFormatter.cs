@@ -195,10 +195,10 @@ namespace MelmeRix.Localization.NaturalLanguage.English
 
 			int  scale = (int) Math.Ceiling(numberOfDigits/3.0) - 1;
 			long  den = (long) Math.Pow(1000, scale);
-			long  integeredOver = number/den;
+			long  quotient = number/den;
 			long  remainder = number%den;
 
-			return ProcessHundreds(integeredOver) + " " + ScaleStrings[scale - 1] + (remainder > 0 ? ", " + ProcessMills(remainder) : "");
+			return ProcessHundreds(quotient) + " " + ScaleStrings[scale - 1] + (remainder > 0 ? ", " + ProcessMills(remainder) : "");
 		}
 	}
 }
