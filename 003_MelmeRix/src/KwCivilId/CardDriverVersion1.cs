@@ -100,14 +100,14 @@ namespace MelmeRix.KwCivilId
                     return null;
                 }
 
-                var responseTtlResponse = card.Transmit(Commands.GetResponse(selectMpcosFileResponse.Status2));
-                if (!responseTtlResponse.MeansSuccess || responseTtlResponse.Contents.Length < 10)
+                var fileInfoResponse = card.Transmit(Commands.GetResponse(selectMpcosFileResponse.Status2));
+                if (!fileInfoResponse.MeansSuccess || fileInfoResponse.Contents.Length < 10)
                 {
                     return null;
                 }
 
                 int length = BitConverter.ToUInt16(
-                    responseTtlResponse.Contents.SubRange(8, 2)
+                    fileInfoResponse.Contents.SubRange(8, 2)
                                        .Reverse()
                                        .ToArray(),
                     0);

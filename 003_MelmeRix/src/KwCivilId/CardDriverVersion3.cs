@@ -93,14 +93,14 @@ namespace MelmeRix.KwCivilId
                     return null;
                 }
 
-                var responseTtlResponse = card.Transmit(Commands.GetResponse(selectMpcosFileResponse.Status2));
-                if (!responseTtlResponse.MeansSuccess || responseTtlResponse.Contents.Length < 9)
+                var fileInfoResponse = card.Transmit(Commands.GetResponse(selectMpcosFileResponse.Status2));
+                if (!fileInfoResponse.MeansSuccess || fileInfoResponse.Contents.Length < 9)
                 {
                     return null;
                 }
 
                 int length = BitConverter.ToUInt16(
-                    responseTtlResponse.Contents.SubRange(4, 2)
+                    fileInfoResponse.Contents.SubRange(4, 2)
                                        .Reverse()
                                        .ToArray(),
                     0);

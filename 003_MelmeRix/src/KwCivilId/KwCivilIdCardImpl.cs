@@ -157,8 +157,8 @@ namespace MelmeRix.KwCivilId
             }
 
             var encoding = UTF8Encoding.UTF8;
-            var cardSerialNumber = encoding.GetString(data, 0, 12).Replace("\0", "").Trim();
-            var id = encoding.GetString(data, 12, 20).Replace("\0", "").Trim();
+            var civilId = encoding.GetString(data, 0, 12).Replace("\0", "").Trim();
+            var arabicNamePrefix = encoding.GetString(data, 12, 20).Replace("\0", "").Trim();
             var arabicFirstTwoNames = encoding.GetString(data, 32, 40).Replace("\0", "").Trim();
             var arabicThirdFourthNames = encoding.GetString(data, 72, 40).Replace("\0", "").Trim();
             var arabicFifthSixthNames = encoding.GetString(data, 112, 40).Replace("\0", "").Trim();
@@ -173,32 +173,32 @@ namespace MelmeRix.KwCivilId
             var dateOfBirth = encoding.GetString(data, 316, 8).Replace("\0", "").Trim();
             var issueDate = encoding.GetString(data, 324, 8).Replace("\0", "").Trim();
             var expiryDate = encoding.GetString(data, 332, 8).Replace("\0", "").Trim();
-            var trackingNumber = encoding.GetString(data, 340, 9).Replace("\0", "").Trim();
-            var nationalityNumber = encoding.GetString(data, 376, 8).Replace("\0", "").Trim();
-            var nationalityInEnglish = encoding.GetString(data, 384, 40).Replace("\0", "").Trim();
-            var bloodType = encoding.GetString(data, 424, 6).Replace("\0", "").Trim();
-            var arabicAddress = encoding.GetString(data, 430, 76).Replace("\0", "").Trim();
-            var blockString = encoding.GetString(data, 506, 12).Replace("\0", "").Trim();
-            var streetString = encoding.GetString(data, 518, 20).Replace("\0", "").Trim();
-            var avenueString = encoding.GetString(data, 538, 10).Replace("\0", "").Trim();
-            var housingString = encoding.GetString(data, 548, 10).Replace("\0", "").Trim();
-            var postalCodeString = encoding.GetString(data, 558, 5).Replace("\0", "").Trim();
-            var unknown = encoding.GetString(data, 563, 12).Replace("\0", "").Trim();
+            var documentNumber = encoding.GetString(data, 340, 9).Replace("\0", "").Trim();
+            var addressUniqueKey = encoding.GetString(data, 376, 8).Replace("\0", "").Trim();
+            var district = encoding.GetString(data, 384, 40).Replace("\0", "").Trim();
+            var block = encoding.GetString(data, 424, 6).Replace("\0", "").Trim();
+            var street = encoding.GetString(data, 430, 76).Replace("\0", "").Trim();
+            var building = encoding.GetString(data, 506, 12).Replace("\0", "").Trim();
+            var unitType = encoding.GetString(data, 518, 20).Replace("\0", "").Trim();
+            var unitNumber = encoding.GetString(data, 538, 10).Replace("\0", "").Trim();
+            var floor = encoding.GetString(data, 548, 10).Replace("\0", "").Trim();
+            var bloodType = encoding.GetString(data, 558, 5).Replace("\0", "").Trim();
+            var guardianCivilId = encoding.GetString(data, 563, 12).Replace("\0", "").Trim();
             var firstContactNumber = encoding.GetString(contacts, 0, 8).Replace("\0", "").Trim();
             var secondContactNumber = encoding.GetString(contacts, 8, 8).Replace("\0", "").Trim();
             var emailAddress = encoding.GetString(contacts, 16, 50).Replace("\0", "").Trim();
-            var arabicWorkSectorName = encoding.GetString(contacts, 66, 120).Replace("\0", "").Trim();
-            var arabicMinistryName = encoding.GetString(contacts, 186, 120).Replace("\0", "").Trim();
+            var residenceArticle = encoding.GetString(contacts, 66, 120).Replace("\0", "").Trim();
+            var sponsor = encoding.GetString(contacts, 186, 120).Replace("\0", "").Trim();
 
             Data = new KwCivilIdData(
-                cardSerialNumber,
+                civilId,
                 new Name(new[] {
                     arabicFirstTwoNames,
                     arabicThirdFourthNames,
                     arabicFifthSixthNames,
                     arabicSeventhEighthNames
                 },
-                id
+                arabicNamePrefix
                 ),
                 new Name(new[]
                 {
@@ -216,26 +216,26 @@ namespace MelmeRix.KwCivilId
                     new Localization.Translation<string>().WithValue(Localization.Language.Default, nationalityInArabic).WithValue(Localization.Language.BuiltIn.Arabic, nationalityInArabic),
                     true, null, ""
                 ),
-                new BloodType(postalCodeString),
+                new BloodType(bloodType),
                 new KwAddress(
-                    nationalityNumber,
-                    nationalityInEnglish,
-                    arabicAddress,
-                    blockString,
-                    bloodType,
-                    streetString,
-                    avenueString,
-                    housingString
+                    addressUniqueKey,
+                    district,
+                    street,
+                    building,
+                    block,
+                    unitType,
+                    unitNumber,
+                    floor
                 ),
                 new KwRegistrationInfo(
                     CardSerialNumber,
                     ChipSerialNumber,
                     issueDate,
                     expiryDate,
-                    trackingNumber,
-                    unknown,
-                    arabicWorkSectorName,
-                    arabicMinistryName
+                    documentNumber,
+                    guardianCivilId,
+                    residenceArticle,
+                    sponsor
                 ),
                 new KwContactInfo(
                     firstContactNumber,

@@ -47,9 +47,9 @@ namespace MelmeRix.KwCivilId
                 return null;
             }
 
-            var j2 = await Jpeg2000;
+            var jpeg2000 = await Jpeg2000;
 
-            return new Jpeg2000Decoder(j2);
+            return new Jpeg2000Decoder(jpeg2000);
         }
 
         private async Task<byte[]> GetJpeg2000Async()
@@ -64,50 +64,50 @@ namespace MelmeRix.KwCivilId
 
         private async Task<byte[]> GetBmpAsync()
         {
-            var jp = await _Jpeg2000Decoder;
+            var decoder = await _Jpeg2000Decoder;
 
-            if (jp == null)
+            if (decoder == null)
             {
                 return Empty;
             }
 
-            return await jp.ConvertToBmp();
+            return await decoder.ConvertToBmp();
         }
 
         private async Task<byte[]> GetJpegAsync()
         {
-            var jp = await _Jpeg2000Decoder;
+            var decoder = await _Jpeg2000Decoder;
 
-            if (jp == null)
+            if (decoder == null)
             {
                 return Empty;
             }
 
-            return await jp.ConvertToJpeg();
+            return await decoder.ConvertToJpeg();
         }
 
         private async Task<byte[]> GetPngAsync()
         {
-            var jp = await _Jpeg2000Decoder;
+            var decoder = await _Jpeg2000Decoder;
 
-            if (jp == null)
+            if (decoder == null)
             {
                 return Empty;
             }
 
-            return await jp.ConvertToPng();
+            return await decoder.ConvertToPng();
         }
 
         private async Task<byte[]> GetGifAsync()
         {
-            var jp = await _Jpeg2000Decoder;
+            var decoder = await _Jpeg2000Decoder;
 
-            if (jp == null)
+            if (decoder == null)
             {
                 return Empty;
             }
 
-            return await jp.ConvertToGif();
+            return await decoder.ConvertToGif();
         }
     }
 }

@@ -86,7 +86,7 @@ namespace MelmeRix.KwCivilId
 
         private IDisposable _Connection;
 
-        private readonly ConcurrentQueue<TaskCompletionSource<KwCivilIdEventArgs>> _CurrentTcs =
+        private readonly ConcurrentQueue<TaskCompletionSource<KwCivilIdEventArgs>> _Awaiters =
             new ConcurrentQueue<TaskCompletionSource<KwCivilIdEventArgs>>();
 
         public Task<KwCivilIdEventArgs> GetDataAsync(CancellationToken cancellationToken = default(CancellationToken))
@@ -111,7 +111,7 @@ namespace MelmeRix.KwCivilId
                     cancellationToken.Register(() => tcs.TrySetCanceled());
                 }
 
-                _CurrentTcs.Enqueue(tcs);
+                _Awaiters.Enqueue(tcs);
             }
 
             return tcs.Task;
@@ -121,7 +121,7 @@ namespace MelmeRix.KwCivilId
         {
             TaskCompletionSource<KwCivilIdEventArgs> tcs;
 
-            while (_CurrentTcs.TryDequeue(out tcs))
+            while (_Awaiters.TryDequeue(out tcs))
             {
                 tcs.TrySetResult(data);
             }
@@ -131,7 +131,7 @@ namespace MelmeRix.KwCivilId
         {
             TaskCompletionSource<KwCivilIdEventArgs> tcs;
 
-            while (_CurrentTcs.TryDequeue(out tcs))
+            while (_Awaiters.TryDequeue(out tcs))
             {
                 tcs.TrySetCanceled();
             }
